@@ -1,0 +1,18 @@
+using GameDataEditor;
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; both Unity callbacks are empty.
+/// </summary>
+public class BuildARoom : MonoBehaviour
+{
+    private void Start()
+    {
+        
+    }
+    
+    private void Update()
+    {
+        
+    }
+}

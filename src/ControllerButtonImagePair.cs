@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ControllerButtonImagePair
+{
+  public string                               Name;
+  public Sprite                               ButtonSprite;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum JobEnvironment
+{
+	Office,
+	Park,
+	Restaurant,
+	Industrial,
+	Ghost
+}
