@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Spine.Unity;
 using Spine;
-using Spine.Unity.AttachmentTools;
-using AW.Utilities;
 
 /// <summary>
 /// Boss arm that spawns, idles until the player touches it or its lifetime runs out, swipes, then

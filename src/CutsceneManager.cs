@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Extensions;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using System;
@@ -10,32 +9,7 @@ using Menus;
 
 
 
-/// <summary>
-/// Steps run in declared order; only Play starts from NotPlaying or Cleanup, and Cleanup returns to
-/// NotPlaying on the next Update.
-/// </summary>
-[System.Serializable]
-public enum CutsceneManagerState
-{
-    NotPlaying,
-    WipeToBlack,
-    LoadingCutscene,
-    SettingUp,
-    Playing,
-    WipeToEnd,
-    Cleanup
-}
 
-[System.Serializable]
-public enum OfficeBackgroundStates
-{
-    Bare, 
-    Acullt2,
-    Acullt3,
-    Acullt4,
-    Acullt5,
-    Wrecked
-}
 
 /// <summary>
 /// Single persistent instance that drives each cutscene through CutsceneManagerState, one cutscene
@@ -395,7 +369,7 @@ public class CutsceneManager : MonoBehaviour
         switch (OfficeBackgroundState)
         {
             case OfficeBackgroundStates.Acullt2:
-                // Props follow enum order: Bare uses index 0, Acullt2 to Acullt5 use 1 to 4, and
+                // Props follow enum order: Standard uses index 0, Acullt2 to Acullt5 use 1 to 4, and
                 // Wrecked has none.
                 return m_officeProps[1].gameObject;
             case OfficeBackgroundStates.Acullt3:

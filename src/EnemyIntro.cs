@@ -178,7 +178,7 @@ public class EnemyIntro : MonoBehaviour
             return;
         }
 
-        if (TutorialOverlay.Instance.CurrentTutorial != TutorialOverlay.Tutorial.None)
+        if (TutorialOverlay.Instance.CurrentTutorial != TutorialOverlay.Tutorial.TU_none)
         {
             return;
         }

@@ -326,7 +326,7 @@ public class EnemyManager : MonoBehaviour
 
 	public EnemyTypeData GetEnemyTypeData(EnemyType type)
 	{
-		if (type >= EnemyType.NUM_ENEMIES)
+		if (type >= EnemyType.END)
 		{
 			Debug.LogError("Trying to look up invalid enemy type");
 		}
@@ -684,7 +684,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void RegisterEnemyForPreLoading(EnemyType type)
 	{
-		if (type >= EnemyType.NUM_ENEMIES)
+		if (type >= EnemyType.END)
 		{
 			Debug.LogError("Trying to preload an invalid enemy type " + type);
 		}

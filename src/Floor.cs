@@ -89,7 +89,7 @@ public class Floor : MonoBehaviour
 		{
 			this.IsCleared = true;
 			StatManager.Instance.RegisterFloorCleared();
-            if (ActivateExit && GameGlobals.Instance.Building.JobParams.Difficulty.Type == GameGlobals.DifficultyType.Normal)
+            if (ActivateExit && GameGlobals.Instance.Building.JobParams.Difficulty.Type == JobType.Exterminate)
             {
                 this.ActivateFloorExit();
             }

@@ -95,7 +95,7 @@ public class HandbookPerkList : HandbookElement
         // The translation key is "PERK_" plus the perk ID in upper case.
         instance.text = I2.Loc.LocalizationManager.GetTranslation("PERK_" + bonus.Bonus.ID.ToString().ToUpper(),true, 0, true, false, null, null);
         //If more than 1, display use count on the number of bonuses.
-        if(bonus.UseCount > 1 && bonus.Bonus.ID != BonusDefinition.BonusID.NONE)
+        if(bonus.UseCount > 1 && bonus.Bonus.ID != BonusID.NO_FORCE)
         {
             instance.text += " " + AWUtils.ToRoman(bonus.UseCount);
         }

@@ -1,6 +1,4 @@
-using Pathfinding;
 using UnityEngine;
-using Pathfinding.RVO;
 using System;
 
 /// <summary>

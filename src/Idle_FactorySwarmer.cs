@@ -1,6 +1,4 @@
 using UnityEngine;
-using Pathfinding;
-using Pathfinding.RVO;
 
 /// <summary>
 /// Used in: Enemy_Slimebeast_Large

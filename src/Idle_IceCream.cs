@@ -123,7 +123,7 @@ public class Idle_IceCream : IdleBehaviour
 					m_updateTimer = m_updateTimer - Time.deltaTime;
 				}
 
-				ValleRio.DrvalleRioCross(m_moveTargetPos, Color.cyan, 5.0f);
+				AWDebug.DrawDebugCross(m_moveTargetPos, Color.cyan, 5.0f);
 
 				// An attack needs both the wander time used up and the target within the allowed
 				// angle.

@@ -122,7 +122,7 @@ public class Idle_IceCreamPink : IdleBehaviour
                     m_updateTimer = m_updateTimer - Time.deltaTime;
                 }
 
-                ValleRio.DrvalleRioCross(m_moveTargetPos, Color.cyan, 5.0f);
+                AWDebug.DrawDebugCross(m_moveTargetPos, Color.cyan, 5.0f);
 
                 // Because of the ||, CanEnemyShoot runs only while the wander time has not yet run
                 // out, so its timer also ticks only then.

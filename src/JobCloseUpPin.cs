@@ -1,4 +1,3 @@
-using BitStrap;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Colours;
 
 /// <summary>
 /// A map area that unlocks from player earnings and places one job pin per difficulty on its child

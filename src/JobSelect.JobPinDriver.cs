@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using Colours;
 
 /// <summary>
 /// A job pin on the map. It shows the job's difficulty, starts its animation after a delay, and

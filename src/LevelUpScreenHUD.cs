@@ -669,7 +669,7 @@ public class LevelUpScreenHUD : MonoBehaviour
     bool IsBonusValid(PlayerBonus bonus, BonusCategory category)
     {
         // Category has been selected
-        if (category != BonusCategory.BC_Null)
+        if (category != BonusCategory.Unassigned)
         {
             if (category != bonus.Category)
             {

@@ -1,15 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Values double as indexes into GetShoutOptionNames, so order and count must stay in step with
-/// that array and with the bound of 4 in IsShoutRateIndexValid.
-/// </summary>
-public enum LiveStreamShoutRate {
-	_30secs,
-	_1min,
-	_5mins,
-	_15mins,
-}
 
 public class LiveStreamManager : MonoBehaviour {
 

@@ -1,16 +1,6 @@
 using UnityEngine;
 using System;
 
-/// <summary>
-/// The order North, East, South, West is clockwise, and Random relies on the values being 0 to 3.
-/// </summary>
-enum Direction
-{
-    North,
-    East,
-    South,
-    West
-}
 
 static class DirectionMethods
 {

@@ -29,6 +29,13 @@ public class Options : MonoBehaviour
         Resolution
     }
     
+    public enum BossIntroSetting
+    {
+        Off,
+        On,
+        Once
+    }
+
     public enum OptionPanelType
     {
         NONE = -1,

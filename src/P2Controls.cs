@@ -1,9 +1,10 @@
 public enum P2Controls
 {
 	/// <summary>
-	/// Controller2 is 0, so it, not Controller1, is the default.
+	/// Disabled is 0, the default; Controller2 stays last, where Options wraps the cycle.
 	/// </summary>
-	Controller2,
+	Disabled,
 	Mouse,
-	Controller1
+	Controller1,
+	Controller2
 }

@@ -1,4 +1,3 @@
-using BulletPro;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Audio;
 
 /// <summary>
 /// Turns on the CRT screen effect on the UI camera; nothing here turns it off.

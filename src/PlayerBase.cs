@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rewired.Data.Mapping;
 using Rewired;
 
 // I can forsee two distinct types of player spawning in this game.

@@ -1,4 +1,3 @@
-using Ink;
 using System.Collections.Generic; 
 using UnityEngine;
 

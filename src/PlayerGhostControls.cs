@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Com.Alexander_Ito.ExNavMesh;
 using Rewired;
 using UnityEngine;
 
@@ -285,7 +284,7 @@ public class PlayerGhostControls : PlayerBase
 			x = Mathf.Clamp(pos_move.x, m_cameraWorldMinBound.x, m_cameraWorldMaxBound.x),
 			y = Mathf.Clamp(pos_move.y, m_cameraWorldMinBound.y, m_cameraWorldMaxBound.y),
 		};
-        RoomHandler currentRoom = GameGlobals.Instance.Building.CurrentFloor.CurrentRoom;
+        Room currentRoom = GameGlobals.Instance.Building.CurrentFloor.CurrentRoom;
         Vector2 newPos = currentRoom.ClampToRoom(pos_move, m_boundaryMin.x, m_boundaryMin.y, m_boundaryMax.x, m_boundaryMax.y);
         m_rigidBody.MovePosition(newPos);
         m_moveOffset = Vector2.zero;

@@ -166,7 +166,7 @@ public class RangedAttack : MonoBehaviour {
 
 		if (GameGlobals.Instance.CurrentRoom.IsTutorial && StatManager.Instance.GetTotalPeopleRescued(false) < 1)
 		{
-			if (_enemy.TypeData.type == Enemy.EnemyType.Ghost)
+			if (_enemy.TypeData.type == EnemyType.Buzznessman)
 			{
 				enabled = false;
 			}

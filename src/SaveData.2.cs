@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-public class SaveData
+public partial class SaveData
 {
     [SerializeField]
     public int SaveDataVersion = 1;

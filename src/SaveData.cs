@@ -8,7 +8,7 @@ public class SaveState
 	public Dictionary<string, PlayerSaveData> Characters = null;
 }
 
-public class SaveData
+public partial class SaveData
 {
 	public Dictionary<int, List<CompletionStats>> Completions;
 	public int InRoomReward_Player;

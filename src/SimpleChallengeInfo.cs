@@ -61,7 +61,7 @@ public class SimpleChallengeInfo : MonoBehaviour
         
         if (m_rewardValue)
         {
-            if (Chal.rewardType == ChallengeRewardType.Funds)
+            if (Chal.rewardType == ChallengeReward.Cash)
             {
                 // Index 0 is the funds icon and index 1 is the other reward type.
                 m_rewardTypes[0].SetActive(true);

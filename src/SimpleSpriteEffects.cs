@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Sprite flashing through a per-object silhouette material, plus bounce and drop-in tweens.

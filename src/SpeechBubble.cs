@@ -34,8 +34,14 @@ public class SpeechBubble : MonoBehaviour
         ST_BerylSpawn,              //4x
         ST_BerylDespawn,            //3x
         ST_BerylCatch,              //3x
-        ST_BerylEscape              //4x
+        ST_BerylEscape,             //4x
+        ST_AssistantLaugh
     }
+
+    /// <summary>
+    /// Seconds a bubble lasts: shown for 5 s, then a 0.5 s fade.
+    /// </summary>
+    public const float SpeechTime = 5.5f;
 
     private CanvasGroup myCanvasGroup;
     private RectTransform myRectTransform;

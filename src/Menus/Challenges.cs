@@ -304,7 +304,7 @@ public class Challenges : MonoBehaviour
 		}
 
 		// Money is written to NewMoney; tokens are added to the existing balance.
-		if (ChallengeManager.Instance.GetChallengeInfo(Index).rewardType == ChallengeReward.Money)
+		if (ChallengeManager.Instance.GetChallengeInfo(Index).rewardType == ChallengeReward.Cash)
         {
 			SaveManager.Save.SharedState.NewMoney = ChallengeManager.Instance.GetChallengeInfo(Index).rewardValue;
         }

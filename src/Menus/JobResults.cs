@@ -3,7 +3,6 @@ using UnityEngine;
 using Manager;
 using DG.Tweening;
 using UnityEngine.UI;
-using AW;
 using I2.Loc;
 using UnityEngine.SceneManagement;
 using Rewired;

@@ -1,4 +1,3 @@
-using BitStrap;
 using DG.Tweening;
 using I2.Loc;
 using System.Collections.Generic;

@@ -1,0 +1,9 @@
+using System;
+
+public class Completable
+{
+	[Serializable]
+	public class CompletionState
+	{
+	}
+}

@@ -1,0 +1,92 @@
+// Stand-in for I2 Localization (I2.Loc): not the real plug-in; just what the game code calls.
+using System;
+using TMPro;
+using UnityEngine;
+
+namespace I2.Loc
+{
+	/// <summary>
+	/// The term table is an asset and doesn't ship, so every term is unknown and translates to
+	/// null. The languages are those the game's LanguageManager treats as present.
+	/// </summary>
+	public static class LocalizationManager
+	{
+		static readonly string[] s_languages =
+		{
+			"English", "German", "Russian", "French", "Spanish", "Chinese", "Japanese", "Arabic",
+			"BrazilianPortugese", "ChineseTraditional", "Italian", "Korean", "Turkish"
+		};
+
+		static string s_currentLanguage = s_languages[0];
+
+		/// <summary>
+		/// A language that isn't present is ignored; a change localizes every Localize again.
+		/// </summary>
+		public static string CurrentLanguage
+		{
+			get { return s_currentLanguage; }
+			set
+			{
+				if (!HasLanguage(value) || value == s_currentLanguage)
+				{
+					return;
+				}
+				s_currentLanguage = value;
+				foreach (Localize localize in UnityEngine.Object.FindObjectsOfType<Localize>())
+				{
+					localize.OnLocalize();
+				}
+			}
+		}
+
+		public static bool HasLanguage(string Language)
+		{
+			return Array.IndexOf(s_languages, Language) >= 0;
+		}
+
+		public static string GetTranslation(string Term)
+		{
+			// No term table: the term is unknown.
+			return null;
+		}
+
+		public static string GetTermTranslation(string Term)
+		{
+			return GetTranslation(Term);
+		}
+	}
+
+	/// <summary>
+	/// Puts the translation of Term into the text on the same object; an unknown term leaves the
+	/// text as it is.
+	/// </summary>
+	public class Localize : MonoBehaviour
+	{
+		string mTerm = string.Empty;
+
+		public string Term
+		{
+			get { return mTerm; }
+			set
+			{
+				mTerm = value;
+				OnLocalize();
+			}
+		}
+
+		void OnEnable()
+		{
+			OnLocalize();
+		}
+
+		public void OnLocalize()
+		{
+			string translation = LocalizationManager.GetTranslation(mTerm);
+			TMP_Text target = GetComponent<TMP_Text>();
+			if (translation != null && target != null)
+			{
+				target.text = translation;
+			}
+		}
+	}
+}

@@ -1,0 +1,89 @@
+// Stand-in for Rewired (Rewired): not the real plug-in; just what the game code calls.
+using System;
+
+namespace Rewired
+{
+    public enum ControllerType
+    {
+        Keyboard,
+        Mouse,
+        Joystick
+    }
+
+    public class Controller
+    {
+        public int id { get; private set; }
+        public string name { get; private set; }
+        public ControllerType type { get; private set; }
+
+        internal Controller(int id, string name, ControllerType type)
+        {
+            this.id = id;
+            this.name = name;
+            this.type = type;
+        }
+    }
+
+    public sealed class Joystick : Controller
+    {
+        readonly float[] m_motorLevels;
+
+        internal Joystick(int id, string name, int vibrationMotorCount) : base(id, name, ControllerType.Joystick)
+        {
+            m_motorLevels = new float[vibrationMotorCount];
+        }
+
+        public bool supportsVibration { get { return m_motorLevels.Length > 0; } }
+        public int vibrationMotorCount { get { return m_motorLevels.Length; } }
+
+        public void SetVibration(int motorIndex, float motorLevel)
+        {
+            if (motorIndex >= 0 && motorIndex < m_motorLevels.Length)
+            {
+                m_motorLevels[motorIndex] = Math.Clamp(motorLevel, 0f, 1f);
+            }
+        }
+
+        public float GetVibration(int motorIndex)
+        {
+            return motorIndex >= 0 && motorIndex < m_motorLevels.Length ? m_motorLevels[motorIndex] : 0f;
+        }
+
+        public void StopVibration()
+        {
+            Array.Clear(m_motorLevels);
+        }
+    }
+
+    // The maps (which element fires which action) are data of the input setup, not here: each controller a
+    // player holds gets one map in category and layout "Default" that only keeps its on/off state. The host
+    // sets actions directly, so maps don't filter them.
+    public class ControllerMap
+    {
+        public bool enabled = true;
+        internal readonly Controller controller;
+        internal readonly string categoryName;
+        internal readonly string layoutName;
+
+        internal ControllerMap(Controller controller, string categoryName, string layoutName)
+        {
+            this.controller = controller;
+            this.categoryName = categoryName;
+            this.layoutName = layoutName;
+        }
+    }
+
+    public class ControllerStatusChangedEventArgs : EventArgs
+    {
+        public string name { get; private set; }
+        public int controllerId { get; private set; }
+        public ControllerType controllerType { get; private set; }
+
+        public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
+        {
+            this.name = name;
+            this.controllerId = controllerId;
+            this.controllerType = controllerType;
+        }
+    }
+}

@@ -1,0 +1,162 @@
+// Stand-in for the Unity engine (UnityEngine): not the real engine; just what the game code calls.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error,
+        Assert,
+        Warning,
+        Log,
+        Exception
+    }
+
+    public enum SystemLanguage
+    {
+        English
+    }
+
+    // Log lines go to standard output and to Application.logMessageReceived.
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Write(LogType.Log, ToText(message), "");
+        }
+
+        public static void Log(object message, Object context)
+        {
+            Write(LogType.Log, ToText(message), "");
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write(LogType.Warning, ToText(message), "");
+        }
+
+        public static void LogWarning(object message, Object context)
+        {
+            Write(LogType.Warning, ToText(message), "");
+        }
+
+        public static void LogWarningFormat(string format, params object[] args)
+        {
+            Write(LogType.Warning, string.Format(format, args), "");
+        }
+
+        public static void LogError(object message)
+        {
+            Write(LogType.Error, ToText(message), Environment.StackTrace);
+        }
+
+        public static void LogError(object message, Object context)
+        {
+            Write(LogType.Error, ToText(message), Environment.StackTrace);
+        }
+
+        public static void LogErrorFormat(string format, params object[] args)
+        {
+            Write(LogType.Error, string.Format(format, args), Environment.StackTrace);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+        }
+
+        public static void LogException(Exception exception, Object context)
+        {
+            LogException(exception);
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+        {
+        }
+
+        static string ToText(object message)
+        {
+            return message == null ? "Null" : message.ToString();
+        }
+
+        static void Write(LogType type, string condition, string stackTrace)
+        {
+            switch (type)
+            {
+                case LogType.Log:
+                    Console.WriteLine(condition);
+                    break;
+                case LogType.Warning:
+                    Console.WriteLine("Warning: " + condition);
+                    break;
+                default:
+                    Console.WriteLine(type + ": " + condition);
+                    break;
+            }
+            Application.LogCallback handler = Application.s_logMessageReceived;
+            if (handler != null)
+            {
+                handler(condition, stackTrace, type);
+            }
+        }
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static LogCallback s_logMessageReceived;
+
+        public static event LogCallback logMessageReceived
+        {
+            add { s_logMessageReceived += value; }
+            remove { s_logMessageReceived -= value; }
+        }
+
+        // A setting: GAME_DATA_PATH, else "userdata" in the current directory.
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+                if (string.IsNullOrEmpty(path))
+                {
+                    path = Path.Combine(Directory.GetCurrentDirectory(), "userdata");
+                }
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        public static string streamingAssetsPath
+        {
+            get { return Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets"); }
+        }
+
+        public static SystemLanguage systemLanguage
+        {
+            get { return SystemLanguage.English; }
+        }
+
+        public static bool runInBackground { get; set; }
+
+        public static void OpenURL(string url)
+        {
+            Console.WriteLine("OpenURL: " + url);
+        }
+
+        public static void Quit()
+        {
+            EngineLoop.QuitRequested = true;
+        }
+    }
+}
