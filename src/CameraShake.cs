@@ -96,7 +96,7 @@ public class CameraShake : MonoBehaviour
     }
 
     ////index = 0 is player 0
-    public void TriggerShake(float Magnitude, int PlayerIndex)
+    public void TriggerShake(float Magnitude, int PlayerIndex = -1)
     {
         // A weaker request while a stronger shake runs is ignored, including its rumble.
         if (Magnitude <= _shakeAmt)

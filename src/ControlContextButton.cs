@@ -261,7 +261,7 @@ public class ControlContextButton : MonoBehaviour
     m_rewiredButtonDebounceFrames = BUTTON_DEBOUNCE_FRAMES;
   }
 
-  public void   Visible( bool Visible, bool Immediate )
+  public void   Visible( bool Visible, bool Immediate = false )
   {
     // Visible can be called before Start, so setup runs here on demand.
     if( m_doneSetup == false )

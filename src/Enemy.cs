@@ -1714,7 +1714,7 @@ public class Enemy : MonoBehaviour
 		m_currentTarget = PlayerControls.Instance.gameObject;
 	}
 	
-	public void DoNotFire( bool BlockFire )
+	public void DoNotFire( bool BlockFire = true )
 	{
 		for( int attack = 0; attack < myRangedAttack.Length; attack++)
 		{
@@ -1725,7 +1725,7 @@ public class Enemy : MonoBehaviour
 		}
 	}
 	
-	public void Die( bool AttachedToVacuum )
+	public void Die( bool AttachedToVacuum = false )
 	{
 		_attachedToVacuum = AttachedToVacuum;
 
@@ -1857,7 +1857,7 @@ public class Enemy : MonoBehaviour
 		}
 	}
 	
-	public void KnockbackFromPoint( Vector2 OriginPoint, float Radius, float KnockbackDistance, float Damage, bool DamageIsPercentage, bool InstaKill )
+	public void KnockbackFromPoint( Vector2 OriginPoint, float Radius, float KnockbackDistance, float Damage = 0f, bool DamageIsPercentage = false, bool InstaKill = false )
 	{
 		if( !CanKnockBack )
 		{
@@ -1909,7 +1909,7 @@ public class Enemy : MonoBehaviour
 		}
 	}
 	
-	public void Invincible( bool Invincible )
+	public void Invincible( bool Invincible = true )
 	{
 		m_invincibility = Invincible;
 		AimAssistable = !Invincible;
@@ -2168,7 +2168,7 @@ public class Enemy : MonoBehaviour
 		}
 	}
 
-	public void DisableHealthBar( bool disable )
+	public void DisableHealthBar( bool disable = true )
 	{
 		if( m_healthBar )
 		{

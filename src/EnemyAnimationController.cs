@@ -306,7 +306,7 @@ public class EnemyAnimationController : MonoBehaviour
 	}
 
 
-	public void PlayAnim(string Anim, bool Loop, bool SetFinished=false)
+	public void PlayAnim(string Anim, bool Loop = false, bool SetFinished=false)
 	{
 		if (currentAnimation!=Anim)
 		{
@@ -475,7 +475,7 @@ public class EnemyAnimationController : MonoBehaviour
 		}
 	}
 
-	public void AttackMove(bool Loop)
+	public void AttackMove(bool Loop = true)
 	{
 		if (currentAnimation!=ANIM_ATTACK)
 		{

@@ -367,7 +367,7 @@ public class EnemyManager : MonoBehaviour
 		}
 	}
 
-	public void SpawnExtraEnemy(EnemyType[] enemyType, Vector2[] position, float timeOffset, bool noSpawnWarn, bool forceTrapRoom)
+	public void SpawnExtraEnemy(EnemyType[] enemyType, Vector2[] position, float timeOffset, bool noSpawnWarn = false, bool forceTrapRoom = false)
 	{
 		Room currentRoom = GameGlobals.Instance.CurrentRoom;
 		if (enemyType.Length != position.Length)

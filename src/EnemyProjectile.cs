@@ -450,7 +450,7 @@ public class EnemyProjectile : MonoBehaviour
     /// Only has an effect while moving, so repeated hits in the same frame trigger death only once.
     /// Coll may be null; then no contact normal is used.
     /// </summary>
-    public void Collided(Collision2D Coll)
+    public void Collided(Collision2D Coll = null)
     {
         if (this.State == ProjectileState.PS_moving)
         {

@@ -46,7 +46,7 @@ public class FloorSlimeManager : MonoBehaviour
 		}
 	}
 
-	public void Spawn(Vector2 SpawnPos, Enemy enemy)
+	public void Spawn(Vector2 SpawnPos, Enemy enemy = null)
 	{
 		// While the blocking timer runs, spawns are silently dropped.
 		if (!(m_blockingTimer > 0f))

@@ -281,7 +281,7 @@ public class IdleBehaviour : MonoBehaviour
         }
     }
 
-    protected void SetSpeed(float speedValue, float accelerationValue, float angryMultiplier)
+    protected void SetSpeed(float speedValue, float accelerationValue, float angryMultiplier = 1f)
     {
         // speedValue is in agent units; Enemy.Speed is stored back in enemy units. The angry,
         // slowed and boost factors scale acceleration as well as speed.

@@ -50,7 +50,7 @@ public class LevelUpStar : MonoBehaviour
         _rectTransform.DOScale(1, 0.25f);
     }
 
-    public void SetLevel(int Level, bool Animate)
+    public void SetLevel(int Level, bool Animate = false)
     {
         // Level is clamped into the colour array, so 10 with five colours becomes 4.
         _level = Mathf.Clamp(Level, 0, LevelUpScreenHUD.Instance._starLevel.Length-1);

@@ -451,7 +451,7 @@ public class Options : MonoBehaviour
         }
     }
 
-    public void SwitchOnPanel(OptionPanelType Type, bool AndMakeItInteractive)
+    public void SwitchOnPanel(OptionPanelType Type, bool AndMakeItInteractive = false)
     {
         m_currentPanelType  = Type;
         foreach(OptionsPanel p in _panels)

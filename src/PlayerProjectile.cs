@@ -310,7 +310,7 @@ public class PlayerProjectile : MonoBehaviour
         }
     }
 
-    public void Collided(GameObject Collider, Collision2D Coll, bool SpawnSecondaryCollisionEffect)
+    public void Collided(GameObject Collider, Collision2D Coll = null, bool SpawnSecondaryCollisionEffect = true)
     {
         // Only moving shots react, so repeat contacts after a hit are ignored.
         if (State != ProjectileState.PS_moving)

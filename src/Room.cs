@@ -165,7 +165,7 @@ public class Room
         return Vector2.zero;
     }
     //---------------------------------------------------------------------------------------------
-    public void MarkCleared(bool DuringSetup, bool BossFight)
+    public void MarkCleared(bool DuringSetup = false, bool BossFight = false)
     {
         // The cleared bookkeeping runs only once. The trap flag, however, is reset on every call
         // as long as a minimap glyph exists.
@@ -476,7 +476,7 @@ public class Room
         myRoot.SetActive(false);
     }
     //---------------------------------------------------------------------------------------------
-    public void OpenDoors(bool Immediate)
+    public void OpenDoors(bool Immediate = false)
     {
         for (int counter = 0; counter < Doors.Count; counter++)
         {

@@ -91,7 +91,7 @@ public class SaveManager : MonoBehaviour
         return m_SaveSlot;
     }
 
-    public static void RequestSave(bool HighPriority)
+    public static void RequestSave(bool HighPriority = false)
     {
         SaveIcon.Instance.StartSave();
         Instance._wantToSave = true;

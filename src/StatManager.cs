@@ -214,7 +214,7 @@ public class StatManager : MonoBehaviour {
     {
         UpdateStat(ENEMY_SEEN_PRE + EnemyID, 1);
     }
-    public int GetEnemyKilled(string EnemyID, bool JustThisJob)
+    public int GetEnemyKilled(string EnemyID, bool JustThisJob = false)
     {
         if (JustThisJob)
         {
@@ -226,7 +226,7 @@ public class StatManager : MonoBehaviour {
         }
         
     }
-    public int GetTotalEnemiesKilled(bool JustThisJob)
+    public int GetTotalEnemiesKilled(bool JustThisJob = false)
     {
         if (JustThisJob)
         {
@@ -290,7 +290,7 @@ public class StatManager : MonoBehaviour {
 
         return Value;
     }
-    public int GetTotalPeopleRescued(bool JustThisJob)
+    public int GetTotalPeopleRescued(bool JustThisJob = false)
     {
         if (JustThisJob)
         {
@@ -330,7 +330,7 @@ public class StatManager : MonoBehaviour {
         }
         return Value;
     }
-    public int GetItemCollected(PickupID ItemID, bool JustThisJob)
+    public int GetItemCollected(PickupID ItemID, bool JustThisJob = false)
     {
         if (JustThisJob)
         {
@@ -341,7 +341,7 @@ public class StatManager : MonoBehaviour {
             return (int)GetStat(ITEM_COLLECTED_PRE + PickupManager.GetLocaleKey(ItemID));
         }
     }
-    public int GetTotalItemsCollected(bool JustThisJob)
+    public int GetTotalItemsCollected(bool JustThisJob = false)
     {
         if (JustThisJob)
         {
@@ -365,7 +365,7 @@ public class StatManager : MonoBehaviour {
         UpdateStat("ALL_ITEMS_USED_THIS_JOB");
         return Value;
     }
-    public int GetItemUsed(PickupID ItemID, bool JustThisJob)
+    public int GetItemUsed(PickupID ItemID, bool JustThisJob = false)
     {
         if (JustThisJob)
         {

@@ -151,7 +151,7 @@ namespace Manager
         /// With AllowVerbalWarning and VerbalWarning set, XP and level survive; the floor
         /// accumulator always resets.
         /// </summary>
-        public void ResetLevelUpTargets(bool AllowVerbalWarning)
+        public void ResetLevelUpTargets(bool AllowVerbalWarning = false)
         {
             Debug.Log("---------- RESETTING ALL LEVEL-UP");
             bool allowReset = true;

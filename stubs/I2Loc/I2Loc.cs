@@ -44,7 +44,7 @@ namespace I2.Loc
 			return Array.IndexOf(s_languages, Language) >= 0;
 		}
 
-		public static string GetTranslation(string Term)
+		public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, UnityEngine.GameObject localParametersRoot = null, string overrideLanguage = null)
 		{
 			// No term table: the term is unknown.
 			return null;

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop (UnityEngine): not the real engine; the host drives frames through it.
+// Stand-in for the Unity engine's player loop (UnityEngine): not the real engine; the host runs its frames through it.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -19,23 +19,13 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem m_eventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            m_eventSystem = eventSystem;
-        }
-
-        public GameObject selectedObject
-        {
-            get { return m_eventSystem.currentSelectedGameObject; }
         }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position;
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }

@@ -54,11 +54,6 @@ namespace UnityEngine
             return s_heldSince.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return s_heldSince.ContainsKey(key);
-        }
-
         public static void SetKey(KeyCode key, bool down)
         {
             if (!down)

@@ -5,15 +5,15 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        protected int m_width;
-        protected int m_height;
+        internal int m_width;
+        internal int m_height;
 
-        public virtual int width
+        public int width
         {
             get { return m_width; }
         }
 
-        public virtual int height
+        public int height
         {
             get { return m_height; }
         }
@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public bool useMipMap;
         public int antiAliasing = 1;
-        public int depth;
-        public RenderTextureFormat format;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
         {
@@ -42,8 +40,6 @@ namespace UnityEngine
         {
             m_width = width;
             m_height = height;
-            this.depth = depth;
-            this.format = format;
         }
     }
 

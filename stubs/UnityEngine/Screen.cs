@@ -38,14 +38,9 @@ namespace UnityEngine
             set { s_fullScreen = value; }
         }
 
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = s_width, height = s_height, refreshRate = 60 }; }
-        }
-
         public static Resolution[] resolutions
         {
-            get { return new Resolution[] { currentResolution }; }
+            get { return new Resolution[] { new Resolution { width = s_width, height = s_height, refreshRate = 60 } }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)

@@ -19,7 +19,6 @@ namespace UnityEngine.UI
     {
         Color m_color = Color.white;
         Material m_material;
-        bool m_raycastTarget = true;
 
         public virtual Color color
         {
@@ -31,12 +30,6 @@ namespace UnityEngine.UI
         {
             get { return m_material; }
             set { m_material = value; }
-        }
-
-        public virtual bool raycastTarget
-        {
-            get { return m_raycastTarget; }
-            set { m_raycastTarget = value; }
         }
 
         public RectTransform rectTransform
