@@ -69,7 +69,7 @@ public static class AWUtils
 		return value;
 	}
 
-	public static Color SetAlpha(Color colour, float alpha)
+	public static Color SetAlpha(this Color colour, float alpha)
 	{
 		colour.a = alpha;
 		return colour;

@@ -8,11 +8,7 @@ public class Employee
 {
     public enum ControlModes
     {
-        Human,
-        /// <summary>
-        /// The same mode as Human: the employee the user controls.
-        /// </summary>
-        controlUser = Human
+        Human
     }
 
     public string FullName;

@@ -42,7 +42,7 @@ namespace Menus
 				{
 					Employee emp = employees[i];
 					string part = (i + 1) + OrdinalSuffixLC(i + 1) + " : " + emp.FullName + " : " + AWUtils.FormatMoney(emp.Earnings) + "\n";
-					if (emp.ControlMode == ControlModes.controlUser)
+					if (emp.ControlMode == Employee.ControlModes.Human)
 					{
 						// The user-controlled employee is tinted green, and the colour is set back
 						// to white after their line.

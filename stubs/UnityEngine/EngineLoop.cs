@@ -94,6 +94,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             PlayerPrefs.DeleteAll();
+            Input.ResetInputAxes();
             Random.InitState(0);
             QuitRequested = false;
         }
