@@ -411,6 +411,16 @@ public class PickupManager : MonoBehaviour
 			return;
 		}
 
+		// Still lying here from an earlier entry.
+		Pickup[] pickups = GetComponentsInChildren<Pickup>();
+		for (int i = 0; i < pickups.Length; i++)
+		{
+			if (pickups[i].Spawn == spawn)
+			{
+				return;
+			}
+		}
+
 		// Tutorial rooms store a SCENERY_PICKUPS index rather than a PickupID.
 		PickupID id = room.IsTutorial ? m_sceneryPickups[spawn.type] : (PickupID)spawn.type;
 
@@ -448,6 +458,7 @@ public class PickupManager : MonoBehaviour
 
 		GameObject pickupObject = Instantiate(data.Prefab, position, transform.rotation);
 		pickupObject.transform.SetParent(transform);
+		pickupObject.SetActive(true);
 
 		Pickup pickup = pickupObject.GetComponent<Pickup>();
 		pickup.ID = id;
