@@ -176,7 +176,7 @@ public class Floor : MonoBehaviour
 	/// _CurrentRoomPosition only changes here, so CurrentRoom still means the old room until the
 	/// transition finishes.
 	/// </summary>
-	public void FinishRoomTransition(bool SpawnGhostsNow)
+	public void FinishRoomTransition(bool SpawnGhostsNow = true)
 	{
 		Room room = this.GetRoom(this._CurrentRoomPosition);
 		room.FinishTurnOff();

@@ -205,7 +205,7 @@ public class Room
         }
     }
     //---------------------------------------------------------------------------------------------
-    public Vector2 GetRoomPositionAwayFrom(Vector2 AvoidPoint, float Distance, bool RandomWithinTile)
+    public Vector2 GetRoomPositionAwayFrom(Vector2 AvoidPoint, float Distance, bool RandomWithinTile = true)
     {
         Vector2 pos = AvoidPoint;
         int tryCounter = 0;

@@ -9,6 +9,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
+        // A prefab asset: kept inactive out of play; its copies come alive.
+        internal bool m_isAsset;
         internal int m_scene;
         Transform m_transform;
 

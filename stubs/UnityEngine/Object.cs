@@ -214,6 +214,7 @@ namespace UnityEngine
             List<KeyValuePair<Component, Component>> components = new List<KeyValuePair<Component, Component>>();
             GameObject clone = CloneObjectTree(sourceObject, map, components);
             clone.name = sourceObject.name + "(Clone)";
+            clone.m_activeSelf |= sourceObject.m_isAsset;
             foreach (KeyValuePair<Component, Component> pair in components)
             {
                 CopyFields(pair.Key, pair.Value, pair.Key.GetType(), typeof(Component), map);

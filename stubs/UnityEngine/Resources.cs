@@ -1,37 +1,85 @@
 // Stand-in for the Unity engine (UnityEngine): not the real engine; just what the game code calls.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    // The game's assets are not written, so every load finds nothing, as for a missing asset.
+    // Only the few prefabs a job needs ship, as data under Resources/ (component name -> field
+    // values); any other asset is not written, so its load finds nothing, as for a missing asset.
     public static class Resources
     {
+        static readonly Dictionary<string, GameObject> s_loaded = new Dictionary<string, GameObject>();
+
         public static Object Load(string path)
         {
-            return null;
+            path = path.Replace('\\', '/');
+            GameObject asset;
+            if (s_loaded.TryGetValue(path, out asset) && asset != null)
+            {
+                return asset;
+            }
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            asset = new GameObject(Path.GetFileName(path), false);
+            asset.m_isAsset = true;
+            Object.DontDestroyOnLoad(asset);
+            foreach (KeyValuePair<string, JToken> component in JObject.Parse(File.ReadAllText(file)))
+            {
+                Type type = FindType(component.Key);
+                JsonConvert.PopulateObject(component.Value.ToString(), asset.AddComponent(type));
+            }
+            s_loaded[path] = asset;
+            return asset;
         }
 
         public static T Load<T>(string path) where T : Object
         {
-            return null;
+            return Load(path) as T;
         }
 
         public static ResourceRequest LoadAsync(string path)
         {
-            return new ResourceRequest();
+            return new ResourceRequest(Load(path));
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
-            return new ResourceRequest();
+            return new ResourceRequest(Load<T>(path));
+        }
+
+        static Type FindType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetType(name);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            throw new ArgumentException("No component type " + name);
         }
     }
 
     public class ResourceRequest : AsyncOperation
     {
+        readonly Object m_asset;
+
+        internal ResourceRequest(Object asset)
+        {
+            m_asset = asset;
+        }
+
         public Object asset
         {
-            get { return null; }
+            get { return m_asset; }
         }
     }
 
