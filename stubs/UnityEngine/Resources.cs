@@ -13,10 +13,22 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, GameObject> s_loaded = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
+
+        // Host side: a test hands in an asset built in code, as the project's file would hold it.
+        public static void AddAsset(string path, Object asset)
+        {
+            s_assets[path] = asset;
+        }
 
         public static Object Load(string path)
         {
             path = path.Replace('\\', '/');
+            Object added;
+            if (s_assets.TryGetValue(path, out added) && added != null)
+            {
+                return added;
+            }
             GameObject asset;
             if (s_loaded.TryGetValue(path, out asset) && asset != null)
             {
