@@ -27,11 +27,16 @@ public class BuildingTests
 		EngineLoop.Reset();
 		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString()));
 		SaveManager.CreateSaveManager();
+		BonusState.CreateBonusState();
 		SaveManager.CreateNewSaveGame();
-		new GameObject("EnemyManager").AddComponent<EnemyManager>();
+		EnemyManager enemies = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+		typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemies, new EnemyTypeData[0]);
 		new GameObject("PickupManager").AddComponent<PickupManager>();
 		new GameObject("HostageManager").AddComponent<HostageManager>();
-		new GameObject("LightingController").AddComponent<LightingController>();
+		LightingController lighting = new GameObject("LightingController").AddComponent<LightingController>();
+		lighting.gameObject.AddComponent<SpriteRenderer>();
+		lighting.PlayerLight = lighting.gameObject.AddComponent<SFLight>();
+		new GameObject("HeavyVignette").AddComponent<SpriteRenderer>().transform.SetParent(lighting.transform);
 		new GameObject("VignetteFlasher").AddComponent<VignetteFlasher>();
 
 		// Prefabs sit under an inactive holder, so only their copies come alive.
@@ -86,8 +91,9 @@ public class BuildingTests
 		EnvironmentManager environment = Make("OfficeEnvironment").AddComponent<EnvironmentManager>();
 		Resources.AddAsset("OfficeEnvironment", environment.gameObject);
 		environment.HostagePrefabs = new[] { Make("Hostage") };
+		environment.AudioGroupPrefabs = new GameObject[0];
 		ParallaxHolder parallax = Make("ParallaxHolder").AddComponent<ParallaxHolder>();
-		parallax.RandomisedLayers = new ParallaxLayer[0];
+		parallax.RandomisedLayers = parallax.PermanantLayers = parallax.PickOneLayers = new ParallaxLayer[0];
 		environment.ParallaxHolder = parallax.gameObject;
 		// Two variations, as the tutorial puts some rooms in the second.
 		EnvironmentVariationData variation = new EnvironmentVariationData { Data = data };
@@ -106,13 +112,22 @@ public class BuildingTests
 		}).ToArray();
 
 		JobParams job = new JobParams(seed, JobEnvironment.Office, difficulty, "Test job", false, false, false);
-		BuildingGenerator generator = new BuildingGenerator(new GameObject("GameGlobals"), job);
+		// The scene's controller is there (the managers ask it whether play is on), but it is the
+		// test, not its Start, that drives the generator.
+		GameGlobals globals = new GameObject("GameGlobals").AddComponent<GameGlobals>();
+		globals.enabled = false;
+		BuildingGenerator generator = new BuildingGenerator(globals.gameObject, job);
 		FieldInfo step = typeof(BuildingGenerator).GetField("_step", BindingFlags.NonPublic | BindingFlags.Instance);
+		var exceptions = new List<string>();
+		Application.LogCallback collect = (condition, trace, type) => { if (type == LogType.Exception) exceptions.Add(condition + "\n" + trace); };
+		Application.logMessageReceived += collect;
 		while ((int)step.GetValue(generator) < 7)
 		{
 			generator.Tick();
 			EngineLoop.RunFrame();
 		}
+		Application.logMessageReceived -= collect;
+		Assert.True(exceptions.Count == 0, string.Join("\n---\n", exceptions.Distinct()));
 		return generator.Building;
 	}
 

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Manager;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -31,9 +34,151 @@ public class RunTests
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
+	// The gameplay scene as the run needs it: the scene set loaded, the environment prefab (an engine
+	// asset) handed in as blank stand-ins for the art, two floors to build, and the managers, HUD
+	// and player that building, starting and ending the job call.
+	static void PlaceGameplayScene(GameManager manager, JobDifficultyDef difficulty)
+	{
+		manager.ChangeScene(Scenes.PlayGame);
+		EngineLoop.Run(3);
+		SceneManager.SetActiveScene(SceneManager.GetSceneByName("Gameplay"));
+
+		// Prefabs sit under an inactive holder, so only their copies come alive.
+		GameObject assets = new GameObject("Assets");
+		assets.SetActive(false);
+		GameObject Make(string name, GameObject parent = null)
+		{
+			GameObject made = new GameObject(name);
+			made.transform.SetParent((parent ?? assets).transform);
+			return made;
+		}
+		GameObject walls = Make("Walls");
+		walls.AddComponent<RoomWalls>();
+		Make("GradientOverlay", walls).AddComponent<SpriteRenderer>();
+		PaletteDef palette = Make("Palette").AddComponent<PaletteDef>();
+		palette.FloorHighlight = new Color[4];
+		GameObject door = Make("Door");
+		door.AddComponent<BoxCollider2D>();
+		door.AddComponent<MeshRenderer>();
+		door.AddComponent<Door>()._SkeletonAnimation = door.AddComponent<Spine.Unity.SkeletonAnimation>();
+		Make("blocker", door).AddComponent<BoxCollider2D>();
+		Make("background", door);
+		GameObject elevator = Make("Elevator");
+		elevator.AddComponent<BoxCollider2D>();
+		elevator.AddComponent<Elevator>();
+		foreach (string part in new[] { "blocker", "background", "Doors", "OuterParts" })
+		{
+			Make(part, elevator);
+		}
+		RoomData data = Make("OfficeRooms").AddComponent<RoomData>();
+		data.Layouts = new[] { new RoomLayout { Rows = new[] { "000000000000", "000000000000", "000600000000", "000000000000", "000000000030", "800000000008" } } };
+		data.Prefabs = new RoomPrefab[0];
+		data.RoomPalettes = new[] { palette };
+		data.RoomWallPrefabs = new[] { walls };
+		data.PropPrefabs = new[] { Make("Prop") };
+		data.DoorTypePrefabs = new[] { door, elevator };
+		data.EdgeDetailSize1Prefabs = data.EdgeDetailSize2Prefabs = new GameObject[0];
+		data.WallScuffs = new Sprite[0];
+		data.WaveDefinitions = new EnemyWaveDef[0];
+		EnvironmentManager environment = Make("OfficeEnvironment").AddComponent<EnvironmentManager>();
+		Resources.AddAsset("OfficeEnvironment", environment.gameObject);
+		Resources.AddAsset("ControllerButtonSets/MouseKeyboard", Make("MouseKeyboard").AddComponent<ControllerButtonSet>().gameObject);
+		environment.HostagePrefabs = environment.AudioGroupPrefabs = new GameObject[0];
+		ParallaxHolder parallax = Make("ParallaxHolder").AddComponent<ParallaxHolder>();
+		parallax.RandomisedLayers = parallax.PermanantLayers = parallax.PickOneLayers = new ParallaxLayer[0];
+		environment.ParallaxHolder = parallax.gameObject;
+		environment.FloorVariations = new[] { new FloorVariationData { Variations = new[] { new EnvironmentVariationData { Data = data } } } };
+
+		AnimationCurve curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		difficulty.Floors = Enumerable.Repeat(new FloorDifficultyDef
+		{
+			RoomNumbers = new FloorRoomNumbersDef { Min = 6, Max = 6, Distribution = curve, ExtraDoorChance = 0.25f },
+			TrapRooms = new FloorTrapRoomsDef { Max = 50, Distribution = curve, MinWaves = 1, MaxWaves = 3, WaveDistribution = curve, MinDistanceFromEntrance = 1 },
+			Hostages = new FloorHostagesDef { Distribution = curve },
+			Items = new FloorItemsDef(),
+		}, 2).ToArray();
+
+		EnemyManager enemies = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+		EnemyTypeData buzznessman = new EnemyTypeData { type = EnemyType.Buzznessman, prefabName = "Buzznessman" };
+		Resources.AddAsset("Buzznessman", Make("Buzznessman"));
+		typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemies, new[] { buzznessman });
+		new GameObject("PickupManager").AddComponent<PickupManager>();
+		new GameObject("HostageManager").AddComponent<HostageManager>();
+		LightingController lighting = new GameObject("LightingController").AddComponent<LightingController>();
+		lighting.gameObject.AddComponent<SpriteRenderer>();
+		lighting.PlayerLight = lighting.gameObject.AddComponent<SFLight>();
+		new GameObject("HeavyVignette").AddComponent<SpriteRenderer>().transform.SetParent(lighting.transform);
+		new GameObject("VignetteFlasher").AddComponent<VignetteFlasher>();
+		// The minimap's room glyph, its overlays all one blank group.
+		MapHUDRoom glyph = Make("MapRoom").AddComponent<MapHUDRoom>();
+		CanvasGroup overlay = glyph.gameObject.AddComponent<CanvasGroup>();
+		glyph.gameObject.AddComponent<Image>();
+		glyph._discovered = glyph._visited = glyph._trap = glyph._current = overlay;
+		glyph._hostage = glyph._exit = glyph._item = new[] { overlay, overlay };
+		glyph._doors = new[] { Make("MapDoor"), Make("MapDoor"), Make("MapDoor"), Make("MapDoor") };
+		glyph._spriteDiscovered = glyph._spriteVisited = glyph._spriteTrap = new Sprite[1];
+		MapHUD map = Place<MapHUD>("MapHUD");
+		map.roomPrefab = glyph.gameObject;
+		map.mapRoot = (RectTransform)map.transform;
+
+		Place<LevelNameHUD>("LevelNameHUD").gameObject.AddComponent<TextMeshProUGUI>();
+		CameraMover camera = Place<CameraMover>("CameraMover");
+		camera.m_camera = camera.gameObject.AddComponent<Camera>();
+		camera.m_audio = camera.transform;
+		camera._roomTransition = new[] { camera.gameObject.AddComponent<CameraTransitions.CameraTransitionsAssistant>() };
+		camera.gameObject.AddComponent<CameraShake>();
+		// The second player (the ghost) is not in this job: only its instance is called.
+		Place<PlayerGhostControls>("PlayerGhost").enabled = false;
+		Place<FloorClearedHUD>("FloorClearedHUD").gameObject.AddComponent<CanvasGroup>();
+		Place<DoorExitMarkerManagerHUD>("DoorExitMarkers").m_markerPrefab = Place<RectTransform>("Marker");
+		Place<GameplayHUD>("GameplayHUD").gameObject.AddComponent<CanvasGroup>();
+		MousePointer pointer = Place<MousePointer>("MousePointer", Place<CanvasGroup>("PointerCanvas").transform);
+		pointer.gameObject.AddComponent<Image>();
+		pointer._pointers = new[] { new MousePointerTypes(), new MousePointerTypes(), new MousePointerTypes() };
+		pointer.m_collision = Place<RectTransform>("Collision");
+
+		new GameObject("PlaylistController").AddComponent<DarkTonic.MasterAudio.PlaylistController>();
+		new GameObject("AudioManager").AddComponent<AudioListener>().gameObject.AddComponent<AudioManager>();
+		Place<PlayerLivesHUD>("PlayerLivesHUD");
+		SaveIcon saveIcon = Place<SaveIcon>("SaveIcon");
+		saveIcon.gameObject.AddComponent<CanvasGroup>();
+		Place<Animator>("SaveIconAnimation", saveIcon.transform);
+		PlayerControls player = Place<PlayerControls>("Player");
+		player.gameObject.AddComponent<CapsuleCollider2D>();
+		player.gameObject.AddComponent<Rigidbody2D>();
+		new GameObject("centreBody").transform.SetParent(player.transform);
+		Place<SpriteRenderer>("shadow", player.transform);
+		Place<SpriteRenderer>("sprite", player.transform);
+		PlayerVacuum vacuum = Place<PlayerVacuum>("vacuum", player.transform);
+		vacuum.gameObject.AddComponent<CircleCollider2D>();
+		vacuum.sizeCurve = curve;
+		vacuum.coolDownJets = new PlayerCoolDownJet[0];
+		vacuum.vacuumWindZone = new GameObject("WindZone");
+		vacuum.vacuumCollision = Place<VacuumCollision>("collision", vacuum.transform);
+		vacuum.vacuumCollision.gameObject.AddComponent<PolygonCollider2D>();
+		Place<MeshRenderer>("vacuumlines", vacuum.transform).gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		new GameObject("VacuumCircleRoot");
+		VacuumBar bar = Place<VacuumBar>("VacuumBar");
+		bar.gameObject.AddComponent<CanvasGroup>();
+		bar._warning = Place<TextMeshProUGUI>("Warning", bar.transform);
+		bar._percentage = Place<TextMeshProUGUI>("Percentage", bar.transform);
+		bar._ice = Place<Image>("Ice", bar.transform);
+		bar._coldBar = Place<Image>("Cold", bar.transform);
+		bar._fill = bar._fillMask = bar._marker = Place<RectTransform>("Fill", bar.transform);
+		PlayerAnimationController animation = Place<PlayerAnimationController>("spine", player.transform);
+		animation.gameObject.AddComponent<SimpleSpriteEffects>();
+		animation.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		animation.myMeshRenderer = animation.gameObject.AddComponent<MeshRenderer>();
+		player._fireLocation = new[] { player.transform, player.transform, player.transform, player.transform };
+		Place<PlayerTorch>("torch", player.transform);
+		Place<PlayerHitbox>("hitbox", player.transform);
+		Place<PlayerFeet>("feet", player.transform);
+	}
+
 	// Starts the program, loads the save and begins a week as the menus do, then places the
-	// gameplay scene's controller with the HUD and player it calls, and the job to play.
-	static GameGlobals StartJob()
+	// gameplay scene's controller with the HUD and player it calls, and the job to play: with
+	// wholeScene an office job in the whole gameplay scene, else a park job whose building fails.
+	static GameGlobals StartJob(bool wholeScene = false)
 	{
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
@@ -50,7 +195,13 @@ public class RunTests
 		JobDifficultyDef difficulty = Place<JobDifficultyDef>("Difficulty");
 		difficulty.Type = JobType.Exterminate;
 		difficulty.CompleteReward = 1000;
-		manager.SharedState.GameSetup.jobParams = new JobParams(7, JobEnvironment.Park, difficulty, "Test job", false, false, false);
+		JobEnvironment environment = JobEnvironment.Park;
+		if (wholeScene)
+		{
+			environment = JobEnvironment.Office;
+			PlaceGameplayScene(manager, difficulty);
+		}
+		manager.SharedState.GameSetup.jobParams = new JobParams(7, environment, difficulty, "Test job", false, false, false);
 
 		ScoreHUD score = Place<ScoreHUD>("ScoreHUD");
 		score._totalScore = Place<TextMeshProUGUI>("Total", score.transform);
@@ -79,13 +230,25 @@ public class RunTests
 		pause.ConfirmDialogue.gameObject.AddComponent<CanvasGroup>();
 		pause.ConfirmDialogue.m_controlContextBar = pause.ConfirmDialogue.gameObject.AddComponent<ControlContextButtonBar>();
 
+		GameGlobals globals;
+		if (wholeScene)
+		{
+			globals = Place<GameGlobals>("GameGlobals");
+			// The player starts (its inventory and vacuum are read at the start and end of the job),
+			// but its own entrance, which needs the HUD and art of lives, inventory, avatar and
+			// elevator, is not under test: it stops before play starts.
+			EngineLoop.RunFrame();
+			PlayerControls.Instance.enabled = false;
+			return globals;
+		}
+
 		// The player is not under test: it needs its art's children to start, so it stays asleep.
 		Place<PlayerControls>("Player").enabled = false;
 
-		GameGlobals globals = Place<GameGlobals>("GameGlobals");
+		globals = Place<GameGlobals>("GameGlobals");
 		EngineLoop.Run(5);
 
-		// Only the building fails headless: its environment prefab is an asset that isn't shipped.
+		// Only the building fails: this job's environment prefab (an engine asset) is not handed in.
 		Assert.All(s_exceptions, e => Assert.Contains("BuildingGenerator", e));
 		return globals;
 	}
@@ -131,8 +294,8 @@ public class RunTests
 		Assert.True(globals.IsEngineCutscene());
 		globals.PlayEngineCutscene(false);
 
-		// Pausing from play opens the pause menu (whose summary needs the building that can't be
-		// made headless, so the menu itself is not under test here).
+		// Pausing from play opens the pause menu (whose summary needs the building, which this job has
+		// not got, so the menu itself is not under test here).
 		Record.Exception(() => globals.Pause());
 		Assert.Equal(GameGlobals.GameState.GS_Paused, globals.CurrentState);
 		Assert.True(globals.InAnyMenu());
@@ -185,5 +348,59 @@ public class RunTests
 		globals.RegisterJobResult(GameOverResults.Overall.DIED);
 		globals.RegisterJobResult(GameOverResults.Overall.COMPLETE);
 		Assert.Equal(0, StatManager.Instance.GetJobsPassed());
+	}
+
+	[Fact]
+	public void AJobIsBuiltPlayedAndEndsInTheResults()
+	{
+		GameGlobals globals = StartJob(true);
+		GameManager manager = globals.GameManager;
+		Assert.True(globals.IsEngineCutscene());
+		for (int frame = 0; frame < 60 && !globals.IsPlaying(); frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+		Assert.True(globals.IsPlaying());
+
+		// Both floors are built and play starts on the first, in the start room.
+		Building building = globals.Building;
+		Assert.Equal(2, building.FloorObjects.Count);
+		Assert.Same(building.FloorObjects[0].GetComponent<Floor>(), building.CurrentFloor);
+		Assert.True(globals.CurrentRoom.IsStartRoom);
+		Assert.Equal(2, LevelNameHUD.Instance.TotalFloors);
+
+		// The clock runs with play and stops once the result is registered.
+		float start = globals.MissionTime;
+		EngineLoop.Run(90);
+		Assert.Equal(start + 1.5f, globals.MissionTime, 3);
+		globals.AddScore(300, Color.green);
+		globals.Captures.OnCapture(EnemyType.Buzznessman, 250);
+		globals.CashInHand = 120;
+		globals.RegisterJobResult(GameOverResults.Overall.COMPLETE);
+		float time = globals.MissionTime;
+		EngineLoop.Run(30);
+		Assert.Equal(time, globals.MissionTime);
+
+		globals.StopGame(GameOverResults.Overall.COMPLETE);
+		EngineLoop.Run(5);
+
+		// The invoice: the job's reward, the capture and the cash in hand (no rush bonus, pension
+		// or rescues this week); the running score shown on the HUD is not added again.
+		GameOverResults results = manager.SharedState.LastResults;
+		Assert.Equal(GameOverResults.Overall.COMPLETE, results.OverallResult);
+		Assert.Equal(1000, results.CompleteBonus);
+		Assert.Equal(250, Assert.Single(results.CaptureLog).Money);
+		Assert.Equal(120, results.CashInHand);
+		Assert.Equal((int)time, results.MissionTime);
+		Assert.Equal(1000 + 250 + 120, results.Score);
+
+		// Saved with the money to pay, and on to the results with the gameplay scene gone.
+		Assert.True(SaveManager.FileExists(SaveManager.CurrentSaveSlot()));
+		SaveManager.Load();
+		Assert.Equal(results.Score, SaveManager.Save.SharedState.NewMoney);
+		Assert.True(SceneManager.GetSceneByName("JobResults").isLoaded);
+		Assert.False(SceneManager.GetSceneByName("Gameplay").isLoaded);
+		Assert.True(GameGlobals.Instance == null);
+		Assert.Empty(s_exceptions);
 	}
 }
