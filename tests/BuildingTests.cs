@@ -9,7 +9,7 @@ using Xunit;
 public class BuildingTests
 {
 	// North row first: 8 enemy spawn, 6 obstacle, 4 hostage spawn, 3 pickup spawn, 2 hole.
-	static readonly string[] Layout =
+	internal static readonly string[] Layout =
 	{
 		"800000000008",
 		"000000000000",
@@ -19,16 +19,9 @@ public class BuildingTests
 		"800000000008",
 	};
 
-	// Places the managers of the gameplay scene and hands in the environment prefab (an engine
-	// asset) as blank stand-ins for the art, then runs the generator a tick a frame up to step 7,
-	// which starts play.
-	static Building Build(uint seed, JobType type, bool tutorial, params int[] hostagesPerFloor)
+	// The managers of the gameplay scene that generating a building calls.
+	internal static EnemyManager PlaceBuildingManagers()
 	{
-		EngineLoop.Reset();
-		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString()));
-		SaveManager.CreateSaveManager();
-		BonusState.CreateBonusState();
-		SaveManager.CreateNewSaveGame();
 		EnemyManager enemies = new GameObject("EnemyManager").AddComponent<EnemyManager>();
 		typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemies, new EnemyTypeData[0]);
 		new GameObject("PickupManager").AddComponent<PickupManager>();
@@ -38,8 +31,13 @@ public class BuildingTests
 		lighting.PlayerLight = lighting.gameObject.AddComponent<SFLight>();
 		new GameObject("HeavyVignette").AddComponent<SpriteRenderer>().transform.SetParent(lighting.transform);
 		new GameObject("VignetteFlasher").AddComponent<VignetteFlasher>();
+		return enemies;
+	}
 
-		// Prefabs sit under an inactive holder, so only their copies come alive.
+	// Hands in the office environment prefab (an engine asset) as blank stand-ins for its art. The
+	// prefabs sit under the inactive holder returned, so only their copies come alive.
+	internal static GameObject HandInOfficeEnvironment(bool tutorial)
+	{
 		GameObject assets = new GameObject("Assets");
 		assets.SetActive(false);
 		GameObject Make(string name, GameObject parent = null)
@@ -98,6 +96,21 @@ public class BuildingTests
 		// Two variations, as the tutorial puts some rooms in the second.
 		EnvironmentVariationData variation = new EnvironmentVariationData { Data = data };
 		environment.FloorVariations = new[] { new FloorVariationData { Variations = new[] { variation, variation } } };
+		return assets;
+	}
+
+	// Places the managers of the gameplay scene and hands in the environment prefab (an engine
+	// asset) as blank stand-ins for the art, then runs the generator a tick a frame up to step 7,
+	// which starts play.
+	static Building Build(uint seed, JobType type, bool tutorial, params int[] hostagesPerFloor)
+	{
+		EngineLoop.Reset();
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString()));
+		SaveManager.CreateSaveManager();
+		BonusState.CreateBonusState();
+		SaveManager.CreateNewSaveGame();
+		PlaceBuildingManagers();
+		HandInOfficeEnvironment(tutorial);
 
 		JobDifficultyDef difficulty = new GameObject("Difficulty").AddComponent<JobDifficultyDef>();
 		difficulty.Type = type;

@@ -43,51 +43,14 @@ public class RunTests
 		EngineLoop.Run(3);
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName("Gameplay"));
 
-		// Prefabs sit under an inactive holder, so only their copies come alive.
-		GameObject assets = new GameObject("Assets");
-		assets.SetActive(false);
+		GameObject assets = BuildingTests.HandInOfficeEnvironment(false);
 		GameObject Make(string name, GameObject parent = null)
 		{
 			GameObject made = new GameObject(name);
 			made.transform.SetParent((parent ?? assets).transform);
 			return made;
 		}
-		GameObject walls = Make("Walls");
-		walls.AddComponent<RoomWalls>();
-		Make("GradientOverlay", walls).AddComponent<SpriteRenderer>();
-		PaletteDef palette = Make("Palette").AddComponent<PaletteDef>();
-		palette.FloorHighlight = new Color[4];
-		GameObject door = Make("Door");
-		door.AddComponent<BoxCollider2D>();
-		door.AddComponent<MeshRenderer>();
-		door.AddComponent<Door>()._SkeletonAnimation = door.AddComponent<Spine.Unity.SkeletonAnimation>();
-		Make("blocker", door).AddComponent<BoxCollider2D>();
-		Make("background", door);
-		GameObject elevator = Make("Elevator");
-		elevator.AddComponent<BoxCollider2D>();
-		elevator.AddComponent<Elevator>();
-		foreach (string part in new[] { "blocker", "background", "Doors", "OuterParts" })
-		{
-			Make(part, elevator);
-		}
-		RoomData data = Make("OfficeRooms").AddComponent<RoomData>();
-		data.Layouts = new[] { new RoomLayout { Rows = new[] { "000000000000", "000000000000", "000600000000", "000000000000", "000000000030", "800000000008" } } };
-		data.Prefabs = new RoomPrefab[0];
-		data.RoomPalettes = new[] { palette };
-		data.RoomWallPrefabs = new[] { walls };
-		data.PropPrefabs = new[] { Make("Prop") };
-		data.DoorTypePrefabs = new[] { door, elevator };
-		data.EdgeDetailSize1Prefabs = data.EdgeDetailSize2Prefabs = new GameObject[0];
-		data.WallScuffs = new Sprite[0];
-		data.WaveDefinitions = new EnemyWaveDef[0];
-		EnvironmentManager environment = Make("OfficeEnvironment").AddComponent<EnvironmentManager>();
-		Resources.AddAsset("OfficeEnvironment", environment.gameObject);
 		Resources.AddAsset("ControllerButtonSets/MouseKeyboard", Make("MouseKeyboard").AddComponent<ControllerButtonSet>().gameObject);
-		environment.HostagePrefabs = environment.AudioGroupPrefabs = new GameObject[0];
-		ParallaxHolder parallax = Make("ParallaxHolder").AddComponent<ParallaxHolder>();
-		parallax.RandomisedLayers = parallax.PermanantLayers = parallax.PickOneLayers = new ParallaxLayer[0];
-		environment.ParallaxHolder = parallax.gameObject;
-		environment.FloorVariations = new[] { new FloorVariationData { Variations = new[] { new EnvironmentVariationData { Data = data } } } };
 
 		AnimationCurve curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		difficulty.Floors = Enumerable.Repeat(new FloorDifficultyDef
@@ -98,17 +61,10 @@ public class RunTests
 			Items = new FloorItemsDef(),
 		}, 2).ToArray();
 
-		EnemyManager enemies = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+		EnemyManager enemies = BuildingTests.PlaceBuildingManagers();
 		EnemyTypeData buzznessman = new EnemyTypeData { type = EnemyType.Buzznessman, prefabName = "Buzznessman" };
 		Resources.AddAsset("Buzznessman", Make("Buzznessman"));
 		typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemies, new[] { buzznessman });
-		new GameObject("PickupManager").AddComponent<PickupManager>();
-		new GameObject("HostageManager").AddComponent<HostageManager>();
-		LightingController lighting = new GameObject("LightingController").AddComponent<LightingController>();
-		lighting.gameObject.AddComponent<SpriteRenderer>();
-		lighting.PlayerLight = lighting.gameObject.AddComponent<SFLight>();
-		new GameObject("HeavyVignette").AddComponent<SpriteRenderer>().transform.SetParent(lighting.transform);
-		new GameObject("VignetteFlasher").AddComponent<VignetteFlasher>();
 		// The minimap's room glyph, its overlays all one blank group.
 		MapHUDRoom glyph = Make("MapRoom").AddComponent<MapHUDRoom>();
 		CanvasGroup overlay = glyph.gameObject.AddComponent<CanvasGroup>();
