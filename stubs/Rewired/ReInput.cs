@@ -13,7 +13,6 @@ namespace Rewired
         static PlayerHelper s_players;
         static ControllerHelper s_controllers;
 
-        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 
         public static bool isReady { get { return true; } }
@@ -54,10 +53,6 @@ namespace Rewired
                     break;
                 }
             }
-            if (ControllerConnectedEvent != null)
-            {
-                ControllerConnectedEvent(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, joystick.type));
-            }
             return joystick;
         }
 
@@ -84,7 +79,6 @@ namespace Rewired
         {
             s_players = null;
             s_controllers = null;
-            ControllerConnectedEvent = null;
             ControllerDisconnectedEvent = null;
         }
 

@@ -130,11 +130,7 @@ namespace UnityEngine
         }
     }
 
-    public class Effector2D : Behaviour
-    {
-    }
-
-    public class AreaEffector2D : Effector2D
+    public class AreaEffector2D : Behaviour
     {
         float m_forceAngle;
 

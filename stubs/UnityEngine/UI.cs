@@ -141,12 +141,6 @@ namespace UnityEngine.UI
             set { m_spriteState = value; }
         }
 
-        public Graphic targetGraphic
-        {
-            get { return m_targetGraphic; }
-            set { m_targetGraphic = value; }
-        }
-
         public Image image
         {
             get { return m_targetGraphic as Image; }
