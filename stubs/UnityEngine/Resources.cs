@@ -12,7 +12,7 @@ namespace UnityEngine
     // values); any other asset is not written, so its load finds nothing, as for a missing asset.
     public static class Resources
     {
-        static readonly Dictionary<string, GameObject> s_loaded = new Dictionary<string, GameObject>();
+        // Assets handed in by the host and prefabs already built from their files.
         static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
         // Host side: a test hands in an asset built in code, as the project's file would hold it.
@@ -24,22 +24,17 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             path = path.Replace('\\', '/');
-            Object added;
-            if (s_assets.TryGetValue(path, out added) && added != null)
+            Object loaded;
+            if (s_assets.TryGetValue(path, out loaded) && loaded != null)
             {
-                return added;
-            }
-            GameObject asset;
-            if (s_loaded.TryGetValue(path, out asset) && asset != null)
-            {
-                return asset;
+                return loaded;
             }
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
             if (!File.Exists(file))
             {
                 return null;
             }
-            asset = new GameObject(Path.GetFileName(path), false);
+            GameObject asset = new GameObject(Path.GetFileName(path), false);
             asset.m_isAsset = true;
             Object.DontDestroyOnLoad(asset);
             foreach (KeyValuePair<string, JToken> component in JObject.Parse(File.ReadAllText(file)))
@@ -47,7 +42,7 @@ namespace UnityEngine
                 Type type = FindType(component.Key);
                 JsonConvert.PopulateObject(component.Value.ToString(), asset.AddComponent(type));
             }
-            s_loaded[path] = asset;
+            s_assets[path] = asset;
             return asset;
         }
 
