@@ -56,6 +56,7 @@ public class AudioManager : MonoBehaviour
         }
 
         Instance = this;
+        DontDestroyOnLoad(gameObject);
         m_listener = GetComponent<AudioListener>();
     }
 

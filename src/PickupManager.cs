@@ -86,7 +86,7 @@ public class PickupManager : MonoBehaviour
 
 	private void Update()
 	{
-		if (!GameGlobals.Instance.IsPlaying())
+		if (GameGlobals.Instance == null || !GameGlobals.Instance.IsPlaying())
 		{
 			return;
 		}

@@ -46,8 +46,9 @@ public class ResultInvoiceRow : MonoBehaviour
 
         _finished = true;
 
-        // Rows with a value of zero or less never add to the total and play no total sound.
-        if (_myValue > 0)
+        // Rows with a value of zero or less add nothing to the total and play no total sound; the
+        // last row still closes an invoice where nothing pays.
+        if (_myValue > 0 || _rowNumber == Menus.JobResults.Instance.LastPayingRow)
         {
             Menus.JobResults.Instance.AddToTotal(_myValue, _rowNumber);
         }

@@ -180,7 +180,8 @@ public class StatManager : MonoBehaviour {
     }
     public float GetStatById(string statId)
     {
-        return GetStat(statId);
+        // The id already carries STAT_, so it is looked up as given.
+        return m_stats.Find(x => x.id == statId).value;
     }
     #endregion
 

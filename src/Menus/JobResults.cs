@@ -45,7 +45,8 @@ namespace Menus
         private int _rowBackgroundCount;
         private RectTransform _totalRect;
         private int _runningTotal;
-        private int _runningRowCounter;   // Keeps track of which line we're on. If it gets to the end, we're done.
+        private int _runningRowCounter;   // Keeps track of which line we're on.
+        public int LastPayingRow { get; private set; }   // The last row that adds to the total (the last row when none does); once it's done, we're done.
         private bool _interactive;
         private RectTransform _invoiceHolderRect;
         private CanvasGroup _paidStampGroup;
@@ -226,6 +227,10 @@ namespace Menus
                 PushLine(lineResult, billable.Cost);
             }
 
+            if(LastPayingRow == 0) {
+                LastPayingRow = _runningRowCounter;
+            }
+
             m_popUpMoneyStep = 250;
             m_popUpMoneyDone = 0;
             m_nextPopUpIndex = Random.Range(0, m_popUpMoney.Length);
@@ -279,7 +284,7 @@ namespace Menus
             _finishing = true;
             AudioManager.Instance.PlayUISelect();
             SaveManager.RequestSave(true);
-            GameManager.ChangeScene(Scenes.JobSelect);
+            GameManager.ChangeScene(Scenes.Ratings);
         }
 
         public void OnClickCancel() {
@@ -344,7 +349,7 @@ namespace Menus
 
             m_popUpMoneyTriggerTotal += Amount;
 
-            if(Index >= _runningRowCounter){
+            if(Index >= LastPayingRow){
                 Debug.Log("That was the last one");
                 _paidStamp.localScale = Vector2.one * 3f;
                 _paidStamp.DOScale(Vector2.one, 0.25f).SetEase(Ease.Linear).SetDelay(1f)
@@ -397,6 +402,9 @@ namespace Menus
             } else {
                 obj = Instantiate(_invoiceRowPrefab, Vector2.zero, transform.rotation);
                 _runningRowCounter++;
+            }
+            if(cost > 0) {
+                LastPayingRow = _runningRowCounter;
             }
             obj.Setup(title, cost, _rowBackgroundCount, _runningRowCounter);
             obj.transform.SetParent(_invoiceHolder);

@@ -1,13 +1,15 @@
 // Stand-in for I2 Localization (I2.Loc): not the real plug-in; just what the game code calls.
 using System;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
 namespace I2.Loc
 {
 	/// <summary>
-	/// The term table is an asset and doesn't ship, so every term is unknown and translates to
-	/// null. The languages are those the game's LanguageManager treats as present.
+	/// The term table is an asset and doesn't ship: only the terms the host hands in translate, any
+	/// other is unknown and translates to null. The languages are those the game's LanguageManager
+	/// treats as present.
 	/// </summary>
 	public static class LocalizationManager
 	{
@@ -18,6 +20,19 @@ namespace I2.Loc
 		};
 
 		static string s_currentLanguage = s_languages[0];
+
+		static readonly Dictionary<string, string> s_terms = new Dictionary<string, string>();
+
+		// Host side: a test hands in a term of the table, as the project's asset would hold it.
+		public static void AddTerm(string Term, string Translation)
+		{
+			s_terms[Term] = Translation;
+		}
+
+		internal static void ClearTerms()
+		{
+			s_terms.Clear();
+		}
 
 		/// <summary>
 		/// A language that isn't present is ignored; a change localizes every Localize again.
@@ -46,8 +61,8 @@ namespace I2.Loc
 
 		public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, UnityEngine.GameObject localParametersRoot = null, string overrideLanguage = null)
 		{
-			// No term table: the term is unknown.
-			return null;
+			string translation;
+			return Term != null && s_terms.TryGetValue(Term, out translation) ? translation : null;
 		}
 
 		public static string GetTermTranslation(string Term)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): not the real engine; just what the game code calls.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -15,7 +16,19 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        English
+        Arabic,
+        ChineseSimplified,
+        ChineseTraditional,
+        English,
+        French,
+        German,
+        Italian,
+        Japanese,
+        Korean,
+        Portuguese,
+        Russian,
+        Spanish,
+        Turkish
     }
 
     // Log lines go to standard output and to Application.logMessageReceived.
@@ -144,7 +157,28 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage
         {
-            get { return SystemLanguage.English; }
+            get
+            {
+                // The machine's UI language, by the engine's name; any other is English.
+                CultureInfo culture = CultureInfo.CurrentUICulture;
+                switch (culture.TwoLetterISOLanguageName)
+                {
+                    case "ar": return SystemLanguage.Arabic;
+                    case "zh":
+                        bool traditional = culture.Name.Contains("Hant") || culture.Name.EndsWith("TW") || culture.Name.EndsWith("HK") || culture.Name.EndsWith("MO");
+                        return traditional ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                    case "fr": return SystemLanguage.French;
+                    case "de": return SystemLanguage.German;
+                    case "it": return SystemLanguage.Italian;
+                    case "ja": return SystemLanguage.Japanese;
+                    case "ko": return SystemLanguage.Korean;
+                    case "pt": return SystemLanguage.Portuguese;
+                    case "ru": return SystemLanguage.Russian;
+                    case "es": return SystemLanguage.Spanish;
+                    case "tr": return SystemLanguage.Turkish;
+                    default: return SystemLanguage.English;
+                }
+            }
         }
 
         public static bool runInBackground { get; set; }

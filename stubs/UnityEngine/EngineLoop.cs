@@ -96,6 +96,7 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Input.ResetInputAxes();
             Random.InitState(0);
+            I2.Loc.LocalizationManager.ClearTerms();
             QuitRequested = false;
         }
 

@@ -15,8 +15,8 @@ namespace UnityEngine.Video
         Direct = 2
     }
 
-    // Decodes nothing: the video is blank and lasts no time, so its frame stays at 0. Prepare
-    // is done on the next frame.
+    // Decodes nothing: the video is blank. While it plays, its frame advances with the frames the
+    // engine runs, at 30 video frames a second. Prepare is done on the next frame.
     public class VideoPlayer : Behaviour
     {
         VideoSource m_source;
@@ -24,6 +24,9 @@ namespace UnityEngine.Video
         RenderTexture m_targetTexture;
         VideoAudioOutputMode m_audioOutputMode = VideoAudioOutputMode.Direct;
         int m_preparedFrame = -1;
+        const int FramesPerSecond = 30;
+        long m_playedFrames;
+        int m_playingSince = -1;
 
         public VideoSource source
         {
@@ -56,7 +59,7 @@ namespace UnityEngine.Video
 
         public long frame
         {
-            get { return 0; }
+            get { return m_playedFrames + (m_playingSince < 0 ? 0 : (Time.frameCount - m_playingSince) * FramesPerSecond / 60); }
         }
 
         public void Prepare()
@@ -70,15 +73,23 @@ namespace UnityEngine.Video
         public void Play()
         {
             Prepare();
+            if (m_playingSince < 0)
+            {
+                m_playingSince = Time.frameCount;
+            }
         }
 
         public void Pause()
         {
+            m_playedFrames = frame;
+            m_playingSince = -1;
         }
 
         public void Stop()
         {
             m_preparedFrame = -1;
+            m_playedFrames = 0;
+            m_playingSince = -1;
         }
     }
 }
