@@ -12,7 +12,7 @@ using Xunit;
 
 public class RunTests
 {
-	static readonly List<string> s_exceptions = new List<string>();
+	internal static readonly List<string> s_exceptions = new List<string>();
 
 	static void OnLog(string condition, string stackTrace, LogType type)
 	{
@@ -23,7 +23,7 @@ public class RunTests
 	}
 
 	// An object of the HUD's kind (with a RectTransform) holding T, under parent if given.
-	static T Place<T>(string name, Transform parent = null) where T : Component
+	internal static T Place<T>(string name, Transform parent = null) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.AddComponent<RectTransform>();
@@ -37,7 +37,7 @@ public class RunTests
 	// The gameplay scene as the run needs it: the scene set loaded, the environment prefab (an engine
 	// asset) handed in as blank stand-ins for the art, two floors to build, and the managers, HUD
 	// and player that building, starting and ending the job call.
-	static void PlaceGameplayScene(GameManager manager, JobDifficultyDef difficulty)
+	internal static void PlaceGameplayScene(GameManager manager, JobDifficultyDef difficulty)
 	{
 		manager.ChangeScene(Scenes.PlayGame);
 		EngineLoop.Run(3);
@@ -134,7 +134,7 @@ public class RunTests
 	// Starts the program, loads the save and begins a week as the menus do, then places the
 	// gameplay scene's controller with the HUD and player it calls, and the job to play: with
 	// wholeScene an office job in the whole gameplay scene, else a park job whose building fails.
-	static GameGlobals StartJob(bool wholeScene = false)
+	internal static GameGlobals StartJob(bool wholeScene = false)
 	{
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
