@@ -92,7 +92,6 @@ public enum BonusCategory
   Misc,
 }
 
-
 public enum BonusEffectItemType
 {
   Electric,

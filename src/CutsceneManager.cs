@@ -7,10 +7,6 @@ using UnityEngine.EventSystems;
 using Rewired;
 using Menus;
 
-
-
-
-
 /// <summary>
 /// Single persistent instance that drives each cutscene through CutsceneManagerState, one cutscene
 /// at a time.

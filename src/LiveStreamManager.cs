@@ -1,6 +1,5 @@
 using UnityEngine;
 
-
 public class LiveStreamManager : MonoBehaviour {
 
 	public const LiveStreamShoutRate SHOUT_RATE_DEFAULT = LiveStreamShoutRate._1min;

@@ -139,16 +139,9 @@ public static class LiveStreamTwitch {
 		client.tcp_client.GetStream().Write(bytes, 0, bytes.Length);
 	}
 
-	// One line of the chat protocol: [@tags] [:prefix] COMMAND params [:trailing]
+	// One line of the chat protocol: [:prefix] COMMAND params [:trailing]
 	static void receive_line(LiveStreamData live_stream, LiveStreamTwitchClient client, string text) {
 		int pos = 0;
-		if (text[0] == '@') {
-			pos = text.IndexOf(' ');
-			if (pos < 0) {
-				return;
-			}
-			pos++;
-		}
 		string sender = string.Empty;
 		if (pos < text.Length && text[pos] == ':') {
 			int end = text.IndexOf(' ', pos);
@@ -184,23 +177,9 @@ public static class LiveStreamTwitch {
 					mark_joined(client);
 				}
 				break;
-			case "366": // End of the channel's viewer list, sent once joined.
-				if (args.Length > 2 && string.Equals(args[2], channel, StringComparison.OrdinalIgnoreCase)) {
-					mark_joined(client);
-				}
-				break;
 			case "403": // No such channel.
 			case "479": // Illegal channel name.
 				client.channel_validity = LiveStreamChannelValidity.LikelyInvalid;
-				break;
-			case "NOTICE":
-				// Before the join, a notice to the channel says why it can't be joined.
-				if (!client.joined && string.Equals(first, channel, StringComparison.OrdinalIgnoreCase)) {
-					client.channel_validity = LiveStreamChannelValidity.LikelyInvalid;
-				}
-				break;
-			case "RECONNECT":
-				close(client, 0.0);
 				break;
 			case "PRIVMSG":
 				if (trailing != null && string.Equals(first, channel, StringComparison.OrdinalIgnoreCase)) {
@@ -219,10 +198,6 @@ public static class LiveStreamTwitch {
 	}
 
 	static void receive_chat(LiveStreamData live_stream, string user, string text) {
-		// "/me" lines come wrapped as ACTION.
-		if (text.StartsWith("\u0001ACTION ") && text.EndsWith("\u0001")) {
-			text = text.Substring(8, text.Length - 9);
-		}
 		if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(text)) {
 			return;
 		}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-
 static class DirectionMethods
 {
     /// <summary>

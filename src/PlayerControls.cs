@@ -15,7 +15,7 @@ public class PlayerControls : PlayerBase
     /// Set in Awake. A second PlayerControls that wakes while this is set destroys itself.
     /// </summary>
     public static PlayerControls Instance;                      // A reference to me so that everyone can find me
-    public const int One = 0;                                   // Player one's index; the mentor is 1
+    public const int One = 0;                                   // Player one's index
 
     #region Exposed Movement Variables
     [Space(10)]

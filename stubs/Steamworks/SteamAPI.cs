@@ -9,19 +9,6 @@ namespace Steamworks
         {
             return false;
         }
-
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-        {
-            return false;
-        }
-
-        public static void RunCallbacks()
-        {
-        }
-
-        public static void Shutdown()
-        {
-        }
     }
 
     public static class SteamUserStats
@@ -83,7 +70,7 @@ namespace Steamworks
         }
     }
 
-    // Callbacks come from the client through RunCallbacks; with no client none is ever dispatched.
+    // Callbacks come from the client; with no client none is ever dispatched.
     public sealed class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
