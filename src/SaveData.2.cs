@@ -89,9 +89,6 @@ public class SaveOptions
     [SerializeField]
     public int m_streamServiceType = -1;
 
-    /// <summary>
-    /// NONE on a new save, until LanguageManager stores the machine's language in it.
-    /// </summary>
     [SerializeField]
     public Languages m_chosenLanguage = Languages.NONE;
 
