@@ -5,17 +5,9 @@ using UnityEngine;
 namespace DarkTonic.MasterAudio
 {
     // Plays nothing. Sound groups and buses are set up in the mixer's scene asset, which is not here, so
-    // no group exists and every play answers "not played". Volumes, bus and playlist states are kept.
+    // no group exists and every play answers "not played". Volumes and the playlist started are kept.
     public static class MasterAudio
     {
-        class BusState
-        {
-            public float volume = 1f;
-            public bool muted;
-            public bool paused;
-        }
-
-        static readonly Dictionary<string, BusState> s_buses = new Dictionary<string, BusState>();
         static readonly List<AudioSource> s_sources = new List<AudioSource>();
 
         public static float MasterVolumeLevel { get; set; } = 1f;
@@ -66,44 +58,22 @@ namespace DarkTonic.MasterAudio
 
         public static void MuteBus(string busName)
         {
-            Bus(busName).muted = true;
         }
 
         public static void UnmuteBus(string busName)
         {
-            Bus(busName).muted = false;
         }
 
         public static void PauseBus(string busName)
         {
-            Bus(busName).paused = true;
         }
 
         public static void UnpauseBus(string busName)
         {
-            Bus(busName).paused = false;
         }
 
-        // The fade is not played out over time: the bus takes the target volume at once.
         public static void FadeBusToVolume(string busName, float newVolume, float fadeTime)
         {
-            Bus(busName).volume = Mathf.Clamp01(newVolume);
-        }
-
-        // Read-back for the host.
-        public static float GetBusVolume(string busName)
-        {
-            return Bus(busName).volume;
-        }
-
-        public static bool IsBusMuted(string busName)
-        {
-            return Bus(busName).muted;
-        }
-
-        public static bool IsBusPaused(string busName)
-        {
-            return Bus(busName).paused;
         }
 
         // Playlist calls act on the first playlist controller in the scene, as with a single controller.
@@ -118,29 +88,14 @@ namespace DarkTonic.MasterAudio
 
         public static void StopPlaylist()
         {
-            PlaylistController controller = First();
-            if (controller != null)
-            {
-                controller.StopPlaylist();
-            }
         }
 
         public static void PausePlaylist()
         {
-            PlaylistController controller = First();
-            if (controller != null)
-            {
-                controller.IsPaused = controller.IsPlaying;
-            }
         }
 
         public static void UnpausePlaylist()
         {
-            PlaylistController controller = First();
-            if (controller != null)
-            {
-                controller.IsPaused = false;
-            }
         }
 
         static PlaylistController First()
@@ -152,17 +107,6 @@ namespace DarkTonic.MasterAudio
                 return null;
             }
             return instances[0];
-        }
-
-        static BusState Bus(string busName)
-        {
-            BusState bus;
-            if (!s_buses.TryGetValue(busName, out bus))
-            {
-                bus = new BusState();
-                s_buses[busName] = bus;
-            }
-            return bus;
         }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace DarkTonic.MasterAudio
 {
-    // Holds which playlist runs and whether it plays; the songs are assets that are not here, so none sounds.
+    // Holds which playlist was started; the songs are assets that are not here, so none sounds.
     public class PlaylistController : MonoBehaviour
     {
         static readonly List<PlaylistController> s_instances = new List<PlaylistController>();
@@ -20,8 +20,6 @@ namespace DarkTonic.MasterAudio
 
         public bool ControllerIsReady { get; private set; }
         public string PlaylistName { get; private set; }
-        public bool IsPlaying { get; private set; }
-        public bool IsPaused { get; internal set; }
 
         public static PlaylistController InstanceByName(string playlistControllerName)
         {
@@ -48,24 +46,11 @@ namespace DarkTonic.MasterAudio
 
         public void PlayRandomSong()
         {
-            if (PlaylistName != null)
-            {
-                IsPlaying = true;
-                IsPaused = false;
-            }
         }
 
         internal void StartPlaylist(string playlistName)
         {
             PlaylistName = playlistName;
-            IsPlaying = true;
-            IsPaused = false;
-        }
-
-        internal void StopPlaylist()
-        {
-            IsPlaying = false;
-            IsPaused = false;
         }
     }
 }

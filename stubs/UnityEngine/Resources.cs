@@ -101,11 +101,6 @@ namespace UnityEngine
             return s_values.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static void SetString(string key, string value)
-        {
-            s_values[key] = value;
-        }
-
         public static void DeleteKey(string key)
         {
             s_values.Remove(key);

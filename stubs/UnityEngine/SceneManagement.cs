@@ -76,19 +76,6 @@ namespace UnityEngine.SceneManagement
             return SceneManager.Get(m_Handle) != null;
         }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.AllGameObjects())
-            {
-                if (go.m_scene == m_Handle && go.transform.parent == null)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots.ToArray();
-        }
-
         internal int handle
         {
             get { return m_Handle; }
@@ -174,11 +161,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             return found;
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(s_active);
         }
 
         public static bool SetActiveScene(Scene scene)
