@@ -10,7 +10,7 @@ using Xunit;
 public class LiveStreamTests
 {
 	// Plays the chat server's side on 127.0.0.1; the client under test is the game's own link.
-	class FakeChatServer : IDisposable
+	internal class FakeChatServer : IDisposable
 	{
 		readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 		TcpClient _client;
