@@ -55,7 +55,7 @@ public class LiveStreamTests
 		public void Dispose() { _client?.Close(); _listener.Stop(); }
 	}
 
-	static void PumpUntil(FakeChatServer server, Func<bool> done)
+	internal static void PumpUntil(FakeChatServer server, Func<bool> done)
 	{
 		var clock = Stopwatch.StartNew();
 		while (!done())
@@ -67,7 +67,7 @@ public class LiveStreamTests
 		}
 	}
 
-	static string JoinAs(FakeChatServer server, int connection)
+	internal static string JoinAs(FakeChatServer server, int connection)
 	{
 		PumpUntil(server, () => server.Connections == connection && server.Lines.Contains("JOIN #testchan"));
 		string nick = server.Lines.FindLast(l => l.StartsWith("NICK ")).Substring(5);
@@ -79,7 +79,7 @@ public class LiveStreamTests
 		return nick;
 	}
 
-	static void Chat(FakeChatServer server, string user, string text)
+	internal static void Chat(FakeChatServer server, string user, string text)
 	{
 		server.Send(":" + user + "!" + user + "@" + user + ".tmi.twitch.tv PRIVMSG #testchan :" + text);
 	}

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using Manager;
 using TMPro;
 using UnityEngine;
@@ -259,34 +257,6 @@ public class MetaPlayTests
 		Assert.Empty(s_problems);
 	}
 
-	// Frames run while the fake chat server answers, until done.
-	static void Pump(LiveStreamTests.FakeChatServer server, Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-			EngineLoop.RunFrame();
-			server.Poll();
-			Thread.Sleep(2);
-		}
-	}
-
-	// The server welcomes the link's login (the n-th connection) into #testchan.
-	static void Join(LiveStreamTests.FakeChatServer server, int connection)
-	{
-		Pump(server, () => server.Connections == connection && server.Lines.Contains("JOIN #testchan"));
-		string nick = server.Lines.FindLast(l => l.StartsWith("NICK ")).Substring(5);
-		server.Lines.Clear();
-		server.Send(":" + nick + "!" + nick + "@" + nick + ".tmi.twitch.tv JOIN #testchan");
-		Pump(server, () => LiveStreamManager.GetState().connection == LiveStreamConnection.Connected);
-	}
-
-	static void Chat(LiveStreamTests.FakeChatServer server, string user, string text)
-	{
-		server.Send(":" + user + "!" + user + "@" + user + ".tmi.twitch.tv PRIVMSG #testchan :" + text);
-	}
-
 	// The ghost prefab of the job's enemy type, as blank stand-ins for its art with the parts its
 	// script finds by name, and what the gameplay scene holds for enemies to spawn, idle and talk.
 	static void PlaceGhostsAndBubbles(EnemyManager enemies)
@@ -440,7 +410,7 @@ public class MetaPlayTests
 			SaveManager.Save.Options.m_shoutRateIndex = (int)LiveStreamShoutRate._30secs;
 			Assert.Equal(LiveStreamConnectResult.Ok, LiveStreamManager.ConnectTwitch("testchan"));
 			int streaming = Time.frameCount;
-			Join(server, 1);
+			LiveStreamTests.JoinAs(server, 1);
 
 			Vector2 centre = CameraMover.Instance.m_camera.transform.position;
 			EnemyManager.Instance.SpawnExtraEnemy(new[] { EnemyType.Buzznessman }, new[] { centre }, 0f, true);
@@ -449,7 +419,7 @@ public class MetaPlayTests
 			Assert.Equal(Enemy.EnemyState.ES_idle, ghost.State);
 
 			// Before the window opens no line is taken for a shout; when it opens the ghost asks.
-			Chat(server, "alice", "too early");
+			LiveStreamTests.Chat(server, "alice", "too early");
 			EngineLoop.Run(streaming + 30 * 60 - 10 - Time.frameCount);
 			Assert.Empty(Shouts());
 			EngineLoop.Run(20);
@@ -457,9 +427,9 @@ public class MetaPlayTests
 			Assert.Equal(0u, LiveStreamManager.GetShoutMsgCache().msg_count);
 
 			// A command is not shouted; the next line is, by the ghost on screen.
-			Chat(server, "bob", "!vote #1");
-			Chat(server, "carol", "boo to you");
-			Pump(server, () => Shouts().Contains("carol: boo to you"));
+			LiveStreamTests.Chat(server, "bob", "!vote #1");
+			LiveStreamTests.Chat(server, "carol", "boo to you");
+			LiveStreamTests.PumpUntil(server, () => Shouts().Contains("carol: boo to you"));
 			SpeechBubble shout = Array.Find(SpeechBubbleManager.Instance.GetComponentsInChildren<SpeechBubble>(), b => b.myText.text == "carol: boo to you");
 			Assert.Equal((Vector2)ghost.transform.position + new Vector2(15f, 70f), (Vector2)shout.transform.position);
 			Assert.DoesNotContain(Shouts(), text => text.Contains("vote") || text.Contains("early"));
@@ -474,7 +444,7 @@ public class MetaPlayTests
 			int promoted = Time.frameCount;
 			LiveStreamVote vote = LiveStreamManager.GetStream().vote;
 			Assert.Equal(new[] { "Active cooling", "Steady aim", "Cold gun" }, vote.options);
-			Join(server, 2);
+			LiveStreamTests.JoinAs(server, 2);
 			hud.StartPlayerCelebration();
 			hud.FireConfetti();
 			hud.StartCardStamp();
@@ -484,10 +454,10 @@ public class MetaPlayTests
 			hud.FirstStageAnimationFinished();
 
 			// Viewers vote; the player's own pick waits for the vote.
-			Chat(server, "dave", "!vote #3");
-			Chat(server, "erin", "!vote #3");
-			Chat(server, "frank", "!vote #1");
-			Pump(server, () => vote.results[0] == 1 && vote.results[2] == 2);
+			LiveStreamTests.Chat(server, "dave", "!vote #3");
+			LiveStreamTests.Chat(server, "erin", "!vote #3");
+			LiveStreamTests.Chat(server, "frank", "!vote #1");
+			LiveStreamTests.PumpUntil(server, () => vote.results[0] == 1 && vote.results[2] == 2);
 			Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
 			player.SetButton("UISubmit", true);
 			EngineLoop.Run(2);
