@@ -80,6 +80,8 @@ namespace UnityEngine
     }
 
     // Keys in time order; Hermite curves between them, held flat before the first and after the last.
+    // Serialized data, so a copied object gets its own curve.
+    [System.Serializable]
     public class AnimationCurve
     {
         Keyframe[] m_keys;

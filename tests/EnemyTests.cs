@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EnemyTests
+{
+	static GameObject Inactive(string name)
+	{
+		GameObject made = new GameObject(name);
+		made.SetActive(false);
+		return made;
+	}
+
+	static GameObject s_prefabs;
+
+	// A prefab (an engine asset) as a blank placeholder under an inactive holder, so only its copies
+	// come alive.
+	static T Prefab<T>(string name) where T : Component
+	{
+		return RunTests.Place<T>(name, s_prefabs.transform);
+	}
+
+	// The HUD and managers the player's entrance and play call, beside what RunTests places.
+	static void PlacePlay()
+	{
+		s_prefabs = Inactive("Prefabs");
+		// The player as its prefab holds it, with its hitbox's collider, made anew so it starts again.
+		GameObject old = PlayerControls.Instance.gameObject;
+		old.transform.Find("hitbox").gameObject.AddComponent<CircleCollider2D>();
+		PlayerAnimationController spine = old.GetComponentInChildren<PlayerAnimationController>();
+		spine.gunAngleOverride = spine.headAngleOverride = new Transform[4];
+		spine.bigHeadBones = new Transform[0];
+		PlayerControls controls = old.GetComponent<PlayerControls>();
+		controls.m_moveSpeed = 4f;
+		controls.inputDeadzone = new Vector2(0.2f, 0.2f);
+		controls._autoAimData = new[] { new AutoAimData { Distance = 300f, AngleTolerance = 10f } };
+		controls._fireLight = RunTests.Place<Light>("fireLight", old.transform).gameObject.AddComponent<PlayerFireLight>();
+		controls._fireLight.SFLight = new GameObject("SFLight");
+		controls._fireLight.SFLight.transform.SetParent(controls._fireLight.transform);
+		controls.itemSpawnPoint = old.transform;
+		Transform muzzle = RunTests.Place<Transform>("muzzle", old.transform);
+		controls._fireLocation = new[] { muzzle, muzzle, muzzle, muzzle };
+		PlayerVacuum vacuum = old.GetComponentInChildren<PlayerVacuum>();
+		vacuum.suckLines = new VacuumLine[0];
+		vacuum.rotateSpeed = 30f;
+		GhostKillExplosion pop = Prefab<GhostKillExplosion>("KillReward");
+		pop._main = pop._cloud = pop._sparkles = pop.gameObject.AddComponent<ParticleSystem>();
+		vacuum.killRewardPrefab = pop;
+		old.SetActive(false);
+		GameObject player = UnityEngine.Object.Instantiate(old);
+		UnityEngine.Object.DestroyImmediate(old);
+		player.name = "Player";
+		player.GetComponent<PlayerControls>().enabled = true;
+		player.SetActive(true);
+
+		PlayerLife life = Prefab<PlayerLife>("Life");
+		life.gameObject.AddComponent<Image>();
+		life.gameObject.AddComponent<CanvasGroup>();
+		life.myHeart = RunTests.Place<Image>("Heart", life.transform);
+		life.myHeart.gameObject.AddComponent<Canvas>();
+		PlayerLivesHUD.Instance.lifePrefab = life.gameObject;
+
+		PlayerInventoryHUD inventory = RunTests.Place<PlayerInventoryHUD>("PlayerInventoryHUD");
+		RunTests.Place<CanvasGroup>("FullBackground", inventory.transform);
+		for (int slot = 0; slot < 2; slot++)
+		{
+			Image background = RunTests.Place<Image>("Background" + slot, inventory.transform);
+			RunTests.Place<Image>("Button", background.transform);
+			RunTests.Place<Image>("Slot" + slot, background.transform);
+		}
+		PlayerAvatarHUD avatar = RunTests.Place<PlayerAvatarHUD>("PlayerAvatarHUD");
+		avatar.gameObject.AddComponent<Image>();
+		avatar.m_avatar = (RectTransform)avatar.transform;
+		avatar._sprites = new Sprite[3];
+		EnemyManager enemies = EnemyManager.Instance;
+		enemies._spawnSwirlPrefab = Prefab<ParticleSystem>("SpawnSwirl").gameObject;
+		enemies._dazedTransitionPrefab = enemies._angryChargePrefab = enemies._angryActivatedPrefab = Prefab<Transform>("Effect").gameObject;
+		enemies._healthBarPrefab = Prefab<HealthBar>("HealthBar").gameObject;
+		RunTests.Place<Transform>("EnemyHealth");
+		new GameObject("DazedStarsManager").AddComponent<DazedStarsManager>().m_starsPrefab = Prefab<DazedStars>("Stars");
+		GhostChunk chunk = Prefab<GhostChunk>("Chunk");
+		chunk.gameObject.AddComponent<LineRenderer>();
+		new GameObject("GhostChunkManager").AddComponent<GhostChunkManager>().m_chunkPrefab = chunk;
+		new GameObject("ShockwaveManager").AddComponent<ShockwaveManager>();
+		new GameObject("ExplosionManager").AddComponent<ExplosionManager>();
+		new GameObject("FloorSlimeManager").AddComponent<FloorSlimeManager>();
+		new GameObject("EnemyProjectileManager").AddComponent<EnemyProjectileManager>();
+		PlayerProjectile shot = Prefab<PlayerProjectile>("Shot");
+		shot.gameObject.layer = 16;
+		shot.gameObject.AddComponent<CircleCollider2D>();
+		shot._speed = 600f;
+		shot.SpawnsScuff = false;
+		new GameObject("PlayerProjectileManager").AddComponent<PlayerProjectileManager>()._projectilePrefab = new[] { shot.gameObject };
+		SpeechBubble bubble = Prefab<SpeechBubble>("Bubble");
+		bubble.myText = bubble.gameObject.AddComponent<TextMeshProUGUI>();
+		bubble.m_bubble = bubble.m_arrow = RunTests.Place<Image>("Bubble", bubble.transform);
+		new GameObject("SpeechBubbleManager").AddComponent<SpeechBubbleManager>().bubblePrefab = bubble;
+		Resources.AddAsset("ControllerButtonSets/Xbox360", Prefab<ControllerButtonSet>("Xbox360").gameObject);
+		foreach (string set in new[] { "Xbox360", "MouseKeyboard" })
+		{
+			Resources.Load<GameObject>("ControllerButtonSets/" + set).GetComponent<ControllerButtonSet>().Buttons = new ControllerButtonImagePair[0];
+		}
+
+		// The score's floaters land on the invoice as its lines.
+		ScoreHUD score = ScoreHUD.Instance;
+		foreach (FloatingScoreHUD floater in score.GetComponentsInChildren<FloatingScoreHUD>(true).Append(score.scorePrefab))
+		{
+			RunTests.Place<TextMeshProUGUI>("Text", floater.transform);
+		}
+		score._invoiceBackgrounds = new Sprite[1];
+		score._invoiceHolder = score.transform;
+		score._invoiceItemPrefab = Prefab<IngameInvoiceItem>("InvoiceItem");
+		score._invoiceItemPrefab.gameObject.AddComponent<CanvasGroup>();
+		score._invoiceItemPrefab.m_background = score._invoiceItemPrefab.gameObject.AddComponent<Image>();
+		score._invoiceItemPrefab.m_name = RunTests.Place<TextMeshProUGUI>("Name", score._invoiceItemPrefab.transform);
+		score._invoiceItemPrefab.m_value = RunTests.Place<TextMeshProUGUI>("Value", score._invoiceItemPrefab.transform);
+
+		TutorialOverlay tutorial = RunTests.Place<TutorialOverlay>("TutorialOverlay");
+		tutorial.gameObject.AddComponent<CanvasGroup>();
+		tutorial.m_holder = RunTests.Place<RectTransform>("Holder", tutorial.transform).gameObject;
+		Transform holder = tutorial.m_holder.transform;
+		tutorial.m_background = RunTests.Place<Image>("Background", holder);
+		tutorial.m_characterTransform = RunTests.Place<RectTransform>("Character", holder);
+		tutorial.m_tutorialHolder = RunTests.Place<RectTransform>("Tutorial", holder);
+		tutorial.m_textCanvasGroup = tutorial.m_tutorialHolder.gameObject.AddComponent<CanvasGroup>();
+		tutorial.m_tutorialTextLocalise = RunTests.Place<I2.Loc.Localize>("Text", tutorial.m_tutorialHolder);
+		tutorial.m_buttonTransform = RunTests.Place<RectTransform>("ButtonHolder", tutorial.m_tutorialHolder);
+		tutorial.m_tutorialButton = RunTests.Place<ControllerButton>("Button", tutorial.m_buttonTransform);
+		tutorial.m_tutorialButton.gameObject.AddComponent<Image>();
+		tutorial.m_speechArrows = new[] { RunTests.Place<Image>("Arrow", tutorial.m_tutorialHolder) };
+		tutorial.m_holeSizes = new[] { 0.1f, 0.2f, 0.3f };
+		ControlContextButton next = RunTests.Place<ControlContextButton>("Continue", holder);
+		next.gameObject.AddComponent<CanvasGroup>();
+		RunTests.Place<Image>("Image", RunTests.Place<RectTransform>("Controller", next.transform));
+		RunTests.Place<RectTransform>("Button", next.transform);
+		tutorial.m_continueInstruction = next;
+		RunTests.Place<EnemyIntro>("EnemyIntro");
+
+		CameraMover camera = CameraMover.Instance;
+		camera._uiImage = RunTests.Place<RawImage>("Transition");
+		camera._roomTransition = Enumerable.Repeat(camera._roomTransition[0], 4).ToArray();
+		foreach (string banner in new[] { "JobStartedHUD", "RoomClearedHUD", "RandomMessageHUD" })
+		{
+			GameObject hud = RunTests.Place<CanvasGroup>(banner).gameObject;
+			hud.AddComponent<TextMeshProUGUI>();
+			hud.AddComponent(Type.GetType(banner + ", Game"));
+		}
+	}
+
+	// An enemy prefab (an engine asset) with blank placeholders for its art: two shots daze it, and
+	// with an "explosion" it blows up when the daze ends.
+	static void MakeEnemy(GameObject prefab, bool explodes)
+	{
+		prefab.tag = "enemy";
+		prefab.AddComponent<CircleCollider2D>();
+		prefab.AddComponent<Suckable>();
+		prefab.AddComponent<IdleBehaviour>();
+		RunTests.Place<SpriteRenderer>("shadow", prefab.transform);
+		EnemyAnimationController spine = RunTests.Place<EnemyAnimationController>("spine", prefab.transform);
+		// The ghost material, with the colour its hit flash mixes in.
+		spine.gameObject.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		spine.GetComponent<MeshRenderer>().material.SetColor("_ColorMix", Color.black);
+		spine.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		RunTests.Place<Transform>("angryParticles", prefab.transform);
+		RunTests.Place<Light>("light", prefab.transform);
+		if (explodes)
+		{
+			RunTests.Place<ExplodeOnDazed>("explosion", prefab.transform);
+		}
+		EnemyShotCollision shot = RunTests.Place<EnemyShotCollision>("shotCollision", prefab.transform);
+		shot.gameObject.AddComponent<CircleCollider2D>();
+		Enemy enemy = prefab.AddComponent<Enemy>();
+		enemy.midPosition = enemy.starsPosition = prefab.transform;
+		enemy.mainShotCollision = shot;
+		enemy.startHealth = new ScalingValue { minValue = 20f, maxValue = 20f };
+		enemy.basicSpeed = new ScalingValue { minValue = 1f, maxValue = 1f };
+		enemy._minDazedTime = enemy._maxDazedTime = new ScalingValue { minValue = 3f, maxValue = 3f };
+		enemy.cashReward = new ScalingValue { minValue = 50f, maxValue = 50f };
+		enemy.xpReward = new ScalingValue { minValue = 30f, maxValue = 30f };
+		enemy.suckedSpeed = 15f;
+	}
+
+	// The office's trap waves: a Buzznessman and a Charger that explodes when its daze ends.
+	static void PlaceWaves()
+	{
+		EnemyTypeData charger = new EnemyTypeData { type = EnemyType.Charger, prefabName = "Charger" };
+		GameObject chargerPrefab = new GameObject("Charger");
+		chargerPrefab.transform.SetParent(s_prefabs.transform);
+		Resources.AddAsset("Charger", chargerPrefab);
+		FieldInfo typeData = typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance);
+		EnemyTypeData buzznessman = ((EnemyTypeData[])typeData.GetValue(EnemyManager.Instance))[0];
+		buzznessman.swarmSpawnData = charger.swarmSpawnData = new SwarmSpawnData();
+		// The Buzznessman has an intro, played the first time one is seen.
+		buzznessman.introPrefabName = "Buzznessman";
+		Resources.AddAsset("Intros/Buzznessman", Prefab<Animator>("BuzznessmanIntro").gameObject);
+		typeData.SetValue(EnemyManager.Instance, new[] { buzznessman, charger });
+		MakeEnemy(Resources.Load<GameObject>("Buzznessman"), false);
+		MakeEnemy(chargerPrefab, true);
+
+		EnemyWaveDef wave = Prefab<EnemyWaveDef>("Wave");
+		wave.MaxConcurrentEnemies = 2;
+		wave.Patterns = new[]
+		{
+			new EnemySpawnPattern { SpawnLiteralType = EnemyType.Buzznessman },
+			new EnemySpawnPattern { SpawnLiteralType = EnemyType.Charger },
+		};
+		RoomData rooms = Resources.Load<GameObject>("OfficeEnvironment").GetComponent<EnvironmentManager>().FloorVariations[0].Variations[0].Data;
+		rooms.WaveDefinitions = new[] { wave };
+		rooms.EnemyList = new[] { EnemyType.Buzznessman };
+		rooms.DoorTypePrefabs[0].tag = "door";
+		// Every room but the start is a trap, its enemies of level 1 to 3, deeper into the floor.
+		FloorDifficultyDef[] floors = GameGlobals.Instance.SharedState.GameSetup.jobParams.Difficulty.Floors;
+		for (int i = 0; i < floors.Length; i++)
+		{
+			floors[i].TrapRooms.Min = floors[i].TrapRooms.Max = 100;
+			floors[i].EnemyDifficulty.Base = new FloorEnemyDifficultyCurve { Min = 1f, Max = 3f, Distribution = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+		}
+	}
+
+	// Hands the collision message the engine would send to each script on the receiver.
+	static void Touch(Component receiver, Collider2D other, string message = "OnTriggerEnter2D")
+	{
+		foreach (MonoBehaviour script in receiver.GetComponents<MonoBehaviour>())
+		{
+			MethodInfo method = script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			try
+			{
+				if (method != null)
+				{
+					method.Invoke(script, new object[] { other });
+				}
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException);
+			}
+		}
+	}
+
+	static void RunUntil(Func<bool> done, int frames = 600)
+	{
+		for (int frame = 0; frame < frames && !done(); frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+		Assert.True(done());
+	}
+
+	// Holds the pad's aim on the target and the button down until done, the engine telling the
+	// target's shot collision of each shot that reaches it.
+	static void Hold(string button, Enemy target, Func<bool> done)
+	{
+		Player input = ReInput.players.GetPlayer(0);
+		Joystick pad = input.controllers.Joysticks.FirstOrDefault() ?? ReInput.ConnectJoystick("Pad");
+		input.SetButton(button, true, pad);
+		RunUntil(() =>
+		{
+			// Walks up to the target and aims at it.
+			Vector2 to = target ? (Vector2)(target.transform.position - PlayerControls.Instance.transform.position) : Vector2.zero;
+			Vector2 walk = to.magnitude > 120f ? to.normalized : Vector2.zero;
+			input.SetAxis("Move Horizontal", walk.x, pad);
+			input.SetAxis("Move Vertical", walk.y, pad);
+			input.SetAxis("Aim Horizontal", to.normalized.x, pad);
+			input.SetAxis("Aim Vertical", to.normalized.y, pad);
+			foreach (PlayerProjectile shot in PlayerProjectileManager.Instance.GetComponentsInChildren<PlayerProjectile>())
+			{
+				if (target && shot.State == PlayerProjectile.ProjectileState.PS_moving && Vector2.Distance(shot.transform.position, target.mainShotCollision.transform.position) < 24f)
+				{
+					Touch(target.mainShotCollision, shot.GetComponent<Collider2D>());
+				}
+			}
+			return done();
+		});
+		input.SetButton(button, false, pad);
+		input.SetAxis("Move Horizontal", 0f, pad);
+		input.SetAxis("Move Vertical", 0f, pad);
+		input.SetAxis("Aim Horizontal", 0f, pad);
+		input.SetAxis("Aim Vertical", 0f, pad);
+	}
+
+	// Plays the job to the player's control.
+	internal static GameGlobals PlayJob(bool firstJob)
+	{
+		ReInput.Reset();
+		Application.logMessageReceived -= OnLog;
+		Application.logMessageReceived += OnLog;
+		s_errors.Clear();
+		GameGlobals globals = RunTests.StartJob(true);
+		PlacePlay();
+		PlaceWaves();
+		if (!firstJob)
+		{
+			// A player back for more: tutorials seen and enemy intros turned off.
+			SaveSharedState shared = SaveManager.Save.SharedState;
+			shared.TutorialSeen = Enumerable.Repeat(true, shared.TutorialSeen.Length).ToArray();
+			SaveManager.Save.Options.m_BossIntros = 0;
+		}
+		for (int frame = 0; frame < 600 && PlayerControls.Instance.State != PlayerControls.PlayerState.PS_incontrol; frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return globals;
+	}
+
+	static readonly List<string> s_errors = new List<string>();
+
+	static void OnLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Error || type == LogType.Exception)
+		{
+			s_errors.Add(condition);
+		}
+	}
+
+	[Fact]
+	public void ATrapRoomsWaveIsShotAndCaughtForItsRewardsAndTheRoomClears()
+	{
+		GameGlobals globals = PlayJob(false);
+		Room start = globals.CurrentRoom;
+		Door door = start.Doors[0];
+		Room trap = globals.Building.CurrentFloor.GetRoom(door.InDirection.StepBack(start.RoomIndex));
+		Assert.True(trap.IsTrapRoom);
+
+		// Through the door: the wave spawns and shuts the room.
+		Touch(PlayerControls.Instance.transform.Find("hitbox"), door.GetComponent<Collider2D>());
+		RunUntil(() => globals.CurrentRoom == trap && PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol);
+		Enemy[] wave = EnemyManager.Instance.GetComponentsInChildren<Enemy>();
+		Assert.Equal(2, wave.Length);
+		Assert.All(trap.Doors, d => Assert.False(d.IsOpen));
+		Enemy buzz = wave.Single(e => e.TypeData.type == EnemyType.Buzznessman);
+		Enemy charger = wave.Single(e => e.TypeData.type == EnemyType.Charger);
+		RunUntil(() => buzz.State == Enemy.EnemyState.ES_idle && charger.State == Enemy.EnemyState.ES_idle);
+
+		// Shot until dazed, the Charger blows up when its daze ends: its cash, no XP.
+		Hold("FirePrimary", charger, () => charger.State == Enemy.EnemyState.ES_dazed);
+		RunUntil(() => !charger);
+		SaveSharedState shared = SaveManager.Save.SharedState;
+		Assert.Equal(0, shared.CurrentXP);
+		Assert.Equal(1, StatManager.Instance.GetEnemyKilled("ENEMY_CHARGER"));
+		Assert.False(trap.IsCleared);
+
+		// Shot until dazed and caught in the vacuum, the Buzznessman gives its cash and XP.
+		Hold("FirePrimary", buzz, () => buzz.State == Enemy.EnemyState.ES_dazed);
+		Collider2D nozzle = PlayerControls.Instance.Vacuum.GetComponent<Collider2D>();
+		Hold("FireSecondary", buzz, () =>
+		{
+			if (buzz && Vector2.Distance(buzz.transform.position, nozzle.transform.position) < 20f)
+			{
+				Touch(nozzle, buzz.GetComponent<Collider2D>());
+			}
+			return !buzz;
+		});
+		Assert.Equal(30, shared.CurrentXP);
+		Assert.Equal(1, StatManager.Instance.GetEnemyKilled("ENEMY_BUZZNESSMAN"));
+
+		// The last of the only wave: the room is cleared and opens, and the cash lands on the score.
+		Assert.True(trap.IsCleared);
+		Assert.All(trap.Doors, d => Assert.True(d.IsOpen));
+		Assert.Equal(1, StatManager.Instance.GetRoomsCompleted());
+		EngineLoop.Run(120);
+		Assert.Equal(100, globals.CurrentScore);
+		List<CaptureRecord> captures = globals.Captures.CreateLog();
+		Assert.Equal(new[] { EnemyType.Buzznessman, EnemyType.Charger }, captures.Select(c => c.Type));
+		Assert.All(captures, c => Assert.Equal(50, c.Money));
+		Assert.Empty(s_errors);
+	}
+}
