@@ -106,6 +106,7 @@ public class EnemyTests
 		{
 			Resources.Load<GameObject>("ControllerButtonSets/" + set).GetComponent<ControllerButtonSet>().Buttons = new ControllerButtonImagePair[0];
 		}
+		ControlContextManager.Instance.ButtonSet.Buttons = new ControllerButtonImagePair[0];
 
 		// The score's floaters land on the invoice as its lines.
 		ScoreHUD score = ScoreHUD.Instance;
@@ -121,24 +122,28 @@ public class EnemyTests
 		score._invoiceItemPrefab.m_name = RunTests.Place<TextMeshProUGUI>("Name", score._invoiceItemPrefab.transform);
 		score._invoiceItemPrefab.m_value = RunTests.Place<TextMeshProUGUI>("Value", score._invoiceItemPrefab.transform);
 
-		TutorialOverlay tutorial = RunTests.Place<TutorialOverlay>("TutorialOverlay");
-		tutorial.gameObject.AddComponent<CanvasGroup>();
-		tutorial.m_holder = RunTests.Place<RectTransform>("Holder", tutorial.transform).gameObject;
-		Transform holder = tutorial.m_holder.transform;
-		tutorial.m_background = RunTests.Place<Image>("Background", holder);
-		tutorial.m_characterTransform = RunTests.Place<RectTransform>("Character", holder);
-		tutorial.m_tutorialHolder = RunTests.Place<RectTransform>("Tutorial", holder);
-		tutorial.m_textCanvasGroup = tutorial.m_tutorialHolder.gameObject.AddComponent<CanvasGroup>();
-		tutorial.m_tutorialTextLocalise = RunTests.Place<I2.Loc.Localize>("Text", tutorial.m_tutorialHolder);
-		tutorial.m_buttonTransform = RunTests.Place<RectTransform>("ButtonHolder", tutorial.m_tutorialHolder);
-		tutorial.m_tutorialButton = RunTests.Place<ControllerButton>("Button", tutorial.m_buttonTransform);
-		tutorial.m_tutorialButton.gameObject.AddComponent<Image>();
-		tutorial.m_speechArrows = new[] { RunTests.Place<Image>("Arrow", tutorial.m_tutorialHolder) };
-		tutorial.m_holeSizes = new[] { 0.1f, 0.2f, 0.3f };
-		ControlContextButton next = RunTests.Place<ControlContextButton>("Continue", holder);
-		next.gameObject.AddComponent<CanvasGroup>();
+		// The overlay's script starts after its buttons', which it hides.
+		RectTransform overlay = RunTests.Place<RectTransform>("TutorialOverlay");
+		overlay.gameObject.AddComponent<CanvasGroup>();
+		GameObject holderObject = RunTests.Place<RectTransform>("Holder", overlay).gameObject;
+		Transform holder = holderObject.transform;
+		RectTransform panel = RunTests.Place<RectTransform>("Tutorial", holder);
+		RectTransform buttonHolder = RunTests.Place<RectTransform>("ButtonHolder", panel);
+		ControllerButton button = RunTests.Place<Image>("Button", buttonHolder).gameObject.AddComponent<ControllerButton>();
+		ControlContextButton next = RunTests.Place<CanvasGroup>("Continue", holder).gameObject.AddComponent<ControlContextButton>();
 		RunTests.Place<Image>("Image", RunTests.Place<RectTransform>("Controller", next.transform));
 		RunTests.Place<RectTransform>("Button", next.transform);
+		TutorialOverlay tutorial = overlay.gameObject.AddComponent<TutorialOverlay>();
+		tutorial.m_holder = holderObject;
+		tutorial.m_background = RunTests.Place<Image>("Background", holder);
+		tutorial.m_characterTransform = RunTests.Place<RectTransform>("Character", holder);
+		tutorial.m_tutorialHolder = panel;
+		tutorial.m_textCanvasGroup = panel.gameObject.AddComponent<CanvasGroup>();
+		tutorial.m_tutorialTextLocalise = RunTests.Place<I2.Loc.Localize>("Text", panel);
+		tutorial.m_buttonTransform = buttonHolder;
+		tutorial.m_tutorialButton = button;
+		tutorial.m_speechArrows = new[] { RunTests.Place<Image>("Arrow", panel) };
+		tutorial.m_holeSizes = new[] { 0.1f, 0.2f, 0.3f };
 		tutorial.m_continueInstruction = next;
 		RunTests.Place<EnemyIntro>("EnemyIntro");
 
@@ -314,7 +319,7 @@ public class EnemyTests
 	{
 		if (type == LogType.Error || type == LogType.Exception)
 		{
-			s_errors.Add(condition);
+			s_errors.Add(condition + "\n" + stackTrace);
 		}
 	}
 
@@ -368,6 +373,59 @@ public class EnemyTests
 		List<CaptureRecord> captures = globals.Captures.CreateLog();
 		Assert.Equal(new[] { EnemyType.Buzznessman, EnemyType.Charger }, captures.Select(c => c.Type));
 		Assert.All(captures, c => Assert.Equal(50, c.Money));
-		Assert.Empty(s_errors);
+		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
+	}
+
+	// Into the first trap room, as a new player would walk in.
+	static Room EnterTrapRoom(GameGlobals globals)
+	{
+		Room start = globals.CurrentRoom;
+		Door door = start.Doors[0];
+		Room trap = globals.Building.CurrentFloor.GetRoom(door.InDirection.StepBack(start.RoomIndex));
+		Touch(PlayerControls.Instance.transform.Find("hitbox"), door.GetComponent<Collider2D>());
+		RunUntil(() => globals.CurrentRoom == trap && PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol);
+		return trap;
+	}
+
+	[Fact]
+	public void AnIntroAndATutorialShowOnceOneAtATimeAndAreRememberedInTheSave()
+	{
+		GameGlobals globals = PlayJob(true);
+		EnterTrapRoom(globals);
+		Player input = ReInput.players.GetPlayer(0);
+		SaveSharedState shared = SaveManager.Save.SharedState;
+
+		// The Buzznessman's intro stops play, and no tutorial opens over it.
+		RunUntil(() => EnemyIntro.Instance.IntroShowing);
+		Assert.Equal(GameGlobals.GameState.GS_EnemyIntro, globals.CurrentState);
+		Assert.False(TutorialOverlay.Instance.DisplayTutorial(TutorialOverlay.Tutorial.TU_items, Vector2.zero, TutorialOverlay.HighlightSize.Large));
+		EngineLoop.Run(40);
+		input.SetButton("UISubmit", true);
+		EngineLoop.RunFrame();
+		input.SetButton("UISubmit", false);
+		RunUntil(() => globals.IsPlaying());
+		Assert.False(EnemyIntro.Instance.IntroShowing);
+		Assert.Contains("Buzznessman", shared.EnemyIntroSeen);
+
+		// Then, after a pause, the shooting tutorial; no intro opens over it.
+		RunUntil(() => TutorialOverlay.Instance.CurrentTutorial == TutorialOverlay.Tutorial.TU_shoot);
+		Assert.Equal(GameGlobals.GameState.GS_Tutorial, globals.CurrentState);
+		Assert.False(TutorialOverlay.Instance.DisplayTutorial(TutorialOverlay.Tutorial.TU_items, Vector2.zero, TutorialOverlay.HighlightSize.Large));
+		EngineLoop.Run(120);
+		input.SetButton("UISubmit", true);
+		EngineLoop.RunFrame();
+		input.SetButton("UISubmit", false);
+		RunUntil(() => globals.IsPlaying());
+		Assert.Equal(TutorialOverlay.Tutorial.TU_none, TutorialOverlay.Instance.CurrentTutorial);
+
+		// Neither shows again, and the save keeps both.
+		EngineLoop.Run(300);
+		Assert.True(globals.IsPlaying());
+		SaveManager.RequestSave();
+		EngineLoop.RunFrame();
+		SaveManager.Load();
+		Assert.True(SaveManager.Save.SharedState.TutorialSeen[(int)TutorialOverlay.Tutorial.TU_shoot]);
+		Assert.Contains("Buzznessman", SaveManager.Save.SharedState.EnemyIntroSeen);
+		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
 	}
 }
