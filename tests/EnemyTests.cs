@@ -147,6 +147,17 @@ public class EnemyTests
 		tutorial.m_continueInstruction = next;
 		RunTests.Place<EnemyIntro>("EnemyIntro");
 
+		// The panel of running effects, one item a kind.
+		BonusEffectItemHUD effect = Prefab<CanvasGroup>("EffectItem").gameObject.AddComponent<BonusEffectItemHUD>();
+		effect.m_item = effect.gameObject.AddComponent<Image>();
+		effect.m_fill = RunTests.Place<Image>("Fill", effect.transform);
+		BonusEffectPanelHUD effects = RunTests.Place<BonusEffectPanelHUD>("BonusEffectPanel");
+		effects.m_effectItemPrefab = effect.gameObject;
+		effects.m_images = new Sprite[27];
+
+		EnvironmentManager office = Resources.Load<GameObject>("OfficeEnvironment").GetComponent<EnvironmentManager>();
+		office.FloorVariations[0].Variations[0].Data.DoorTypePrefabs[0].tag = "door";
+
 		CameraMover camera = CameraMover.Instance;
 		camera._uiImage = RunTests.Place<RawImage>("Transition");
 		camera._roomTransition = Enumerable.Repeat(camera._roomTransition[0], 4).ToArray();
@@ -218,13 +229,51 @@ public class EnemyTests
 		RoomData rooms = Resources.Load<GameObject>("OfficeEnvironment").GetComponent<EnvironmentManager>().FloorVariations[0].Variations[0].Data;
 		rooms.WaveDefinitions = new[] { wave };
 		rooms.EnemyList = new[] { EnemyType.Buzznessman };
-		rooms.DoorTypePrefabs[0].tag = "door";
 		// Every room but the start is a trap, its enemies of level 1 to 3, deeper into the floor.
 		FloorDifficultyDef[] floors = GameGlobals.Instance.SharedState.GameSetup.jobParams.Difficulty.Floors;
 		for (int i = 0; i < floors.Length; i++)
 		{
 			floors[i].TrapRooms.Min = floors[i].TrapRooms.Max = 100;
 			floors[i].EnemyDifficulty.Base = new FloorEnemyDifficultyCurve { Min = 1f, Max = 3f, Distribution = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+		}
+	}
+
+	// The pickups (engine assets) the office's rooms are given, one in each room but the start.
+	static void PlacePickups()
+	{
+		PickupData Data(PickupID id, PickupEffect effect)
+		{
+			Pickup pickup = Prefab<Pickup>(id.ToString());
+			pickup.tag = "pickup";
+			pickup.GenerateSubObjects = false;
+			pickup.gameObject.AddComponent<CircleCollider2D>();
+			RunTests.Place<SpriteRenderer>("Sprite", pickup.transform);
+			Component made = pickup.gameObject.AddComponent(effect.GetType());
+			foreach (FieldInfo field in effect.GetType().GetFields())
+			{
+				field.SetValue(made, field.GetValue(effect));
+			}
+			UnityEngine.Object.DestroyImmediate(effect.gameObject);
+			pickup.AutoUse = effect is PickupEffect_Cash;
+			return new PickupData { ID = id, Prefab = pickup.gameObject, Rarity = PickupRarity.Common };
+		}
+		T Effect<T>() where T : PickupEffect
+		{
+			return new GameObject("Effect").AddComponent<T>();
+		}
+		PickupEffect_Cash cash = Effect<PickupEffect_Cash>();
+		cash.CashReward = 25;
+		PickupEffect_Health health = Effect<PickupEffect_Health>();
+		health.HealthReward = 1;
+		PickupEffect_PlayerSpeedModifier coffee = Effect<PickupEffect_PlayerSpeedModifier>();
+		coffee.Effect = PickupEffect_PlayerSpeedModifier.SpeedEffect.Coffee;
+		coffee.SpeedMultiplier = 1.5f;
+		coffee.Duration = 4f;
+		PickupManager.Instance._pickups = new[] { Data(PickupID.Burger, health), Data(PickupID.PiggyBank, cash), Data(PickupID.Coffee, coffee) };
+		FloorDifficultyDef[] floors = GameGlobals.Instance.SharedState.GameSetup.jobParams.Difficulty.Floors;
+		for (int i = 0; i < floors.Length; i++)
+		{
+			floors[i].Items.Min = floors[i].Items.Max = 5;
 		}
 	}
 
@@ -254,7 +303,7 @@ public class EnemyTests
 		{
 			EngineLoop.RunFrame();
 		}
-		Assert.True(done());
+		Assert.True(done(), string.Join("\n", s_errors.Distinct()));
 	}
 
 	// Holds the pad's aim on the target and the button down until done, the engine telling the
@@ -290,7 +339,7 @@ public class EnemyTests
 	}
 
 	// Plays the job to the player's control.
-	internal static GameGlobals PlayJob(bool firstJob)
+	internal static GameGlobals PlayJob(bool firstJob, bool pickups = false)
 	{
 		ReInput.Reset();
 		Application.logMessageReceived -= OnLog;
@@ -298,7 +347,14 @@ public class EnemyTests
 		s_errors.Clear();
 		GameGlobals globals = RunTests.StartJob(true);
 		PlacePlay();
-		PlaceWaves();
+		if (pickups)
+		{
+			PlacePickups();
+		}
+		else
+		{
+			PlaceWaves();
+		}
 		if (!firstJob)
 		{
 			// A player back for more: tutorials seen and enemy intros turned off.
@@ -426,6 +482,62 @@ public class EnemyTests
 		SaveManager.Load();
 		Assert.True(SaveManager.Save.SharedState.TutorialSeen[(int)TutorialOverlay.Tutorial.TU_shoot]);
 		Assert.Contains("Buzznessman", SaveManager.Save.SharedState.EnemyIntroSeen);
+		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
+	}
+
+	// Through the door of the current room that leads to the given one.
+	static Room WalkTo(GameGlobals globals, IntVector2 to)
+	{
+		Room from = globals.CurrentRoom;
+		Door door = from.Doors.Single(d => d.InDirection.StepBack(from.RoomIndex).Equals(to));
+		Room next = globals.Building.CurrentFloor.GetRoom(to);
+		Touch(PlayerControls.Instance.transform.Find("hitbox"), door.GetComponent<Collider2D>());
+		RunUntil(() => globals.CurrentRoom == next && PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol);
+		return next;
+	}
+
+	static Pickup LyingPickup()
+	{
+		return PickupManager.Instance.GetComponentsInChildren<Pickup>().Single(p => !p.IsInInventory);
+	}
+
+	[Fact]
+	public void RoomPickupsAreTouchedIntoTheInventoryOrUsedAndUsesCountInTheStats()
+	{
+		GameGlobals globals = PlayJob(false, true);
+		Player input = ReInput.players.GetPlayer(0);
+		Transform hitbox = PlayerControls.Instance.transform.Find("hitbox");
+
+		// The first room's coffee lies at its spawn; touched, it goes into the inventory.
+		Room room = WalkTo(globals, new IntVector2(3, 1));
+		Pickup coffee = LyingPickup();
+		Assert.Equal(PickupID.Coffee, coffee.ID);
+		Assert.Equal(room.Origin() + room.SelectedPickupSpawn.position, (Vector2)coffee.transform.position);
+		Touch(hitbox, coffee.GetComponent<Collider2D>());
+		Assert.Same(coffee, PlayerControls.Instance.Inventory.GetSlot(0));
+		Assert.True(room.SelectedPickupSpawn.collected);
+		Assert.Equal(1, StatManager.Instance.GetItemCollected(PickupID.Coffee));
+
+		// Used, it speeds the player up for its time, and the use counts.
+		input.SetButton("UseItem1", true);
+		EngineLoop.RunFrame();
+		input.SetButton("UseItem1", false);
+		EngineLoop.RunFrame();
+		Assert.Null(PlayerControls.Instance.Inventory.GetSlot(0));
+		Assert.Equal(1.5f, PlayerControls.Instance.CoffeeMultiplier);
+		Assert.Equal(1, StatManager.Instance.GetItemUsed(PickupID.Coffee));
+		EngineLoop.Run(250);
+		Assert.Equal(0f, PlayerControls.Instance.CoffeeMultiplier);
+
+		// The next room's piggy bank is used at a touch: cash in hand, and it is gone.
+		room = WalkTo(globals, new IntVector2(3, 2));
+		Pickup piggy = LyingPickup();
+		Touch(hitbox, piggy.GetComponent<Collider2D>());
+		EngineLoop.RunFrame();
+		Assert.True(piggy == null);
+		Assert.Equal(25, globals.CashInHand);
+		Assert.True(room.SelectedPickupSpawn.collected);
+		Assert.Null(PlayerControls.Instance.Inventory.GetSlot(0));
 		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
 	}
 }
