@@ -45,7 +45,7 @@ public class EnemyTests
 		controls._fireLight.SFLight.transform.SetParent(controls._fireLight.transform);
 		controls.itemSpawnPoint = old.transform;
 		Transform muzzle = RunTests.Place<Transform>("muzzle", old.transform);
-		controls._fireLocation = new[] { muzzle, muzzle, muzzle, muzzle };
+		controls._fireLocation = controls.m_berylEscape = new[] { muzzle, muzzle, muzzle, muzzle };
 		PlayerVacuum vacuum = old.GetComponentInChildren<PlayerVacuum>();
 		vacuum.suckLines = new VacuumLine[0];
 		vacuum.rotateSpeed = 30f;
@@ -308,7 +308,7 @@ public class EnemyTests
 
 	// Holds the pad's aim on the target and the button down until done, the engine telling the
 	// target's shot collision of each shot that reaches it.
-	static void Hold(string button, Enemy target, Func<bool> done)
+	static void Hold(string button, Component target, Func<bool> done)
 	{
 		Player input = ReInput.players.GetPlayer(0);
 		Joystick pad = input.controllers.Joysticks.FirstOrDefault() ?? ReInput.ConnectJoystick("Pad");
@@ -322,11 +322,12 @@ public class EnemyTests
 			input.SetAxis("Move Vertical", walk.y, pad);
 			input.SetAxis("Aim Horizontal", to.normalized.x, pad);
 			input.SetAxis("Aim Vertical", to.normalized.y, pad);
+			Enemy enemy = target as Enemy;
 			foreach (PlayerProjectile shot in PlayerProjectileManager.Instance.GetComponentsInChildren<PlayerProjectile>())
 			{
-				if (target && shot.State == PlayerProjectile.ProjectileState.PS_moving && Vector2.Distance(shot.transform.position, target.mainShotCollision.transform.position) < 24f)
+				if (enemy && shot.State == PlayerProjectile.ProjectileState.PS_moving && Vector2.Distance(shot.transform.position, enemy.mainShotCollision.transform.position) < 24f)
 				{
-					Touch(target.mainShotCollision, shot.GetComponent<Collider2D>());
+					Touch(enemy.mainShotCollision, shot.GetComponent<Collider2D>());
 				}
 			}
 			return done();
@@ -538,6 +539,86 @@ public class EnemyTests
 		Assert.Equal(25, globals.CashInHand);
 		Assert.True(room.SelectedPickupSpawn.collected);
 		Assert.Null(PlayerControls.Instance.Inventory.GetSlot(0));
+		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
+	}
+
+	// The second player's ghost as the scene holds it, with blank placeholders for its art, in place
+	// of the sleeping one.
+	static PlayerGhostControls PlaceGhost()
+	{
+		UnityEngine.Object.DestroyImmediate(PlayerGhostControls.Instance.gameObject);
+		GameObject ghostObject = Inactive("PlayerGhost");
+		ghostObject.AddComponent<Rigidbody2D>();
+		ghostObject.AddComponent<CircleCollider2D>();
+		RunTests.Place<Transform>("centreBody", ghostObject.transform);
+		RunTests.Place<SpriteRenderer>("shadow", ghostObject.transform);
+		RunTests.Place<SFLight>("GeneralPlayerLight", ghostObject.transform);
+		RunTests.Place<Light>("light", ghostObject.transform);
+		RunTests.Place<Suckable>("suckable", ghostObject.transform);
+		RunTests.Place<CircleCollider2D>("hitbox", ghostObject.transform).gameObject.AddComponent<PlayerHitbox>();
+		PlayerAnimationController spine = RunTests.Place<PlayerAnimationController>("spine", ghostObject.transform);
+		spine.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+		spine.myMeshRenderer = spine.gameObject.AddComponent<MeshRenderer>();
+		spine.gunAngleOverride = spine.headAngleOverride = new Transform[4];
+		spine.bigHeadBones = new Transform[0];
+		PlayerGhostControls ghost = ghostObject.AddComponent<PlayerGhostControls>();
+		ghost.m_playerIndex = 1;
+		ghost.m_isAGhost = true;
+		ghost.m_moveSpeed = 4f;
+		ghost.m_spawnHoldButtonTime = ghost.m_despawnHoldButtonTime = 1f;
+		ghost.m_boundaryMax = ghost.m_cameraBoundaryMax = Vector2.one;
+		ghost.m_fireLocation = new[] { ghostObject.transform, ghostObject.transform, ghostObject.transform, ghostObject.transform };
+		ghost.m_dazedStars = RunTests.Place<DazedStars>("stars", ghostObject.transform);
+		ghost.m_capturePrefab = PlayerControls.Instance.Vacuum.killRewardPrefab;
+		ghost.m_escapeEffectPrefab = Prefab<Transform>("Escape").gameObject;
+		PlayerTwoHUD hud = RunTests.Place<PlayerTwoHUD>("PlayerTwoHUD");
+		hud.m_icon = RunTests.Place<RectTransform>("Icon", hud.transform);
+		hud.m_fill = RunTests.Place<RectTransform>("Fill", hud.transform);
+		hud.m_barCanvas = hud.gameObject.AddComponent<CanvasGroup>();
+		ghost.m_HUD = hud;
+		ghostObject.SetActive(true);
+		return ghost;
+	}
+
+	[Fact]
+	public void TheSecondPlayerHoldsToComeAndGoAndMashesFreeOfTheVacuum()
+	{
+		GameGlobals globals = PlayJob(false);
+		PlayerGhostControls ghost = PlaceGhost();
+		ReInput.ConnectJoystick("Pad one");
+		Joystick second = ReInput.ConnectJoystick("Pad two");
+		Player input = ReInput.players.GetPlayer(1);
+
+		// Holding submit on the second pad brings the ghost in beside the player.
+		input.SetButton("UISubmit", true, second);
+		EngineLoop.Run(30);
+		Assert.Equal(PlayerGhostControls.PlayerGhostState.PS_none, ghost.State);
+		RunUntil(() => ghost.State == PlayerGhostControls.PlayerGhostState.PS_incontrol);
+		input.SetButton("UISubmit", false, second);
+		Assert.True(ghost.ShouldExist);
+		Assert.InRange(Vector2.Distance(ghost.transform.position, PlayerControls.Instance.transform.position), 0f, 80f);
+
+		// Caught in the player's vacuum, it is trapped until its player mashes submit.
+		Hold("FireSecondary", ghost, () => ghost.State == PlayerGhostControls.PlayerGhostState.PS_trapped);
+		Assert.Equal(1, StatManager.Instance.GetBerylCaptures());
+		// Ten a tap to reach eighty, less what drains away between taps.
+		int taps = 0;
+		while (ghost.State == PlayerGhostControls.PlayerGhostState.PS_trapped && taps < 20)
+		{
+			input.SetButton("UISubmit", true, second);
+			EngineLoop.RunFrame();
+			input.SetButton("UISubmit", false, second);
+			EngineLoop.RunFrame();
+			taps++;
+		}
+		Assert.Equal(9, taps);
+		Assert.Equal(PlayerGhostControls.PlayerGhostState.PS_incontrol, ghost.State);
+
+		// Holding cancel sends it away.
+		input.SetButton("UICancel", true, second);
+		RunUntil(() => ghost.State == PlayerGhostControls.PlayerGhostState.PS_none);
+		input.SetButton("UICancel", false, second);
+		Assert.False(ghost.ShouldExist);
 		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
 	}
 }
