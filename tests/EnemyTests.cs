@@ -278,11 +278,11 @@ public class EnemyTests
 	}
 
 	// Hands the collision message the engine would send to each script on the receiver.
-	static void Touch(Component receiver, Collider2D other, string message = "OnTriggerEnter2D")
+	static void Touch(Component receiver, Collider2D other)
 	{
 		foreach (MonoBehaviour script in receiver.GetComponents<MonoBehaviour>())
 		{
-			MethodInfo method = script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			MethodInfo method = script.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			try
 			{
 				if (method != null)
@@ -339,8 +339,10 @@ public class EnemyTests
 		input.SetAxis("Aim Vertical", 0f, pad);
 	}
 
-	// Plays the job to the player's control.
-	internal static GameGlobals PlayJob(bool firstJob, bool pickups = false)
+	// Starts an office job as RunTests does, places the rest of the gameplay scene (the trap waves, or
+	// the rooms' pickups) and plays it to the player's control; a first job has its tutorials and
+	// intros still to see.
+	static GameGlobals PlayJob(bool firstJob, bool pickups = false)
 	{
 		ReInput.Reset();
 		Application.logMessageReceived -= OnLog;
@@ -384,14 +386,10 @@ public class EnemyTests
 	public void ATrapRoomsWaveIsShotAndCaughtForItsRewardsAndTheRoomClears()
 	{
 		GameGlobals globals = PlayJob(false);
-		Room start = globals.CurrentRoom;
-		Door door = start.Doors[0];
-		Room trap = globals.Building.CurrentFloor.GetRoom(door.InDirection.StepBack(start.RoomIndex));
-		Assert.True(trap.IsTrapRoom);
 
 		// Through the door: the wave spawns and shuts the room.
-		Touch(PlayerControls.Instance.transform.Find("hitbox"), door.GetComponent<Collider2D>());
-		RunUntil(() => globals.CurrentRoom == trap && PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol);
+		Room trap = EnterTrapRoom(globals);
+		Assert.True(trap.IsTrapRoom);
 		Enemy[] wave = EnemyManager.Instance.GetComponentsInChildren<Enemy>();
 		Assert.Equal(2, wave.Length);
 		Assert.All(trap.Doors, d => Assert.False(d.IsOpen));
@@ -437,11 +435,7 @@ public class EnemyTests
 	static Room EnterTrapRoom(GameGlobals globals)
 	{
 		Room start = globals.CurrentRoom;
-		Door door = start.Doors[0];
-		Room trap = globals.Building.CurrentFloor.GetRoom(door.InDirection.StepBack(start.RoomIndex));
-		Touch(PlayerControls.Instance.transform.Find("hitbox"), door.GetComponent<Collider2D>());
-		RunUntil(() => globals.CurrentRoom == trap && PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol);
-		return trap;
+		return WalkTo(globals, start.Doors[0].InDirection.StepBack(start.RoomIndex));
 	}
 
 	[Fact]
