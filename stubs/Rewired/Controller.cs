@@ -26,32 +26,23 @@ namespace Rewired
 
     public sealed class Joystick : Controller
     {
-        readonly float[] m_motorLevels;
+        readonly int m_vibrationMotorCount;
 
         internal Joystick(int id, string name, int vibrationMotorCount) : base(id, name, ControllerType.Joystick)
         {
-            m_motorLevels = new float[vibrationMotorCount];
+            m_vibrationMotorCount = vibrationMotorCount;
         }
 
-        public bool supportsVibration { get { return m_motorLevels.Length > 0; } }
-        public int vibrationMotorCount { get { return m_motorLevels.Length; } }
+        public bool supportsVibration { get { return m_vibrationMotorCount > 0; } }
+        public int vibrationMotorCount { get { return m_vibrationMotorCount; } }
 
+        // There is no device here to shake.
         public void SetVibration(int motorIndex, float motorLevel)
         {
-            if (motorIndex >= 0 && motorIndex < m_motorLevels.Length)
-            {
-                m_motorLevels[motorIndex] = Math.Clamp(motorLevel, 0f, 1f);
-            }
-        }
-
-        public float GetVibration(int motorIndex)
-        {
-            return motorIndex >= 0 && motorIndex < m_motorLevels.Length ? m_motorLevels[motorIndex] : 0f;
         }
 
         public void StopVibration()
         {
-            Array.Clear(m_motorLevels);
         }
     }
 
