@@ -30,9 +30,13 @@ public class EnemyTests
 	static void PlacePlay()
 	{
 		s_prefabs = Inactive("Prefabs");
-		// The player as its prefab holds it, with its hitbox's collider, made anew so it starts again.
+		// The player as its prefab holds it, with its hitbox's collider and hit burst, made anew so it
+		// starts again.
 		GameObject old = PlayerControls.Instance.gameObject;
-		old.transform.Find("hitbox").gameObject.AddComponent<CircleCollider2D>();
+		PlayerHitbox hitbox = old.GetComponentInChildren<PlayerHitbox>();
+		hitbox.gameObject.AddComponent<CircleCollider2D>();
+		hitbox._playerHitCrash = RunTests.Place<PlayerHitCrash>("HitCrash", hitbox.transform);
+		hitbox._playerHitCrash.gameObject.AddComponent<RavingBots.CartoonExplosion.CartoonExplosionFX>();
 		PlayerAnimationController spine = old.GetComponentInChildren<PlayerAnimationController>();
 		spine.gunAngleOverride = spine.headAngleOverride = new Transform[4];
 		spine.bigHeadBones = new Transform[0];
@@ -270,6 +274,9 @@ public class EnemyTests
 		coffee.SpeedMultiplier = 1.5f;
 		coffee.Duration = 4f;
 		PickupManager.Instance._pickups = new[] { Data(PickupID.Burger, health), Data(PickupID.PiggyBank, cash), Data(PickupID.Coffee, coffee) };
+		// The scene's pool of hearts that a heal shows.
+		Heart heart = Prefab<SpriteRenderer>("Heart").gameObject.AddComponent<Heart>();
+		RunTests.Place<HeartManager>("HeartManager").m_heartPrefab = heart;
 		FloorDifficultyDef[] floors = GameGlobals.Instance.SharedState.GameSetup.jobParams.Difficulty.Floors;
 		for (int i = 0; i < floors.Length; i++)
 		{
@@ -533,6 +540,28 @@ public class EnemyTests
 		Assert.Equal(25, globals.CashInHand);
 		Assert.True(room.SelectedPickupSpawn.collected);
 		Assert.Null(PlayerControls.Instance.Inventory.GetSlot(0));
+
+		// An enemy shot costs a life; the food the game pops in, touched and used, gives it back,
+		// and the use counts.
+		PlayerControls player = PlayerControls.Instance;
+		int lives = player.Lives;
+		Touch(hitbox, PlayTests.EnemyShot());
+		EngineLoop.RunFrame();
+		Assert.Equal(PlayerControls.PlayerState.PS_damaged, player.State);
+		RunUntil(() => player.State == PlayerControls.PlayerState.PS_incontrol);
+		Assert.Equal(lives - 1, player.Lives);
+		Pickup burger = PickupManager.Instance.SpawnPickup(PickupManager.Instance.GetRandomFood(), player.transform.position, true);
+		Assert.Equal(PickupID.Burger, burger.ID);
+		EngineLoop.RunFrame();
+		Touch(hitbox, burger.GetComponent<Collider2D>());
+		Assert.Same(burger, player.Inventory.GetSlot(0));
+		input.SetButton("UseItem1", true);
+		EngineLoop.RunFrame();
+		input.SetButton("UseItem1", false);
+		EngineLoop.RunFrame();
+		Assert.Equal(lives, player.Lives);
+		Assert.Null(player.Inventory.GetSlot(0));
+		Assert.Equal(1, StatManager.Instance.GetItemUsed(PickupID.Burger));
 		Assert.True(s_errors.Count == 0, string.Join("\n", s_errors.Distinct()));
 	}
 

@@ -261,7 +261,7 @@ public class PlayTests
 	}
 
 	// An enemy's shot: anything on the enemy projectile layer hurts the player it touches.
-	static Collider2D EnemyShot()
+	internal static Collider2D EnemyShot()
 	{
 		GameObject shot = new GameObject("EnemyShot");
 		shot.layer = 11;
