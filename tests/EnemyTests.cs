@@ -27,7 +27,7 @@ public class EnemyTests
 	}
 
 	// The HUD and managers the player's entrance and play call, beside what RunTests places.
-	static void PlacePlay()
+	internal static void PlacePlay()
 	{
 		s_prefabs = Inactive("Prefabs");
 		// The player as its prefab holds it, with its hitbox's collider and hit burst, made anew so it
@@ -285,7 +285,7 @@ public class EnemyTests
 	}
 
 	// Hands the collision message the engine would send to each script on the receiver.
-	static void Touch(Component receiver, Collider2D other)
+	internal static void Touch(Component receiver, Collider2D other)
 	{
 		foreach (MonoBehaviour script in receiver.GetComponents<MonoBehaviour>())
 		{
@@ -315,7 +315,7 @@ public class EnemyTests
 
 	// Holds the pad's aim on the target and the button down until done, the engine telling the
 	// target's shot collision of each shot that reaches it.
-	static void Hold(string button, Component target, Func<bool> done)
+	internal static void Hold(string button, Component target, Func<bool> done)
 	{
 		Player input = ReInput.players.GetPlayer(0);
 		Joystick pad = input.controllers.Joysticks.FirstOrDefault() ?? ReInput.ConnectJoystick("Pad");

@@ -75,7 +75,7 @@ namespace UnityEngine
             s_behaviours.RemoveAll(mb => mb.m_destroyed);
         }
 
-        // Destroys every object at once and puts time, scenes and settings back (for tests).
+        // Destroys every object at once and puts time, scenes, settings and input back (for tests).
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToArray())
@@ -95,6 +95,7 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.DeleteAll();
             Input.ResetInputAxes();
+            Rewired.ReInput.Reset();
             Random.InitState(0);
             I2.Loc.LocalizationManager.ClearTerms();
             QuitRequested = false;
