@@ -175,7 +175,6 @@ public class BossTests
 	[Fact]
 	public void TheBossIsIntroducedBeatenInBothFormsAndItsSoulEndsTheJobInTheResults()
 	{
-		ReInput.Reset();
 		Application.logMessageReceived -= OnLog;
 		Application.logMessageReceived += OnLog;
 		s_errors.Clear();

@@ -351,7 +351,6 @@ public class EnemyTests
 	// intros still to see.
 	static GameGlobals PlayJob(bool firstJob, bool pickups = false)
 	{
-		ReInput.Reset();
 		Application.logMessageReceived -= OnLog;
 		Application.logMessageReceived += OnLog;
 		s_errors.Clear();

@@ -65,7 +65,6 @@ public class FrontEndTests
 	static void Begin(params (int slot, Action<SaveData> edit)[] saves)
 	{
 		EngineLoop.Reset();
-		ReInput.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid()));
 		if (saves.Length > 0)
 		{
@@ -81,7 +80,6 @@ public class FrontEndTests
 				EngineLoop.RunFrame();
 			}
 			EngineLoop.Reset();
-			ReInput.Reset();
 		}
 		// The new run holds no save until a slot is picked.
 		SaveManager.Save = null;
@@ -494,7 +492,6 @@ public class FrontEndTests
 		End();
 
 		// In play: the second player's pad going leaves play on; the first player's pad going pauses.
-		ReInput.Reset();
 		GameGlobals globals = RunTests.StartJob(true);
 		HandInButtonSets();
 		// The rest of the pause menu, which its summary fills.
@@ -523,7 +520,6 @@ public class FrontEndTests
 	public void APadsNameChoosesItsPromptsAndTheSecondPlayersMouseKeepsTheLastPadsOnTheKeyboard()
 	{
 		EngineLoop.Reset();
-		ReInput.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid()));
 		HandInButtonSets();
 		SaveManager.CreateSaveManager();

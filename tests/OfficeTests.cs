@@ -55,7 +55,6 @@ public class OfficeTests
 	static void Begin()
 	{
 		EngineLoop.Reset();
-		Rewired.ReInput.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid()));
 		s_problems = new List<string>();
 		Application.logMessageReceived -= Collect;

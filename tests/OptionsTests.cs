@@ -11,7 +11,6 @@ public class OptionsTests
 	public void SecondPlayerControlsCycleThroughEveryValueAndBack()
 	{
 		EngineLoop.Reset();
-		ReInput.Reset();
 		var options = new GameObject("Options").AddComponent<Options>();
 		options._p2controls = new GameObject("P2").AddComponent<TextMeshProUGUI>();
 		// The panel is open with the options staged, as SwitchOn leaves them.

@@ -194,7 +194,6 @@ public class PlayTests
 	// what play calls, and plays on until the player has control.
 	static GameGlobals StartPlaying()
 	{
-		ReInput.Reset();
 		GameGlobals globals = RunTests.StartJob(true);
 		Application.logMessageReceived -= OnLog;
 		Application.logMessageReceived += OnLog;

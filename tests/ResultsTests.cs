@@ -68,7 +68,6 @@ public class ResultsTests
 	static GameManager Begin()
 	{
 		EngineLoop.Reset();
-		ReInput.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
 		CollectFromHere();
 		EnginePlayer.LoadFirstScene();
