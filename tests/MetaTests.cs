@@ -340,7 +340,7 @@ public class MetaTests
 		return Fill(panel.AddComponent<T>());
 	}
 
-	// The handbook scene, as the office loads it: the enemy data its listings read, and the book
+	// The handbook scene, as the office loads it: the enemy and pickup data it reads, and the book
 	// with one page holding one enemy's listing, its tab, the close-ups and the name entry.
 	static Handbook PlaceHandbook()
 	{
@@ -349,6 +349,8 @@ public class MetaTests
 		EnemyManager enemies = new GameObject("EnemyManager").AddComponent<EnemyManager>();
 		EnemyTypeData buzznessman = new EnemyTypeData { type = EnemyType.Buzznessman, prefabName = "Buzznessman" };
 		typeof(EnemyManager).GetField("typeData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemies, new[] { buzznessman });
+		// The item close-ups read the pickups' data.
+		new GameObject("PickupManager").AddComponent<PickupManager>();
 
 		Handbook book = Fill(Place<Handbook>("Handbook"));
 		book._leftButtons = new[] { Button("PageLeft", book._buttonBar) };
