@@ -56,7 +56,7 @@ public class AlwaysHaveSomethingSelected : MonoBehaviour
       if( _lastSelected != null )
       {
         //  .. that's still valid, restore it
-        if( _lastSelected.activeInHierarchy && _lastSelected.activeSelf && _lastSelectedSelectable.IsInteractable() )
+        if( _lastSelected.activeInHierarchy && _lastSelected.activeSelf && _lastSelectedSelectable != null && _lastSelectedSelectable.IsInteractable() )
         {
            EventSystem.current.SetSelectedGameObject( _lastSelected );
         }
