@@ -976,8 +976,9 @@ public class AudioManager : MonoBehaviour
     public void StopCutsceneDialogue(CutsceneElements actor)
     {
         // Each actor has a bus named after it; fading it to silence over half a second avoids a
-        // hard cut in the middle of a line.
-        MasterAudio.FadeBusToVolume(actor.ToString(), 0.0f, 0.5f);
+        // hard cut in the middle of a line. The bus is then stopped and its volume restored so
+        // the actor's later lines can be heard.
+        MasterAudio.FadeBusToVolume(actor.ToString(), 0.0f, 0.5f, null, true, true);
     }
 
     /// <summary>

@@ -72,7 +72,7 @@ namespace DarkTonic.MasterAudio
         {
         }
 
-        public static void FadeBusToVolume(string busName, float newVolume, float fadeTime)
+        public static void FadeBusToVolume(string busName, float newVolume, float fadeTime, System.Action completionCallback = null, bool willStopAfterFade = false, bool willResetVolumeAfterFade = false)
         {
         }
 
