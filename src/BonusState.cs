@@ -753,12 +753,11 @@ public class BonusState : MonoBehaviour
 	private void UpdateDamagePerShot(int Amount)
 	{
 		m_Data._offsetGunDamagePerShot += Amount;
-		// The damage offset never goes below 10, so damage per shot never drops below 10 × 110 /
-		// 100 = 11, which is above the starting value of 10. One Multi_Shot pick, -40, already
-		// hits this floor.
-		if (m_Data._offsetGunDamagePerShot < 10)
+		// The damage offset never goes below -90, so damage per shot never drops below 10 × 10 /
+		// 100 = 1, and penalty upgrades lower damage below the starting value of 10.
+		if (m_Data._offsetGunDamagePerShot < -90)
 		{
-			m_Data._offsetGunDamagePerShot = 10;
+			m_Data._offsetGunDamagePerShot = -90;
 		}
 		// Damage is always rebuilt from the base value and the total offset: after one
 		// Weapon_Damage_Up pick, 10 × 125 / 100 = 12.5.

@@ -186,7 +186,7 @@ public class PlayTests
 		GameGlobals.Instance.PlayerBonusTree = new GameObject("PlayerBonusTree").AddComponent<PlayerBonusTreeDef>();
 		GameGlobals.Instance.PlayerBonusTree.PlayerBonusTree = new[]
 		{
-			Perk(BonusID.Heart_Add, BonusCategory.Hector), Perk(BonusID.Weapon_Fire_Rate_Up, BonusCategory.Weapon), Perk(BonusID.Map_Traps, BonusCategory.Misc),
+			Perk(BonusID.Heart_Add, BonusCategory.Hector), Perk(BonusID.Multi_Shot, BonusCategory.Weapon), Perk(BonusID.Map_Traps, BonusCategory.Misc),
 		};
 	}
 
@@ -433,6 +433,16 @@ public class PlayTests
 		Assert.Equal(1, BonusState.Instance.GetBonusUseCount(globals.PlayerBonusTree.Bonus(2)));
 		Assert.Equal(0, BonusState.Instance.GetBonusUseCount(globals.PlayerBonusTree.Bonus(0)));
 		Assert.True(BonusState.Instance.m_Data.MapShowsTraps);
+
+		// The next promotion's middle perk, an extra shot, costs damage a shot.
+		globals.AddXP(shared.NextXPTarget, Color.white);
+		Press("Promote");
+		screen.StartSecondStageTransition();
+		screen.FirstStageAnimationFinished();
+		Press("UISubmit");
+		RunUntil(() => player.State == PlayerControls.PlayerState.PS_incontrol);
+		Assert.Equal(2, BonusState.Instance.m_Data.GunBulletsPerShot);
+		Assert.Equal(6f, BonusState.Instance.m_Data.GunDamagePerShot);
 		AssertCleanLog();
 	}
 
