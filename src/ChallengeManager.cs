@@ -272,8 +272,8 @@ public class ChallengeManager : MonoBehaviour
                         // No floors on these envs
                         if (environment == JobEnvironment.Park || environment == JobEnvironment.Restaurant)
                         {
-                            // environment keeps its rolled value here, so the duplicate check and
-                            // envRewardMult still read it.
+                            // environment keeps its rolled value here, but the duplicate check and
+                            // envRewardMult ignore it while inEnvironment is false.
                             inEnvironment = false;
                         }
                     }
@@ -286,12 +286,13 @@ public class ChallengeManager : MonoBehaviour
         //  This is duplicate: same as other challenge.
         for (int i = 0; i < m_challenges.Count; ++i)
         {
-            // A match needs the same type, same inEnvironment flag and same environment value.
+            // A match needs the same type, same inEnvironment flag and, for environment
+            // challenges, the same environment value.
             if (type == m_challenges[i].type)
             {
                 if (inEnvironment == m_challenges[i].inEnvironment)
                 {
-                    if (environment == m_challenges[i].environment)
+                    if (!inEnvironment || environment == m_challenges[i].environment)
                     {
                         return false;
                     }
