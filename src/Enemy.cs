@@ -2008,16 +2008,16 @@ public class Enemy : MonoBehaviour
 		{
 			Debug.LogWarning( "Something's trying to apply a ridiculous percentage damage to " + gameObject.name );
 		}
-		// Does nothing once health is at or below the floor. Otherwise health is set from
-		// StartHealth, not lowered from current health.
+		// Does nothing once health is at or below the floor. Otherwise health is lowered from
+		// current health, never below the StartHealth floor.
 		if( Health <= StartHealth * LowerCap )
 		{
 			return;
 		}
 
-		// Example: with 100 start health, a Damage of 0.3 and a LowerCap of 0.2, health becomes
-		// max(20, 70) = 70.
-		Health = Mathf.Max( StartHealth * LowerCap, StartHealth * ( 1f - Damage ) );
+		// Example: with 100 start health at full health, a Damage of 0.3 and a LowerCap of 0.2,
+		// health becomes max(20, 70) = 70.
+		Health = Mathf.Max( StartHealth * LowerCap, Health * ( 1f - Damage ) );
 		healthRegenTimer = healthRegenPause;
 
 		AnimationController.HitImpact();

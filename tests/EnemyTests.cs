@@ -403,6 +403,11 @@ public class EnemyTests
 		Enemy charger = wave.Single(e => e.TypeData.type == EnemyType.Charger);
 		RunUntil(() => buzz.State == Enemy.EnemyState.ES_idle && charger.State == Enemy.EnemyState.ES_idle);
 
+		// A health bomb takes a share of the health left each time, down to its floor.
+		EnemyManager.Instance.DoPercentageDamage(0.3f, 0.2f, false);
+		EnemyManager.Instance.DoPercentageDamage(0.3f, 0.2f, false);
+		Assert.Equal(buzz.StartHealth * 0.49f, buzz.Health, 3);
+
 		// Shot until dazed, the Charger blows up when its daze ends: its cash, no XP.
 		Hold("FirePrimary", charger, () => charger.State == Enemy.EnemyState.ES_dazed);
 		RunUntil(() => !charger);
