@@ -125,6 +125,7 @@ public class EnemyAnimationController : MonoBehaviour
 			m_hitImpactTimer -= Time.deltaTime;
 			if ( m_hitImpactTimer <= 0f )
 			{
+				m_meshRenderer.GetPropertyBlock(m_materialProperties);
 				m_materialProperties.SetColor("_ColorMix", m_oldColour);
 				m_meshRenderer.SetPropertyBlock(m_materialProperties);
 			}
@@ -240,6 +241,7 @@ public class EnemyAnimationController : MonoBehaviour
 		if ( m_meshRenderer.material.HasProperty("_ColorMix") )
 		{
 			m_oldColour = m_meshRenderer.material.GetColor("_ColorMix");
+			m_meshRenderer.GetPropertyBlock(m_materialProperties);
 			m_materialProperties.SetColor("_ColorMix", Color.white);
 			m_meshRenderer.SetPropertyBlock(m_materialProperties);
 		}
@@ -267,6 +269,10 @@ public class EnemyAnimationController : MonoBehaviour
 		{
 			MaterialPropertyBlock block = new MaterialPropertyBlock();
 			block.SetFloat("radius", 0f);
+			if ( _shouldOverrideColour )
+			{
+				block.SetColor("_Color", (_OverrideColour) );
+			}
 			m_meshRenderer.SetPropertyBlock(block);
 			
 			Fade(1.0f, 0.1f);

@@ -201,6 +201,15 @@ namespace UnityEngine
         {
             m_properties = new Dictionary<string, object>(properties.m_values);
         }
+
+        public void GetPropertyBlock(MaterialPropertyBlock dest)
+        {
+            dest.m_values.Clear();
+            foreach (KeyValuePair<string, object> pair in m_properties)
+            {
+                dest.m_values[pair.Key] = pair.Value;
+            }
+        }
     }
 
     public class SpriteRenderer : Renderer
