@@ -968,9 +968,9 @@ public class EnemyManager : MonoBehaviour
 			}
 			if (flag)
 			{
-				// The search is centred on the manager's own position, not on basePosition; the
-				// offset is then taken relative to basePosition.
-				if (NavMeshUtils2D.ClosestPositionOnNavMesh(base.transform.position, num, out var ClosestPoint))
+				// The search is centred on basePosition; the offset is then taken relative to
+				// basePosition.
+				if (NavMeshUtils2D.ClosestPositionOnNavMesh(basePosition, num, out var ClosestPoint))
 				{
 					zero = ClosestPoint - basePosition;
 				}
