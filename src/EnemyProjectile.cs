@@ -196,6 +196,10 @@ public class EnemyProjectile : MonoBehaviour
                                 SwitchOff();
                             };
                         }
+
+                        // With no death animation to wait for, switch off straight away.
+                        if (!IsMiniEnemy && !IsGrenade && !IsExplosive)
+                            SwitchOff();
                     }
 
                     break;
