@@ -115,6 +115,7 @@ public class Explosion : MonoBehaviour
 	{
 		if (_resetDamage)
 		{
+			m_damaged.Clear();
 			ProcessCollisions();
 			if (_scaleTime > 0f)
 			{
