@@ -393,9 +393,9 @@ public class Floor : MonoBehaviour
 		else
 		{
 			FloorRoomNumbersDef roomNumbers = building.JobParams.Difficulty.Floors[this.Index].RoomNumbers;
-			// The spread (Max - Min) is added to Max, not Min. With Min 6, Max 10 and a curve
-			// value of 0.5 this gives 2 + 10 = 12.
-			int num = Mathf.FloorToInt(roomNumbers.Distribution.Evaluate(rng.Float()) * (float)(roomNumbers.Max - roomNumbers.Min)) + roomNumbers.Max;
+			// The spread (Max - Min) is added to Min. With Min 6, Max 10 and a curve
+			// value of 0.5 this gives 2 + 6 = 8.
+			int num = Mathf.FloorToInt(roomNumbers.Distribution.Evaluate(rng.Float()) * (float)(roomNumbers.Max - roomNumbers.Min)) + roomNumbers.Min;
 			Debug.Log("Floor " + floorIndex + " roomCount: " + num);
 			int num2 = 0;
 			this.RoomsTotal = 1;

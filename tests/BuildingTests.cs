@@ -104,6 +104,11 @@ public class BuildingTests
 	// which starts play.
 	static Building Build(uint seed, JobType type, bool tutorial, params int[] hostagesPerFloor)
 	{
+		return Build(seed, type, tutorial, 8, 8, hostagesPerFloor);
+	}
+
+	static Building Build(uint seed, JobType type, bool tutorial, int minRooms, int maxRooms, int[] hostagesPerFloor)
+	{
 		EngineLoop.Reset();
 		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString()));
 		SaveManager.CreateSaveManager();
@@ -118,7 +123,7 @@ public class BuildingTests
 		AnimationCurve curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		difficulty.Floors = hostagesPerFloor.Select(hostages => new FloorDifficultyDef
 		{
-			RoomNumbers = new FloorRoomNumbersDef { Min = 8, Max = 8, Distribution = curve, ExtraDoorChance = tutorial ? 1f : 0.25f },
+			RoomNumbers = new FloorRoomNumbersDef { Min = minRooms, Max = maxRooms, Distribution = curve, ExtraDoorChance = tutorial ? 1f : 0.25f },
 			TrapRooms = new FloorTrapRoomsDef { Max = 50, Distribution = curve, MinWaves = 1, MaxWaves = 3, WaveDistribution = curve, MinDistanceFromEntrance = 1 },
 			Hostages = new FloorHostagesDef { Min = hostages, Max = hostages, Distribution = curve },
 			Items = new FloorItemsDef { Min = tutorial ? 2 : 0, Max = tutorial ? 2 : 0 },
@@ -205,6 +210,10 @@ public class BuildingTests
 
 		Assert.Equal(plan, Describe(Build(1234, JobType.Exterminate, false, 0, 0)));
 		Assert.NotEqual(plan, Describe(Build(99, JobType.Exterminate, false, 0, 0)));
+
+		// A floor's room count is drawn between its Min and Max.
+		Building spread = Build(1234, JobType.Exterminate, false, 2, 12, new[] { 0, 0 });
+		Assert.All(new[] { 0, 1 }, f => Assert.InRange(Rooms(FloorOf(spread, f)).Count, 2, 12));
 	}
 
 	[Fact]
