@@ -63,7 +63,8 @@ public class GameOverMessage : MonoBehaviour
         {
             // Every slot is hidden first so pieces from an earlier level never stay visible; a
             // slot stays hidden when the level has fewer pieces or a null sprite.
-            _foreground[i].gameObject.SetActive(false);
+            if (_foreground[i] != null)
+                _foreground[i].gameObject.SetActive(false);
 
             //Skip slots beyond the number of foreground pieces available
             if (i >= EnvironmentManager.Instance.EndGraphics.foregroundPieces.Length)
