@@ -21,7 +21,10 @@ public class Heart : MonoBehaviour
     {
         // Setup also switches the object off, so the heart stays hidden until an Animate method is
         // called.
-        Setup();
+        if (!mySprite)
+        {
+            Setup();
+        }
     }
 
     private void Update()
