@@ -30,7 +30,7 @@ public class Idle_Clawde : IdleBehaviour {
 		base.Start();
 		CreateNavAgentIfNeeded();
 		// Slots stay null when an object has no EnemyEnvironmentDamage, and the loops that call
-		// CauseDamage do not check for null.
+		// CauseDamage skip them.
 		envDamage = new EnemyEnvironmentDamage[environmentDamageCollision.Length];
 		for (int i = 0; i < environmentDamageCollision.Length; i++ ){
 			if ( environmentDamageCollision[i].GetComponent<EnemyEnvironmentDamage>() != null){
@@ -74,7 +74,7 @@ public class Idle_Clawde : IdleBehaviour {
 				case IdleState.IS_Attack_In:
 					TurnAgent(false);
 					for (int i = 0; i < envDamage.Length; i++ ){
-						envDamage[i].CauseDamage();
+						if (envDamage[i] != null) envDamage[i].CauseDamage();
 					}
 					_myEnemy.DoNotFire(true);
 					_myEnemy.CanKnockBack = false;
@@ -91,7 +91,7 @@ public class Idle_Clawde : IdleBehaviour {
 					// Attack_Out.
 					SetMeleeCollision();
 					for (int i = 0; i < envDamage.Length; i++ ){
-						envDamage[i].CauseDamage();
+						if (envDamage[i] != null) envDamage[i].CauseDamage();
 					}
 					_myEnemy.DoNotFire(true);
 					_myEnemy.CanBeInterruptedBySuck = false;
