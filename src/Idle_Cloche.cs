@@ -265,16 +265,24 @@ public class Idle_Cloche : IdleBehaviour
                 {
                     m_enemyMovement = EnemyMovement.Moving;
                     TurnAgent(true);
-                    SetSpeed(approachSpeed, approachAcceleration, _myEnemy._angrySpeedMultiplier);
+                    if (State == IdleState.IS_Retreat)
+                    {
+                        SetSpeed(fleeSpeed, fleeAcceleration, _myEnemy._angrySpeedMultiplier);
+                    }
+                    else
+                    {
+                        SetSpeed(approachSpeed, approachAcceleration, _myEnemy._angrySpeedMultiplier);
+                    }
                 }
                 break;
 
             case EnemyMovement.Moving: 
+                Vector2 moveTarget = State == IdleState.IS_Retreat ? m_randomPos : m_targetPos;
                 if (m_agent.isActiveAndEnabled && m_agent.isOnNavMesh)
                 {
-                    m_agent.destination = m_targetPos;
+                    m_agent.destination = moveTarget;
                 }
-                _myEnemy.MoveTargetPosition = m_targetPos;
+                _myEnemy.MoveTargetPosition = moveTarget;
 
 
                 // The gap between 70% and 86.7% lets an ongoing move finish; from 86.7% on, the
