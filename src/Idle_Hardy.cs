@@ -248,6 +248,7 @@ public class Idle_Hardy : IdleBehaviour
             {
                 Destroy(m_destroyedCracks[i].gameObject);
             }
+            m_destroyedCracks.Clear();
         }
     }
 
