@@ -69,6 +69,7 @@ public class Idle_Medic : IdleBehaviour
 
 	private System.Collections.Generic.List<GameObject> allObjectsInExplosion = new System.Collections.Generic.List<GameObject>();
 	private System.Collections.Generic.List<GameObject> allVFX = new System.Collections.Generic.List<GameObject>();
+	private System.Collections.Generic.List<GameObject> m_healedObjects = new System.Collections.Generic.List<GameObject>();
 	private Vector2 m_targetPos;
 	private Vector2 m_enemyDirection;
 	private Vector2 navMeshpoint;
@@ -208,8 +209,9 @@ public class Idle_Medic : IdleBehaviour
 					}
 					_myEnemyAnimationController.PlayAnim("Charge_Pre", false, true);
 					AudioManager.Instance.PlayGhostAttack(_myEnemy);
-					// Lets HealEnemies read the explosion hit list once during this attack.
+					// Lets HealEnemies read the explosion hit list during this attack.
 					m_FindAllEnemies = true;
+					m_healedObjects.Clear();
 					break;
 
 				case IdleState.IS_Attack:
@@ -480,10 +482,11 @@ public class Idle_Medic : IdleBehaviour
 
 			if (allObjectsInExplosion.Count > 0)
 			{
-				m_FindAllEnemies = false;
-
 				foreach (GameObject obj in allObjectsInExplosion)
 				{
+					if (m_healedObjects.Contains(obj))
+						continue;
+					m_healedObjects.Add(obj);
 					if (obj != null)
 					{				
 						// Layer 18 is treated as the enemy layer. The medic itself is skipped.
