@@ -80,9 +80,9 @@ public class JobMapZone : MonoBehaviour
             Debug.Log("Setting up zone " + _environment);
             _jobSelect = jobSelect;
 
-            // There is one flag per entry in _difficulties, so index i must stay below both this
-            // length and the hook count.
-            _generatedJobs = new bool[_difficulties.Length];
+            // There is one flag per entry in _difficulties, and at least one for the tutorial job,
+            // so index i must stay below both this length and the hook count.
+            _generatedJobs = new bool[Mathf.Max(1, _difficulties.Length)];
 
 
             if(_colouredImage)
@@ -318,9 +318,11 @@ public class JobMapZone : MonoBehaviour
             isTutorial = true;
         }
         
-        // This never makes more jobs than there are hooks, and always at least one, even when
-        // _difficulties is empty.
+        // This never makes more jobs than there are hooks, nor more than there are difficulties
+        // outside the tutorial. The tutorial job is still made when _difficulties is empty.
         totalJobsToMake = Mathf.Clamp(totalJobsToMake, 1, _hooks.Count);
+        if (!isTutorial)
+            totalJobsToMake = Mathf.Min(totalJobsToMake, _difficulties.Length);
 
         Debug.Log(" total jobs to make in " + _environment + " : " + totalJobsToMake);
 
@@ -337,7 +339,7 @@ public class JobMapZone : MonoBehaviour
             // already filled.
             uint seed = rng.RandomU32();
 
-            JobDifficultyDef difficulty = _difficulties[i];
+            JobDifficultyDef difficulty = isTutorial ? _tutorial : _difficulties[i];
 
             if(isTutorial)
             {
