@@ -79,9 +79,10 @@ public class LevelUpBonusItemSlot : MonoBehaviour, IPointerEnterHandler, ISelect
         // Restores normal parent fading, which PlayerSelected turns off.
         _canvasGroup.ignoreParentGroups = false;
 
-        // SwitchOff runs without updating _selected, so a slot that was selected stays flagged and
-        // a later Select(true) does nothing.
+        // SwitchOff does not update _selected, so the flag is cleared here so that a later
+        // Select(true) applies.
         SwitchOff();
+        _selected = false;
     }
     public void Select(bool val)
     {
