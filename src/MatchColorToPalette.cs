@@ -23,9 +23,9 @@ public class MatchColorToPalette : MonoBehaviour
 		SpriteRenderer[] spriteRenderers;
 		SpriteRenderer[] spriteRenderersArray = gameObject.GetComponentsInChildren<SpriteRenderer>();
 		Light[] lightsArray = gameObject.GetComponentsInChildren<Light>();
-		// Falls back to the first child light's colour when no sprite in the building is on the
-		// chosen layer.
-		Color tempColor = gameObject.GetComponentInChildren<Light>().color;
+		// Falls back to the first child light's colour (white if there is no light) when no sprite
+		// in the building is on the chosen layer.
+		Color tempColor = lightsArray.Length > 0 ? lightsArray[0].color : Color.white;
 		float newR = tempColor.r;
 		float newG = tempColor.g;
 		float newB = tempColor.b;
