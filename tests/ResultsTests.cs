@@ -473,7 +473,10 @@ public class ResultsTests
 		Assert.Equal(new[] { 0f, 1f }, pages.Select(page => page.alpha));
 		EngineLoop.Run(140);
 		Assert.True(Loaded(Scenes.Credits));
+		// Closing fades out over 2 s before the jobs are asked for.
 		EngineLoop.Run(15);
+		Assert.False(Loaded(Scenes.JobSelect));
+		EngineLoop.Run(120);
 		Assert.True(Loaded(Scenes.JobSelect));
 		Assert.False(Loaded(Scenes.Credits));
 		Assert.True(credits == null);

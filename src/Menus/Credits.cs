@@ -130,7 +130,6 @@ namespace Menus
                 LinkStandAlonePatch();
             }
 
-            GameManager.ChangeScene(Scenes.JobSelect);
             m_canvasGroup.DOFade(0f, 2f).OnComplete(LoadOffice);
         }
 
