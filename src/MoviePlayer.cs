@@ -19,8 +19,9 @@ public class MoviePlayer : MonoBehaviour {
         GetComponent<RawImage>().texture = movie as MovieTexture;
         m_audio = GetComponent<AudioSource>();
         m_audio.clip = movie.audioClip;
-        // The loop flag is copied onto the movie, but the audio source keeps its own loop setting.
+        // The loop flag is copied onto both the movie and the audio source.
         movie.loop = loop;
+        m_audio.loop = loop;
         movie.Play();
         m_audio.Play();
     }

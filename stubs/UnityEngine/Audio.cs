@@ -18,6 +18,8 @@ namespace UnityEngine
             set { m_clip = value; }
         }
 
+        public bool loop { get; set; }
+
         public bool isPlaying
         {
             get { return m_isPlaying; }
