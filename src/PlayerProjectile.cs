@@ -489,11 +489,11 @@ public class PlayerProjectile : MonoBehaviour
 
         Vector2 thisFramePos = transform.position;
 
-        // This adds squared steps, not the true distance, so the check below does not measure the
-        // straight path. Example: ten steps of 10 add 1000, while the path is 100.
-        _distanceTravelled += (thisFramePos - lastFramePos).sqrMagnitude;
+        // This adds the length of each step, so the check below measures the distance along the
+        // path. Example: ten steps of 10 add 100.
+        _distanceTravelled += (thisFramePos - lastFramePos).magnitude;
 
-        if (_distanceTravelled > _shotMagnitude*_shotMagnitude)
+        if (_distanceTravelled > _shotMagnitude)
         {
             Collided(null, null, true);
         }
