@@ -19,6 +19,7 @@ public class Radioactive : MonoBehaviour
     public Light m_light;
 
     private bool m_setupDone;
+    private bool m_stopped;
     [Header("Debug")]
     [SerializeField]
     private float m_currentTime;
@@ -37,8 +38,11 @@ public class Radioactive : MonoBehaviour
 
         m_currentTime += Time.deltaTime;
         // The duration is whole seconds, and time only advances while playing.
-        if (m_currentTime >= m_duration)
+        if (m_currentTime >= m_duration && !m_stopped)
+        {
+            m_stopped = true;
             Stop();
+        }
     }
 
     private void LateUpdate()
