@@ -108,6 +108,8 @@ public class RandomMessageHUD : MonoBehaviour
                 time = 0.0f;
             }
 
+            transform.DOKill();
+            m_canvasGroup.DOKill();
             m_canvasGroup.DOFade(0.0f, time);
         }
 	}
