@@ -22,6 +22,7 @@ public class ResultInvoiceRow : MonoBehaviour
     private int _myValue;
     private int _rowNumber;
     private bool _finished;
+    private bool _holderUpdated;
 
     // Start is called before the first frame update
     void Start()
@@ -56,6 +57,7 @@ public class ResultInvoiceRow : MonoBehaviour
 
     void UpdateInvoiceHolder()
     {
+        _holderUpdated = true;
         Menus.JobResults.Instance.UpdateInvoiceHolder(_rectTransform.anchoredPosition.y - _rectTransform.sizeDelta.y);
         
         if (_myValue > 0)
@@ -83,7 +85,10 @@ public class ResultInvoiceRow : MonoBehaviour
             // length.
             _background.sprite = _backgroundSprites[BackCounter];
             _name.color = _textColours[BackCounter];
-            _value.color = _textColours[BackCounter];
+            if (_value)
+            {
+                _value.color = _textColours[BackCounter];
+            }
         }
         
         _rowNumber = RowNumber;
@@ -102,12 +107,17 @@ public class ResultInvoiceRow : MonoBehaviour
         // The invoice holder is updated when the pop-in starts, and the total when it ends.
         transform.DOScale(Vector2.one, 0.5f).SetEase(Ease.OutBounce).OnStart(UpdateInvoiceHolder).OnComplete(UpdateTotal).SetDelay(delay);
         _finished = false;
+        _holderUpdated = false;
     }
 
     public void ShowImmediately()
     {
         transform.DOKill();
         _canvasGroup.DOKill();
+        if (!_holderUpdated)
+        {
+            UpdateInvoiceHolder();
+        }
         transform.localScale = Vector2.one;
         _canvasGroup.alpha = 1;
         UpdateTotal();
