@@ -45,7 +45,8 @@ public class ScrollBarTrackSelectedContents : MonoBehaviour
                     m_scrollIntendedPosition = m_scrollbar.value;
                 }
 
-                if (m_lastSelected != UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject)
+                if (m_lastSelected != UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject
+                    && UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject != null)
                 {
                     m_lastSelected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
                     m_itemPosition = Mathf.Abs(m_lastSelected.transform.localPosition.y);
