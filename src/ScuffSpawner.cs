@@ -29,8 +29,8 @@ public class ScuffSpawner : MonoBehaviour
 
     public void Spawn(Vector2 SpawnPos)
     {
-        // When the random roll is below SpawnChance, no scuff is spawned.
-        if (Random.value < SpawnChance)
+        // When the random roll is at or above SpawnChance, no scuff is spawned.
+        if (Random.value >= SpawnChance)
         {
             return;
         }
