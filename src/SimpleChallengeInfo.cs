@@ -97,7 +97,7 @@ public class SimpleChallengeInfo : MonoBehaviour
         if (On)
         {
             m_claimObject.SetActive(true);
-            m_remainingObject.SetActive(false);
+            if (m_remainingObject) m_remainingObject.SetActive(false);
         }
         else if (m_claimObject)
         {
