@@ -49,12 +49,20 @@ public class SimpleSpriteEffects : MonoBehaviour
             silhouetteMaterial.renderQueue = startMaterial.renderQueue;
             // This needs a parent transform, or Start throws.
             silhouetteMaterial.name += "_" + transform.parent.gameObject.name;
-            // HideAndDontSave keeps this material out of the scene, so it has to be destroyed by
-            // hand if it is destroyed.
+            // HideAndDontSave keeps this material out of the scene, so OnDestroy destroys it by
+            // hand.
             silhouetteMaterial.hideFlags = HideFlags.HideAndDontSave;
             silhouetteMaterial.SetColor("_FlashColor", _flashColour);
 
             mySprite.material = silhouetteMaterial;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (silhouetteMaterial)
+        {
+            Destroy(silhouetteMaterial);
         }
     }
 
