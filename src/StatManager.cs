@@ -501,8 +501,8 @@ public class StatManager : MonoBehaviour {
         // seconds: a 150-second job adds 2.5.
         UpdateStat(TOTAL_PLAY_TIME, JobCompleteTime / 60);
         ReplaceStatIf(LONGEST_SUCCESSFUL_JOB_TIME, JobCompleteTime, true);
-        // The first passed job creates the shortest-time stat with its own time; otherwise a
-        // stored 0 from an earlier read would never be beaten.
+        // A stored 0, left by a read before any job was passed, counts as no record, so the
+        // first passed job's time replaces it.
         ReplaceStatIf(SHORTEST_SUCCESSFUL_JOB_TIME, JobCompleteTime, false);
     }
     public void RegisterJobFailed(float JobCompleteTime)
@@ -754,9 +754,11 @@ public class StatManager : MonoBehaviour {
             m_stats.Add(Stat);
         }
         ChallengeManager.Instance.StatUpdated(Stat);
-        // Unlike SetStat, this does not check that the achievement manager exists, so it relies on
-        // it having been loaded.
-        AchievementManager.Instance.StatChange(Stat);
+        // Like SetStat, achievements are only notified once the achievement manager has loaded.
+        if (AchievementManager.Instance)
+        {
+            AchievementManager.Instance.StatChange(Stat);
+        }
         return Stat.value;
     }
     private void SetStat(string ID, float NewValue)
@@ -797,7 +799,7 @@ public class StatManager : MonoBehaviour {
             {
                 ShouldReplace = true;
             }
-            if (!Higher && Value < Stat.value)
+            if (!Higher && (Value < Stat.value || Stat.value == 0))
             {
                 ShouldReplace = true;
             }
@@ -819,7 +821,10 @@ public class StatManager : MonoBehaviour {
             Stat = new PlayStat(ID, Value);
             m_stats.Add(Stat);
             ChallengeManager.Instance.StatUpdated(Stat);
-            AchievementManager.Instance.StatChange(Stat);
+            if (AchievementManager.Instance)
+            {
+                AchievementManager.Instance.StatChange(Stat);
+            }
             return true;
         }
     }

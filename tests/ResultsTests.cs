@@ -247,6 +247,8 @@ public class ResultsTests
 			fake._defaultButton = new GameObject("BtnWin");
 			EngineLoop.RunFrame();
 			Assert.Same(fake._defaultButton, EventSystem.current.currentSelectedGameObject);
+			// The handbook's stats may read the fastest job before one is passed.
+			Assert.Equal(0f, StatManager.Instance.GetFastestSuccessfulJob());
 
 			(win ? (Action)fake.OnClickWin : fake.OnClickLose)();
 			EngineLoop.Run(3);
@@ -257,6 +259,7 @@ public class ResultsTests
 			Assert.Equal(results.Score, SaveManager.Save.SharedState.NewMoney);
 			Assert.Equal(win ? 1 : 0, StatManager.Instance.GetJobsPassed());
 			Assert.Equal(win ? 1 : 0, StatManager.Instance.GetJobsPassedEnvironment(JobEnvironment.Office));
+			Assert.Equal(win ? 60f : 0f, StatManager.Instance.GetFastestSuccessfulJob());
 			// Either way the made-up minute is played time.
 			Assert.Equal(1, StatManager.Instance.GetTotalPlayTime());
 			Assert.True(Loaded(Scenes.JobResults));
