@@ -78,6 +78,7 @@ public class SubtitlePlayer : MonoBehaviour
         m_playing = true;
         m_timer = 0;
         m_currentIndex = 0;
+        m_currentDisplayed = false;
         if (m_canvasGroup == null)
         {
             m_canvasGroup = GetComponent<CanvasGroup>();
