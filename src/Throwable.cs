@@ -277,7 +277,7 @@ public class Throwable : MonoBehaviour
 		if (Collider)
 		{
 			// assume the hit the X
-			if (Mathf.Abs(Coll.contacts[0].normal.x) > 0.1f)
+			if (Mathf.Abs(Coll.contacts[0].normal.x) > 0.1f && m_direction.x * Coll.contacts[0].normal.x < 0f)
 			{
 				// Multiplying by the negative absolute normal component both reverses the
 				// direction and scales it; the normalise below restores unit length.
@@ -285,7 +285,7 @@ public class Throwable : MonoBehaviour
 			}
 
 			// assume they hit the Y
-			if (Mathf.Abs(Coll.contacts[0].normal.y) > 0.1f)
+			if (Mathf.Abs(Coll.contacts[0].normal.y) > 0.1f && m_direction.y * Coll.contacts[0].normal.y < 0f)
 			{
 				m_direction.y *= -Mathf.Abs(Coll.contacts[0].normal.y);			// invert
 			}
