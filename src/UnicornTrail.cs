@@ -62,10 +62,10 @@ public class UnicornTrail : MonoBehaviour
 		}
 
 		m_currentTime += Time.deltaTime;													// update clock
-		// Nothing stops this branch after the first time it is reached, so Stop is called again
-		// every later frame, replaying the end SFX.
-		if (m_currentTime >= m_duration)													// if we at tagets
+		// m_ending makes sure this branch calls Stop only once, so the end SFX plays a single time.
+		if (!m_ending && m_currentTime >= m_duration)										// if we at tagets
 		{
+			m_ending = true;
 			Stop();																			// stop the trail
 		}
 	}
