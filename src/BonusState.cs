@@ -596,7 +596,7 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". SickPayMultiplier is now " + m_Data.SickPayMultiplier);
 				break;
 			case BonusID.Bouncy_Plasma:
-				m_Data.GunBouncyPlasma += _initialGunTimeBetweenShots;
+				m_Data.GunBouncyPlasma += 0.25f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". GunBouncyPlasma is now " + m_Data.GunBouncyPlasma);
 				break;
 			case BonusID.Key_Enemy:
@@ -606,7 +606,7 @@ public class BonusState : MonoBehaviour
 			case BonusID.Slime_Good:
 				m_Data.SlimeMoveScale += 0.3f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". SlimeMoveScale is now " + (m_Data.SlimeMoveScale * 100) + "%");
-				m_Data.IceMoveAddon += _initialGunEnergyDepleteSpeed;
+				m_Data.IceMoveAddon += 0.2f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". IceMoveAddon is now " + m_Data.IceMoveAddon);
 				break;
 			case BonusID.Smash_Everything:
@@ -628,7 +628,7 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". SpeedDemonMultiplier is now " + m_Data.SpeedDemonMultiplier);
 				break;
 			case BonusID.Sweet_Revenge:
-				m_Data.RevengeAmount += _initialGunEnergyDepleteSpeed;
+				m_Data.RevengeAmount += 0.2f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". RevengeAmount is now " + m_Data.RevengeAmount);
 				break;
 			case BonusID.Got_Your_Back:
@@ -649,7 +649,7 @@ public class BonusState : MonoBehaviour
 				UpdateDamagePerShot(-10);
 				break;
 			case BonusID.Lead_Pants:
-				m_Data.ExplosionAvoidChance += _initialGunTimeBetweenShots;
+				m_Data.ExplosionAvoidChance += 0.25f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". ExplosionAvoidChance is now " + m_Data.ExplosionAvoidChance);
 				break;
 			case BonusID.Cool_Sucker:
@@ -669,7 +669,7 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". Pension is now " + m_Data.Pension);
 				break;
 			case BonusID.Sluggish_Plasma:
-				m_Data.GunShotSpeedMultiplier = _initialGunTimeBetweenShots;
+				m_Data.GunShotSpeedMultiplier = 0.25f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". GunShotSpeedMultiplier is now " + m_Data.GunShotSpeedMultiplier);
 				m_Data.ScoreMultiplier += 1f;
 				break;
@@ -688,7 +688,7 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". EnemyShotSpeedMultiplier is now " + m_Data.EnemyShotSpeedMultiplier);
 				break;
 			case BonusID.Enemy_Explosion_Damage:
-				m_Data.EnemyExplosionDamageMultiplier += _initialVacuumEnergyDepleteSpeed;
+				m_Data.EnemyExplosionDamageMultiplier += 1.5f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". EnemyExplosionDamageMultiplier is now " + m_Data.EnemyExplosionDamageMultiplier);
 				break;
 			case BonusID.Overheat_Damage:
@@ -696,11 +696,11 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". OverheatDamageMultiplier is now " + m_Data.OverheatDamageMultiplier);
 				break;
 			case BonusID.Lucky:
-				m_Data.PlayerLuckModifier += _initialGunDamagePerShot;
+				m_Data.PlayerLuckModifier += 10f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". PlayerLuckModifier is now " + m_Data.PlayerLuckModifier);
 				break;
 			case BonusID.Penetration:
-				m_Data.GunPenetrationAmount += _initialGunTimeBetweenShots;
+				m_Data.GunPenetrationAmount += 0.25f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". GunPenetrationAmount is now " + m_Data.GunPenetrationAmount);
 				break;
 			case BonusID.Wide_Load:
@@ -712,7 +712,7 @@ public class BonusState : MonoBehaviour
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". AlwaysXPMultiplier is now " + m_Data.AlwaysXPMultiplier);
 				break;
 			case BonusID.Clear_Smoke:
-				m_Data.SmokeTimeMultiplier = _initialGunTimeBetweenShots;
+				m_Data.SmokeTimeMultiplier = 0.25f;
 				Debug.Log("[BonusState.DoBonusEffects] Used \"" + id + "\". SmokeTimeMultiplier is now " + m_Data.SmokeTimeMultiplier);
 				break;
 			case BonusID.Super_Vacuum:
