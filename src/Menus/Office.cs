@@ -99,10 +99,10 @@ namespace Menus
 			}
 			// The search starts one step past the current option, so invalid items are skipped. A
 			// result of -1 means nothing valid lies that way, and the selection stays put.
-			int num = this.FindNextMenuItemInDirection(this.m_currentOption + Direction, Direction);
-			if (num != this.m_currentOption && num != -1)
+			int nextOption = this.FindNextMenuItemInDirection(this.m_currentOption + Direction, Direction);
+			if (nextOption != this.m_currentOption && nextOption != -1)
 			{
-				this.m_currentOption = num;
+				this.m_currentOption = nextOption;
 				this.SelectMenuOption(false);
 			}
 		}
@@ -181,12 +181,12 @@ namespace Menus
 			}
 			// An ID with no matching item falls back to index 0 with a warning, so this may select
 			// the first item instead.
-			int num = this.FindIndexForOption((OfficeMenuItemID)iD);
-			if (!this.m_menuItems[num].IsValid)
+			int optionIndex = this.FindIndexForOption((OfficeMenuItemID)iD);
+			if (!this.m_menuItems[optionIndex].IsValid)
 			{
 				return;
 			}
-			this.m_currentOption = num;
+			this.m_currentOption = optionIndex;
 			this.SelectMenuOption(false);
 			this.Button_Select();
 		}
@@ -389,19 +389,19 @@ namespace Menus
 			// same fraction of its own half-width, for parallax. For example, with x = 200 and a
 			// background 1000 wide, the fraction is 0.4; on a foreground 600 wide, that moves it
 			// to -120.
-			float num = this.m_menuItems[this.m_currentOption].transform.localPosition.x;
+			float itemX = this.m_menuItems[this.m_currentOption].transform.localPosition.x;
 			// Any running tween is killed first, so rapid changes don't leave competing moves. A
 			// duration of 0 snaps into place for immediate selection.
 			this.m_background.DOKill(false);
-			this.m_background.DOLocalMoveX(-num, Immediate ? 0f : 0.5f, false);
-			float num2 = num / (this.m_background.rect.width * 0.5f);
-			num2 = -0.5f * this.m_foreground.rect.width * num2;
+			this.m_background.DOLocalMoveX(-itemX, Immediate ? 0f : 0.5f, false);
+			float foregroundX = itemX / (this.m_background.rect.width * 0.5f);
+			foregroundX = -0.5f * this.m_foreground.rect.width * foregroundX;
 			this.m_foreground.DOKill(false);
-			this.m_foreground.DOLocalMoveX(num2, Immediate ? 0f : 0.5f, false);
+			this.m_foreground.DOLocalMoveX(foregroundX, Immediate ? 0f : 0.5f, false);
 			// The side arrows are shown only when a valid item exists in that direction, and each
 			// is labelled with that item's key.
-			int num3 = this.FindNextMenuItemInDirection(this.m_currentOption - 1, -1);
-			if (num3 == -1)
+			int neighbourIndex = this.FindNextMenuItemInDirection(this.m_currentOption - 1, -1);
+			if (neighbourIndex == -1)
 			{
 				this.m_leftButton.Visible(false, Immediate);
 				this.m_leftButton.SetInteractive(false);
@@ -418,39 +418,39 @@ namespace Menus
 				this.m_leftButton.gameObject.SetActive(true);
 				this.m_leftButton.Visible(true, Immediate);
 				this.m_leftButton.SetInteractive(true);
-				this.m_leftButton.m_localisationString = "UI_OFFICE_MENU_" + this.m_menuItems[num3].ItemID.ToString().ToUpper();
+				this.m_leftButton.m_localisationString = "UI_OFFICE_MENU_" + this.m_menuItems[neighbourIndex].ItemID.ToString().ToUpper();
 				this.m_leftButton.SetUpLocalisation();
-				foreach (ControlContextButton controlContextButton2 in this.m_extraLeftButtons)
+				foreach (ControlContextButton controlContextButton in this.m_extraLeftButtons)
 				{
-					controlContextButton2.gameObject.SetActive(true);
-					controlContextButton2.Visible(true, Immediate);
-					controlContextButton2.SetInteractive(true);
+					controlContextButton.gameObject.SetActive(true);
+					controlContextButton.Visible(true, Immediate);
+					controlContextButton.SetInteractive(true);
 				}
 			}
-			num3 = this.FindNextMenuItemInDirection(this.m_currentOption + 1, 1);
-			if (num3 == -1)
+			neighbourIndex = this.FindNextMenuItemInDirection(this.m_currentOption + 1, 1);
+			if (neighbourIndex == -1)
 			{
 				this.m_rightButton.Visible(false, Immediate);
 				this.m_rightButton.SetInteractive(false);
 				this.m_rightButton.gameObject.SetActive(false);
-				foreach (ControlContextButton controlContextButton3 in this.m_extraRightButtons)
+				foreach (ControlContextButton controlContextButton in this.m_extraRightButtons)
 				{
-					controlContextButton3.Visible(false, Immediate);
-					controlContextButton3.SetInteractive(false);
-					controlContextButton3.gameObject.SetActive(false);
+					controlContextButton.Visible(false, Immediate);
+					controlContextButton.SetInteractive(false);
+					controlContextButton.gameObject.SetActive(false);
 				}
 				return;
 			}
 			this.m_rightButton.gameObject.SetActive(true);
 			this.m_rightButton.Visible(true, Immediate);
 			this.m_rightButton.SetInteractive(true);
-			this.m_rightButton.m_localisationString = "UI_OFFICE_MENU_" + this.m_menuItems[num3].ItemID.ToString().ToUpper();
+			this.m_rightButton.m_localisationString = "UI_OFFICE_MENU_" + this.m_menuItems[neighbourIndex].ItemID.ToString().ToUpper();
 			this.m_rightButton.SetUpLocalisation();
-			foreach (ControlContextButton controlContextButton4 in this.m_extraRightButtons)
+			foreach (ControlContextButton controlContextButton in this.m_extraRightButtons)
 			{
-				controlContextButton4.gameObject.SetActive(true);
-				controlContextButton4.Visible(true, Immediate);
-				controlContextButton4.SetInteractive(true);
+				controlContextButton.gameObject.SetActive(true);
+				controlContextButton.Visible(true, Immediate);
+				controlContextButton.SetInteractive(true);
 			}
 		}
 
@@ -493,26 +493,26 @@ namespace Menus
 			// Keys 2 to 5 flag map zones 1 to that number as wanting to unlock; zone 0 is never
 			// touched here. The zone array must therefore hold at least as many zones as the
 			// highest key requests.
-			int num = -1;
+			int highestZone = -1;
 			if (Input.GetKeyDown(KeyCode.Alpha2))
 			{
-				num = 1;
+				highestZone = 1;
 			}
 			if (Input.GetKeyDown(KeyCode.Alpha3))
 			{
-				num = 2;
+				highestZone = 2;
 			}
 			if (Input.GetKeyDown(KeyCode.Alpha4))
 			{
-				num = 3;
+				highestZone = 3;
 			}
 			if (Input.GetKeyDown(KeyCode.Alpha5))
 			{
-				num = 4;
+				highestZone = 4;
 			}
-			if (num > 0)
+			if (highestZone > 0)
 			{
-				for (int i = 1; i <= num; i++)
+				for (int i = 1; i <= highestZone; i++)
 				{
 					this.m_jobSelectCode._mapZones[i].SetWantsToUnlock();
 				}
