@@ -32,13 +32,13 @@ public class ParallaxHolder : MonoBehaviour
 	{
 		if (this.PickOneLayers.Length > 0)
 		{
-			int num = UnityEngine.Random.Range(0, this.PickOneLayers.Length);
-			Debug.Log("Randomlayer = " + num);
+			int layerIndex = UnityEngine.Random.Range(0, this.PickOneLayers.Length);
+			Debug.Log("Randomlayer = " + layerIndex);
 			for (int i = 0; i < this.PickOneLayers.Length; i++)
 			{
 				this.PickOneLayers[i].gameObject.SetActive(false);
 			}
-			this.PickOneLayers[num].gameObject.SetActive(true);
+			this.PickOneLayers[layerIndex].gameObject.SetActive(true);
 		}
 	}
 
@@ -52,12 +52,12 @@ public class ParallaxHolder : MonoBehaviour
 	/// </summary>
 	public int GetRandomLayer(MersenneTwister rng, int min, int max)
 	{
-		int num = max + 1;
-		if (num == 0)
+		int upperBound = max + 1;
+		if (upperBound == 0)
 		{
-			num = this.RandomisedLayers.Length;
+			upperBound = this.RandomisedLayers.Length;
 		}
-		return rng.Range(Mathf.Max(min, 0), Mathf.Min(num, this.RandomisedLayers.Length));
+		return rng.Range(Mathf.Max(min, 0), Mathf.Min(upperBound, this.RandomisedLayers.Length));
 	}
 
 	/// <summary>
