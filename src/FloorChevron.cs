@@ -53,10 +53,10 @@ public class FloorChevron : MonoBehaviour
 
 	public void Place(Vector2 Location, Vector2 TargetLocation, float TimeUntilAttack = 1f)
 	{
-		float num = Vector2.Distance(Location, TargetLocation);
-		Debug.Log("distance: " + num);
+		float distance = Vector2.Distance(Location, TargetLocation);
+		Debug.Log("distance: " + distance);
 		// Targets 64 units or closer get no chevron at all, and earlier tweens keep running.
-		if (!(num > 64f))
+		if (!(distance > 64f))
 		{
 			return;
 		}
@@ -73,12 +73,12 @@ public class FloorChevron : MonoBehaviour
 		_spriteRenderer.size = new Vector2(64f, 32f);
 		// Length is floored to whole 32-unit tiles minus one, e.g. distance 200 gives 6 tiles
 		// minus one, so 160.
-		num = (int)(num / 32f) - 1;
-		num *= 32f;
+		distance = (int)(distance / 32f) - 1;
+		distance *= 32f;
 		DOTween.To(() => _spriteRenderer.size, delegate(Vector2 x)
 		{
 			_spriteRenderer.size = x;
-		}, new Vector2(64f, num), TimeUntilAttack * 0.5f).SetEase(Ease.Linear);
+		}, new Vector2(64f, distance), TimeUntilAttack * 0.5f).SetEase(Ease.Linear);
 		FadingOut = false;
 	}
 
