@@ -10,40 +10,40 @@ public class GradientOverlayPicker : MonoBehaviour
 	private void Start()
 	{
 		Sprite sprite = this.m_overlaySprites[0];
-		Vector2 one = Vector2.one;
-        int num = UnityEngine.Random.Range(0, 7);
-        if (num == 0)
+		Vector2 flip = Vector2.one;
+        int roll = UnityEngine.Random.Range(0, 7);
+        if (roll == 0)
 		{
 		}
-		else if (num < 3)
+		else if (roll < 3)
 		{
 			sprite = this.m_overlaySprites[1];
-			if (num == 2)
+			if (roll == 2)
 			{
-				one = new Vector2(-1f, 1f);
+				flip = new Vector2(-1f, 1f);
 			}
 		}
 		else
 		{
 			sprite = this.m_overlaySprites[2];
-			switch (num)
+			switch (roll)
 			{
 			case 3:
-				one = new Vector2(1f, 1f);
+				flip = new Vector2(1f, 1f);
 				break;
 			case 4:
-				one = new Vector2(-1f, 1f);
+				flip = new Vector2(-1f, 1f);
 				break;
 			case 5:
-				one = new Vector2(1f, -1f);
+				flip = new Vector2(1f, -1f);
 				break;
 			case 6:
-				one = new Vector2(-1f, -1f);
+				flip = new Vector2(-1f, -1f);
 				break;
 			}
 		}
 		// Flips by multiplying the existing scale, so signs already set in the prefab are kept.
-		base.transform.localScale = new Vector3(base.transform.localScale.x * one.x, base.transform.localScale.y * one.y, 1f);
+		base.transform.localScale = new Vector3(base.transform.localScale.x * flip.x, base.transform.localScale.y * flip.y, 1f);
 		base.GetComponent<SpriteRenderer>().sprite = sprite;
 	}
 
