@@ -148,10 +148,10 @@ public class NewMoney : MonoBehaviour {
 			// This needs at least two calendar comment slots, otherwise the loop never ends.
 			while(commentList.Count < 2 ) {
 				
-				int num = Random.Range( 0, m_calendarComments.Length );
+				int commentIndex = Random.Range( 0, m_calendarComments.Length );
 				
-				if( !commentList.Contains( num )) {
-					commentList.Add(num);
+				if( !commentList.Contains( commentIndex )) {
+					commentList.Add(commentIndex);
 				}
 			}
 

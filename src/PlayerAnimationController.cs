@@ -340,9 +340,9 @@ public class PlayerAnimationController : MonoBehaviour
     {
         string animToUse = ANIM_PROMOTED;
 
-        int num = UnityEngine.Random.Range(0, 2);
+        int celebrationIndex = UnityEngine.Random.Range(0, 2);
 
-        if (num == 1)
+        if (celebrationIndex == 1)
         {
             animToUse = ANIM_PROMOTED2;
         }
