@@ -48,13 +48,13 @@ public class MapHUD : MonoBehaviour
 	{
 		Setup();
 		
-		GameObject obj = Instantiate(roomPrefab, Vector3.zero, transform.rotation);
-		obj.transform.SetParent(mapRoot);
+		GameObject roomObject = Instantiate(roomPrefab, Vector3.zero, transform.rotation);
+		roomObject.transform.SetParent(mapRoot);
 		// Grid steps are 44 across and 38 up, with cell (2,2) at (width, height). For example,
 		// cell (3,2) lands at (width + 44, height).
-		obj.transform.localPosition = new Vector2((roomPosition.x - 2) * 44f + width, (roomPosition.y - 2) * 38f + height);
+		roomObject.transform.localPosition = new Vector2((roomPosition.x - 2) * 44f + width, (roomPosition.y - 2) * 38f + height);
 
-		MapHUDRoom room = obj.GetComponent<MapHUDRoom>();
+		MapHUDRoom room = roomObject.GetComponent<MapHUDRoom>();
 
 		return room;
 	}

@@ -395,20 +395,20 @@ namespace Menus
         }
 
         private void PushLine(string title, int cost, bool header = false){
-            ResultInvoiceRow obj;
+            ResultInvoiceRow row;
             if(header){
-                obj = Instantiate(_invoiceHeaderPrefab, Vector2.zero, transform.rotation);
+                row = Instantiate(_invoiceHeaderPrefab, Vector2.zero, transform.rotation);
                 _runningRowCounter += 2;
             } else {
-                obj = Instantiate(_invoiceRowPrefab, Vector2.zero, transform.rotation);
+                row = Instantiate(_invoiceRowPrefab, Vector2.zero, transform.rotation);
                 _runningRowCounter++;
             }
             if(cost > 0) {
                 LastPayingRow = _runningRowCounter;
             }
-            obj.Setup(title, cost, _rowBackgroundCount, _runningRowCounter);
-            obj.transform.SetParent(_invoiceHolder);
-            _lines.Add(obj);
+            row.Setup(title, cost, _rowBackgroundCount, _runningRowCounter);
+            row.transform.SetParent(_invoiceHolder);
+            _lines.Add(row);
             if(!header){
                 _rowBackgroundCount = 1-_rowBackgroundCount;
             }
