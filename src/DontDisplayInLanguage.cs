@@ -39,9 +39,9 @@ public class DontDisplayInLanguage : MonoBehaviour
             }
         }
 
-        foreach (var obj in m_objectsToTurnOff)
+        foreach (var objectToTurnOff in m_objectsToTurnOff)
         {
-            obj.SetActive(turnOn);
+            objectToTurnOff.SetActive(turnOn);
         }
     }
 

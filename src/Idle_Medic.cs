@@ -482,17 +482,17 @@ public class Idle_Medic : IdleBehaviour
 
 			if (allObjectsInExplosion.Count > 0)
 			{
-				foreach (GameObject obj in allObjectsInExplosion)
+				foreach (GameObject damagedObject in allObjectsInExplosion)
 				{
-					if (m_healedObjects.Contains(obj))
+					if (m_healedObjects.Contains(damagedObject))
 						continue;
-					m_healedObjects.Add(obj);
-					if (obj != null)
+					m_healedObjects.Add(damagedObject);
+					if (damagedObject != null)
 					{				
 						// Layer 18 is treated as the enemy layer. The medic itself is skipped.
-						if (obj.layer == 18 && obj != gameObject)//Enemies only && cannot heal self
+						if (damagedObject.layer == 18 && damagedObject != gameObject)//Enemies only && cannot heal self
 						{
-							Enemy enemy = obj.GetComponent<EnemyShotCollision>().Enemy;
+							Enemy enemy = damagedObject.GetComponent<EnemyShotCollision>().Enemy;
 
 							if (enemy != null)
 							{

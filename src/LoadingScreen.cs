@@ -212,9 +212,9 @@ public class LoadingScreen : Manager.GameSceneBase
 
     public void VanReachedMiddle()
     { 
-        foreach(LoadingParallaxObject obj in _parallaxObjects)
+        foreach(LoadingParallaxObject parallaxObject in _parallaxObjects)
         {
-            obj.TriggerNight(m_nightTransitionTime);
+            parallaxObject.TriggerNight(m_nightTransitionTime);
         }
 
         _skyAnimator.Play("Sky", -1, 0.0f);
