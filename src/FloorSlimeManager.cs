@@ -51,12 +51,12 @@ public class FloorSlimeManager : MonoBehaviour
 		// While the blocking timer runs, spawns are silently dropped.
 		if (!(m_blockingTimer > 0f))
 		{
-			GameObject gameObject = Object.Instantiate(SlimePrefab, SpawnPos, base.transform.rotation);
-			gameObject.transform.SetParent(base.transform);
-			FloorSlime component = gameObject.GetComponent<FloorSlime>();
+			GameObject slimeObject = Object.Instantiate(SlimePrefab, SpawnPos, base.transform.rotation);
+			slimeObject.transform.SetParent(base.transform);
+			FloorSlime newSlime = slimeObject.GetComponent<FloorSlime>();
 			if ((bool)enemy)
 			{
-				component.SetEnemy(enemy);
+				newSlime.SetEnemy(enemy);
 			}
 			if (m_slime == null)
 			{
@@ -69,7 +69,7 @@ public class FloorSlimeManager : MonoBehaviour
 				FloorSlime slime = m_slime[0];
 				RemoveSlime(slime);
 			}
-			m_slime.Add(component);
+			m_slime.Add(newSlime);
 		}
 	}
 

@@ -104,11 +104,11 @@ public class PlayerFeet : MonoBehaviour
 			{
 				return;
 			}
-			GroundHazard component = go.GetComponent<GroundHazard>();
-			if (component)
+			GroundHazard hazard = go.GetComponent<GroundHazard>();
+			if (hazard)
 			{
 				this.m_hitbox.TryPlayerEnvironmentDamage(go);
-				component.Collided(null);
+				hazard.Collided(null);
 			}
 		}
 	}
