@@ -119,17 +119,17 @@ public class Floor : MonoBehaviour
 		{
 			this._TargetRoomPosition = DirectionMethods.StepBack(door.InDirection, this._CurrentRoomPosition);
 		}
-		Room room = this.GetRoom(this._CurrentRoomPosition);
-		Room room2 = this.GetRoom(this._TargetRoomPosition);
+		Room currentRoom = this.GetRoom(this._CurrentRoomPosition);
+		Room targetRoom = this.GetRoom(this._TargetRoomPosition);
 		EnemyManager.Instance.OnLeaveRoom();
 		PlayerProjectileManager.Instance.StopAllProjectiles();
 		EnemyProjectileManager.Instance.StopAllProjectiles();
 		SpeechBubbleManager.Instance.ClearAll();
 		// The arrival door faces back the way the player came, so it is looked up with the
 		// opposite direction.
-		Door result = room2.FindDoorInDirection(DirectionMethods.Opposite(door.InDirection));
+		Door arrivalDoor = targetRoom.FindDoorInDirection(DirectionMethods.Opposite(door.InDirection));
 		CameraMover.Instance.GrabTransitionTexture();
-		room.TurnOff(Room.RoomTurnOff.Immediate);
+		currentRoom.TurnOff(Room.RoomTurnOff.Immediate);
 		EnemyManager.Instance.DeleteAllEnemies(false);
 		PlayerProjectileManager.Instance.DeleteAllProjectiles();
 		EnemyProjectileManager.Instance.DeleteAllProjectiles();
@@ -137,7 +137,7 @@ public class Floor : MonoBehaviour
 		PickupManager.Instance.DestroyAllPickups(false);
 		FloorSlimeManager.Instance.DeleteAllSlime();
 		ExplosionManager.Instance.DeleteAllExplosions();
-		return result;
+		return arrivalDoor;
 	}
 
 	/// <summary>
@@ -147,15 +147,15 @@ public class Floor : MonoBehaviour
 	public Elevator StartFloorTransition(Elevator elevator)
 	{
 		this._TargetRoomPosition = this.Building.StartingRoom;
-		Room room = this.GetRoom(this._CurrentRoomPosition);
-		Room room2 = this.GetRoom(this._TargetRoomPosition);
+		Room currentRoom = this.GetRoom(this._CurrentRoomPosition);
+		Room targetRoom = this.GetRoom(this._TargetRoomPosition);
 		EnemyManager.Instance.OnLeaveRoom();
 		PlayerProjectileManager.Instance.StopAllProjectiles();
 		EnemyProjectileManager.Instance.StopAllProjectiles();
 		SpeechBubbleManager.Instance.ClearAll();
-		room.TurnOff(Room.RoomTurnOff.Fade);
+		currentRoom.TurnOff(Room.RoomTurnOff.Fade);
 		ExplosionManager.Instance.DeleteAllExplosions();
-		return room2.FindElevatorInDirection(elevator.InDirection);
+		return targetRoom.FindElevatorInDirection(elevator.InDirection);
 	}
 
 	/// <summary>
@@ -194,8 +194,7 @@ public class Floor : MonoBehaviour
 	{
 		Debug.Log("[ActivateFloorExit] The floor exit is now available.");
 		IntVector2 startingRoom = this.Building.StartingRoom;
-		Room room = this.GetRoom(startingRoom);
-		room.ActivateExit();
+		this.GetRoom(startingRoom).ActivateExit();
         FloorClearedHUD.Instance.SwitchOn(this.Building.CurrentFloor.Index == this.Building.FloorObjects.Count - 1);
 	}
 
@@ -331,31 +330,31 @@ public class Floor : MonoBehaviour
 	/// </summary>
 	public Room GetRandomRoom()
 	{
-		int num = UnityEngine.Random.Range(0, _RoomGrid.Length);
-		bool flag = false;
-		int num2 = 0;
-		while (!flag && num2 < 50)
+		int gridIndex = UnityEngine.Random.Range(0, _RoomGrid.Length);
+		bool found = false;
+		int attempts = 0;
+		while (!found && attempts < 50)
 		{
-            num2++;
-            num = UnityEngine.Random.Range(0, _RoomGrid.Length);
-            if (_RoomGrid[num] != null)
+            attempts++;
+            gridIndex = UnityEngine.Random.Range(0, _RoomGrid.Length);
+            if (_RoomGrid[gridIndex] != null)
             {
-                if (_RoomGrid[num].IsStartRoom == true)
+                if (_RoomGrid[gridIndex].IsStartRoom == true)
                 {
                     continue;
                 }
-                else if (_RoomGrid[num].RoomIndex.Equals(CurrentRoom.RoomIndex) == true)
+                else if (_RoomGrid[gridIndex].RoomIndex.Equals(CurrentRoom.RoomIndex) == true)
                 {
                     continue;
                 }
             }
             else
                 continue;
-			flag = true;
+			found = true;
 		}
-		if (flag)
+		if (found)
 		{
-			return _RoomGrid[num];
+			return _RoomGrid[gridIndex];
 		}
 		return GetRoom(GameGlobals.Instance.Building.StartingRoom);
 	}
@@ -370,17 +369,17 @@ public class Floor : MonoBehaviour
 		this.Index = floorIndex;
 		this.IsTutorial = this.Building.IsTutorial;
 		// Parent object shared by every room's Generate; it starts inactive.
-		global::UnityEngine.GameObject gameObject = new global::UnityEngine.GameObject("Blanking Sheets");
-		gameObject.transform.SetParent(base.gameObject.transform);
-		gameObject.SetActive(false);
+		global::UnityEngine.GameObject blankingRoot = new global::UnityEngine.GameObject("Blanking Sheets");
+		blankingRoot.transform.SetParent(base.gameObject.transform);
+		blankingRoot.SetActive(false);
 		this.IsCleared = false;
 		PickupManager.Instance.ResetPickupsForFloor();
 		EnemyManager.Instance.ResetEnemiesForFloor();
 		EnvironmentManager.Instance.SetFloor(this.Index);
 		this._CurrentRoomPosition = startingRoom;
 		this._RoomGrid = new Room[25];
-		IntVector2 intVector = startingRoom;
-		this.MakeRoom(rng, intVector, true);
+		IntVector2 roomPos = startingRoom;
+		this.MakeRoom(rng, roomPos, true);
 		if (this.IsTutorial)
 		{
 			this.MakeRoom(rng, new IntVector2(2, 3), false);
@@ -395,19 +394,19 @@ public class Floor : MonoBehaviour
 			FloorRoomNumbersDef roomNumbers = building.JobParams.Difficulty.Floors[this.Index].RoomNumbers;
 			// The spread (Max - Min) is added to Min. With Min 6, Max 10 and a curve
 			// value of 0.5 this gives 2 + 6 = 8.
-			int num = Mathf.FloorToInt(roomNumbers.Distribution.Evaluate(rng.Float()) * (float)(roomNumbers.Max - roomNumbers.Min)) + roomNumbers.Min;
-			Debug.Log("Floor " + floorIndex + " roomCount: " + num);
-			int num2 = 0;
+			int roomCount = Mathf.FloorToInt(roomNumbers.Distribution.Evaluate(rng.Float()) * (roomNumbers.Max - roomNumbers.Min)) + roomNumbers.Min;
+			Debug.Log("Floor " + floorIndex + " roomCount: " + roomCount);
+			int attempts = 0;
 			this.RoomsTotal = 1;
 			// A random walk grows the floor. When a step fails, the walk restarts from the start
 			// room, and it gives up after 500 steps so an unreachable count cannot hang.
-			while (this.RoomsTotal < num && num2 < 500)
+			while (this.RoomsTotal < roomCount && attempts < 500)
 			{
-				if (!this.MakeRoomInRandomDirection(rng, ref intVector))
+				if (!this.MakeRoomInRandomDirection(rng, ref roomPos))
 				{
-					intVector = startingRoom;
+					roomPos = startingRoom;
 				}
-				num2++;
+				attempts++;
 			}
 		}
 		this._extraDoorList = new List<Floor.ExtraDoor>();
@@ -415,36 +414,36 @@ public class Floor : MonoBehaviour
 		Debug.Log("Extra door generation pass - " + this.Building.JobParams.Difficulty.Floors[this.Index].RoomNumbers.ExtraDoorChance + "%");
 		// Every adjacent pair of rooms not yet joined by a door is recorded once as a candidate
 		// extra door.
-		intVector.x = 0;
-		while (intVector.x < 5)
+		roomPos.x = 0;
+		while (roomPos.x < 5)
 		{
-			intVector.y = 0;
-			while (intVector.y < 5)
+			roomPos.y = 0;
+			while (roomPos.y < 5)
 			{
-				int index = Floor.ConvertXYToIndex(intVector);
+				int index = Floor.ConvertXYToIndex(roomPos);
 				if (this._RoomGrid[index] != null)
 				{
-					this.FindExtraDoorsInAllDirections(intVector);
+					this.FindExtraDoorsInAllDirections(roomPos);
 				}
-				intVector.y++;
+				roomPos.y++;
 			}
-			intVector.x++;
+			roomPos.x++;
 		}
 		this.MakeExtraDoors(rng);
-		int index2 = Floor.ConvertXYToIndex(startingRoom);
-		Room room = this._RoomGrid[index2];
+		int startRoomIndex = Floor.ConvertXYToIndex(startingRoom);
+		Room startRoom = this._RoomGrid[startRoomIndex];
 		// The exit is added only after the extra doors, because the start room's north side is
 		// kept free of grid doors for it.
-		room.AddExit(Direction.North, rng);
+		startRoom.AddExit(Direction.North, rng);
 		for (int j = 0; j < this._RoomGrid.Length; j++)
 		{
-			Room room2 = this._RoomGrid[j];
-			if (room2 != null)
+			Room room = this._RoomGrid[j];
+			if (room != null)
 			{
-				room2.Generate(rng, base.gameObject, gameObject);
+				room.Generate(rng, base.gameObject, blankingRoot);
 			}
 		}
-		this.CalculateRoomDistances(index2);
+		this.CalculateRoomDistances(startRoomIndex);
 		Debug.Log("RoomsTotal " + this.RoomsTotal);
 		// A floor with a single room is left uncleared, so clearing that room can still finish the
 		// floor.
@@ -453,14 +452,14 @@ public class Floor : MonoBehaviour
 		}
 		else
 		{
-			this._RoomGrid[index2].MarkCleared(true, false);
+			this._RoomGrid[startRoomIndex].MarkCleared(true, false);
 		}
 		for (int k = 0; k < this._RoomGrid.Length; k++)
 		{
-			Room room3 = this._RoomGrid[k];
-			if (room3 != null)
+			Room room = this._RoomGrid[k];
+			if (room != null)
 			{
-				room3.TurnOff(Room.RoomTurnOff.Immediate);
+				room.TurnOff(Room.RoomTurnOff.Immediate);
 			}
 		}
 		base.gameObject.SetActive(false);
@@ -474,12 +473,12 @@ public class Floor : MonoBehaviour
 	public void AddHostages(int hostageCount, MersenneTwister rng)
 	{
 		this.HostageTotal = 0;
-		int num = -1;
-		int num2 = 0;
-		List<Room> list = new List<Room>();
+		int deepestIndex = -1;
+		int deepestDistance = 0;
+		List<Room> candidateRooms = new List<Room>();
 		if (this.IsTutorial)
 		{
-			list.Add(this.GetRoom(2, 2));
+			candidateRooms.Add(this.GetRoom(2, 2));
 		}
 		else
 		{
@@ -488,48 +487,47 @@ public class Floor : MonoBehaviour
 				Room room = this._RoomGrid[i];
 				if (room != null && room.HasAnyHostageSpawns() && room.DistanceToEntrance >= 2)
 				{
-					list.Add(room);
-					if (room.DistanceToEntrance > num2)
+					candidateRooms.Add(room);
+					if (room.DistanceToEntrance > deepestDistance)
 					{
-						num2 = room.DistanceToEntrance;
-						num = list.Count - 1;
-						Debug.Log("------- Deepest room: " + num2 + " storing room " + num);
+						deepestDistance = room.DistanceToEntrance;
+						deepestIndex = candidateRooms.Count - 1;
+						Debug.Log("------- Deepest room: " + deepestDistance + " storing room " + deepestIndex);
 					}
 				}
 			}
 		}
-		while (this.HostageTotal < hostageCount && list.Count > 0)
+		while (this.HostageTotal < hostageCount && candidateRooms.Count > 0)
 		{
 			int index;
-			if (num != -1)
+			if (deepestIndex != -1)
 			{
-				index = num;
-				num = -1;
-				Debug.Log("------- Deepest room: " + num2 + " using room ");
+				index = deepestIndex;
+				deepestIndex = -1;
+				Debug.Log("------- Deepest room: " + deepestDistance + " using room ");
 			}
 			else
 			{
-				index = rng.Range(0, list.Count);
+				index = rng.Range(0, candidateRooms.Count);
 				Debug.Log("Picked random room: " + index);
 			}
-			Room room2 = list[index];
-			room2.AddHostage(rng);
+			candidateRooms[index].AddHostage(rng);
 			this.HostageTotal++;
-			list.RemoveAt(index);
+			candidateRooms.RemoveAt(index);
 		}
 		for (int j = 0; j < this._RoomGrid.Length; j++)
 		{
-			Room room3 = this._RoomGrid[j];
-			if (room3 != null && room3.WantHostage)
+			Room room = this._RoomGrid[j];
+			if (room != null && room.WantHostage)
 			{
 				Debug.Log(string.Concat(new object[]
 				{
 					" Hostage in room: ",
-					room3.RoomIndex.x,
+					room.RoomIndex.x,
 					"x",
-					room3.RoomIndex.y,
+					room.RoomIndex.y,
 					"  depth: ",
-					room3.DistanceToEntrance
+					room.DistanceToEntrance
 				}));
 			}
 		}
@@ -543,15 +541,15 @@ public class Floor : MonoBehaviour
 	{
 		this.TrapRoomTotal = 0;
 		FloorTrapRoomsDef trapRooms = this.Building.JobParams.Difficulty.Floors[this.Index].TrapRooms;
-		List<Room> list = new List<Room>();
-		int num = 0;
+		List<Room> candidateRooms = new List<Room>();
+		int roomCount = 0;
 		if (this.IsTutorial)
 		{
-			list.Add(this.GetRoom(2, 3));
-			list.Add(this.GetRoom(2, 2));
+			candidateRooms.Add(this.GetRoom(2, 3));
+			candidateRooms.Add(this.GetRoom(2, 2));
 			// For the tutorial the room count is fixed at 7, matching the rooms Generate builds
 			// for it.
-			num = 7;
+			roomCount = 7;
 		}
 		else
 		{
@@ -560,11 +558,11 @@ public class Floor : MonoBehaviour
 				Room room = this._RoomGrid[i];
 				if (room != null)
 				{
-					num++;
+					roomCount++;
 					if (room.WantHostage)
 					{
 						room.IsTrapRoom = true;
-						room.TrapWaves = Mathf.RoundToInt(trapRooms.WaveDistribution.Evaluate(room.DistanceToEntrancePercent) * (float)(trapRooms.MaxWaves - trapRooms.MinWaves)) + trapRooms.MinWaves;
+						room.TrapWaves = Mathf.RoundToInt(trapRooms.WaveDistribution.Evaluate(room.DistanceToEntrancePercent) * (trapRooms.MaxWaves - trapRooms.MinWaves)) + trapRooms.MinWaves;
 						Debug.Log(string.Concat(new object[]
 						{
 							"Room ",
@@ -580,51 +578,51 @@ public class Floor : MonoBehaviour
 					}
 					else if (room.DistanceToEntrance >= Mathf.Max(1, trapRooms.MinDistanceFromEntrance))
 					{
-						list.Add(room);
+						candidateRooms.Add(room);
 					}
 				}
 			}
 		}
-		int num2 = Mathf.RoundToInt(trapRooms.Distribution.Evaluate(rng.Float()) * (float)(trapRooms.Max - trapRooms.Min)) + trapRooms.Min;
+		int trapRoomPercent = Mathf.RoundToInt(trapRooms.Distribution.Evaluate(rng.Float()) * (trapRooms.Max - trapRooms.Min)) + trapRooms.Min;
 		// The trap count is a percentage of all rooms. 20% of 12 rooms rounds to 2, and hostage
 		// traps already count toward it.
-		int num3 = Mathf.RoundToInt((float)num * ((float)num2 / 100f));
+		int trapCount = Mathf.RoundToInt(roomCount * (trapRoomPercent / 100f));
 		Debug.Log(string.Concat(new object[]
 		{
 			"Floor ",
 			this.Index,
 			" trapRoomPercent: ",
-			num2,
+			trapRoomPercent,
 			" trapCount: ",
-			num3,
+			trapCount,
 			" (of ",
-			num,
+			roomCount,
 			" rooms) possible trap rooms: ",
-			list.Count + this.TrapRoomTotal
+			candidateRooms.Count + this.TrapRoomTotal
 		}));
-		while (this.TrapRoomTotal < num3 && list.Count > 0)
+		while (this.TrapRoomTotal < trapCount && candidateRooms.Count > 0)
 		{
-			int index = rng.Range(0, list.Count);
-			Room room2 = list[index];
-			room2.IsTrapRoom = true;
-			room2.TrapWaves = 1;
+			int index = rng.Range(0, candidateRooms.Count);
+			Room trapRoom = candidateRooms[index];
+			trapRoom.IsTrapRoom = true;
+			trapRoom.TrapWaves = 1;
 			Debug.Log(string.Concat(new object[]
 			{
 				"Room ",
-				room2.RoomIndex.x,
+				trapRoom.RoomIndex.x,
 				"x",
-				room2.RoomIndex.y,
+				trapRoom.RoomIndex.y,
 				" to entrance: ",
-				room2.DistanceToEntrancePercent,
+				trapRoom.DistanceToEntrancePercent,
 				"% min: ",
 				trapRooms.MinWaves,
 				" max: ",
 				trapRooms.MaxWaves,
 				" waves: ",
-				room2.TrapWaves
+				trapRoom.TrapWaves
 			}));
 			this.TrapRoomTotal++;
-			list.RemoveAt(index);
+			candidateRooms.RemoveAt(index);
 		}
 		Debug.Log("Generated " + this.TrapRoomTotal + " trap rooms.");
 	}
@@ -647,23 +645,23 @@ public class Floor : MonoBehaviour
     /// </summary>
     public void AddPickups(FloorItemsDef pickupDef, MersenneTwister rng)
 	{
-		int num = rng.RangeIncl(pickupDef.Min, pickupDef.Max);
-		int num2 = pickupDef.Special;
+		int pickupCount = rng.RangeIncl(pickupDef.Min, pickupDef.Max);
+		int specialCount = pickupDef.Special;
 		Debug.Log(string.Concat(new object[]
 		{
 			"Floor ",
 			this.Index,
 			" total pickups: ",
-			num,
+			pickupCount,
 			" special count: ",
-			num2
+			specialCount
 		}));
 		this.PickupTotal = 0;
-		List<Room> list = new List<Room>();
+		List<Room> candidateRooms = new List<Room>();
 		if (this.IsTutorial)
 		{
-			list.Add(this.GetRoom(1, 0));
-			list.Add(this.GetRoom(3, 1));
+			candidateRooms.Add(this.GetRoom(1, 0));
+			candidateRooms.Add(this.GetRoom(3, 1));
 		}
 		else
 		{
@@ -672,32 +670,30 @@ public class Floor : MonoBehaviour
 				Room room = this._RoomGrid[i];
 				if (room != null && room.HasAnyPickupSpawns() && room.DistanceToEntrance >= 1)
 				{
-					list.Add(room);
+					candidateRooms.Add(room);
 				}
 			}
-			list.Sort(new Comparison<Room>(Floor.CompareRoomsForRarePickups));
+			candidateRooms.Sort(new Comparison<Room>(Floor.CompareRoomsForRarePickups));
 			// After sorting ascending, the list is reversed so that dead ends and deeper rooms
 			// come first.
-			list.Reverse();
+			candidateRooms.Reverse();
 		}
-		if (num2 > 0)
+		if (specialCount > 0)
 		{
-			while (this.PickupTotal < num2 && list.Count > 0)
+			while (this.PickupTotal < specialCount && candidateRooms.Count > 0)
 			{
 				int index = 0;
-				Room room2 = list[index];
-				room2.AddPickup(true, rng);
+				candidateRooms[index].AddPickup(true, rng);
 				this.PickupTotal++;
-				list.RemoveAt(index);
+				candidateRooms.RemoveAt(index);
 			}
 		}
-		while (this.PickupTotal < num && list.Count > 0)
+		while (this.PickupTotal < pickupCount && candidateRooms.Count > 0)
 		{
-			int index2 = rng.Range(0, list.Count);
-			Room room3 = list[index2];
-			room3.AddPickup(false, rng);
+			int index = rng.Range(0, candidateRooms.Count);
+			candidateRooms[index].AddPickup(false, rng);
 			this.PickupTotal++;
-			list.RemoveAt(index2);
+			candidateRooms.RemoveAt(index);
 		}
 	}
 
@@ -712,28 +708,28 @@ public class Floor : MonoBehaviour
 			int index = Floor.ConvertXYToIndex(pos);
 			if (this._RoomGrid[index] == null)
 			{
-				int num = -1;
+				int variationIndex = -1;
 				if (startRoom)
 				{
-					num = EnvironmentManager.Instance.GetFixedEntranceVariation();
-					if (num > -1)
+					variationIndex = EnvironmentManager.Instance.GetFixedEntranceVariation();
+					if (variationIndex > -1)
 					{
-						Debug.Log("Forcing starting room environment " + num);
+						Debug.Log("Forcing starting room environment " + variationIndex);
 					}
 				}
-				if (num == -1)
+				if (variationIndex == -1)
 				{
-					num = EnvironmentManager.Instance.GetVariationIndex(rng);
+					variationIndex = EnvironmentManager.Instance.GetVariationIndex(rng);
 				}
 				if (this.IsTutorial)
 				{
-					num = 0;
+					variationIndex = 0;
 					if ((pos.x == 2 && pos.y == 2) || (pos.x == 1 && pos.y == 0) || (pos.x == 3 && pos.y == 1))
 					{
-						num = 1;
+						variationIndex = 1;
 					}
 				}
-				Room room = new Room(this, pos, num, startRoom);
+				Room room = new Room(this, pos, variationIndex, startRoom);
 				this._RoomGrid[index] = room;
 				this.RoomsTotal++;
 				return true;
@@ -761,19 +757,19 @@ public class Floor : MonoBehaviour
 		{
 			return false;
 		}
-		IntVector2 intVector = DirectionMethods.StepForward(direction, pos);
-		if (this.MakeRoom(rng, intVector, false))
+		IntVector2 nextPos = DirectionMethods.StepForward(direction, pos);
+		if (this.MakeRoom(rng, nextPos, false))
 		{
-			Room room2 = this.GetRoom(intVector);
+			Room nextRoom = this.GetRoom(nextPos);
 			// Lets the walk create the room but adds no door, so a south door is never linked into
 			// the start room.
-			if (room2.IsStartRoom && direction == Direction.South)
+			if (nextRoom.IsStartRoom && direction == Direction.South)
 			{
 				return false;
 			}
-			room2.RoomEdges.AddDoor(DirectionMethods.Opposite(direction), rng);
+			nextRoom.RoomEdges.AddDoor(DirectionMethods.Opposite(direction), rng);
 			room.RoomEdges.AddDoor(direction, rng);
-			pos = intVector;
+			pos = nextPos;
 			return true;
 		}
 		return false;
@@ -794,20 +790,20 @@ public class Floor : MonoBehaviour
 				if (!room.RoomEdges.HaveTestedDoorInDirection(direction))
 				{
 					room.RoomEdges.SetTestedDoorInDirection(direction);
-					IntVector2 intVector = DirectionMethods.StepForward(direction, roomPos);
-					if (Floor.IsValidPosition(intVector))
+					IntVector2 neighbourPos = DirectionMethods.StepForward(direction, roomPos);
+					if (Floor.IsValidPosition(neighbourPos))
 					{
-						Room room2 = this.GetRoom(intVector);
-						if (room2 != null)
+						Room neighbourRoom = this.GetRoom(neighbourPos);
+						if (neighbourRoom != null)
 						{
-							if (!room2.IsStartRoom || direction != Direction.South)
+							if (!neighbourRoom.IsStartRoom || direction != Direction.South)
 							{
-								if (!room2.RoomEdges.HaveTestedDoorInDirection(DirectionMethods.Opposite(direction)))
+								if (!neighbourRoom.RoomEdges.HaveTestedDoorInDirection(DirectionMethods.Opposite(direction)))
 								{
 									this.m_tempExtraDoor.startRoom = room;
 									this.m_tempExtraDoor.direction = direction;
 									this._extraDoorList.Add(this.m_tempExtraDoor);
-									room2.RoomEdges.SetTestedDoorInDirection(DirectionMethods.Opposite(direction));
+									neighbourRoom.RoomEdges.SetTestedDoorInDirection(DirectionMethods.Opposite(direction));
 								}
 							}
 						}
@@ -821,25 +817,25 @@ public class Floor : MonoBehaviour
 	{
 		// This rounds up, so any chance above 0 adds at least one door when candidates exist: 0.25
 		// of 5 candidates gives 2.
-		int num = Mathf.CeilToInt((float)this._extraDoorList.Count * this.Building.JobParams.Difficulty.Floors[this.Index].RoomNumbers.ExtraDoorChance);
+		int extraDoorCount = Mathf.CeilToInt(this._extraDoorList.Count * this.Building.JobParams.Difficulty.Floors[this.Index].RoomNumbers.ExtraDoorChance);
 		Debug.Log(string.Concat(new object[]
 		{
 			"Making extra doors: ",
-			num,
+			extraDoorCount,
 			" in total out of ",
 			this._extraDoorList.Count,
 			" possible (",
 			this.Building.JobParams.Difficulty.Floors[this.Index].RoomNumbers.ExtraDoorChance * 100f,
 			"%)"
 		}));
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < extraDoorCount; i++)
 		{
 			int index = rng.Range(0, this._extraDoorList.Count);
 			Direction direction = this._extraDoorList[index].direction;
 			Room startRoom = this._extraDoorList[index].startRoom;
 			startRoom.RoomEdges.AddDoor(direction, rng);
-			Room room = this.GetRoom(DirectionMethods.StepForward(direction, startRoom.RoomIndex));
-			room.RoomEdges.AddDoor(DirectionMethods.Opposite(direction), rng);
+			Room neighbourRoom = this.GetRoom(DirectionMethods.StepForward(direction, startRoom.RoomIndex));
+			neighbourRoom.RoomEdges.AddDoor(DirectionMethods.Opposite(direction), rng);
 			this._extraDoorList.RemoveAt(index);
 		}
 	}
@@ -851,13 +847,13 @@ public class Floor : MonoBehaviour
 	private void CalculateRoomDistances(int startingRoomIndex)
 	{
 		this._RoomGrid[startingRoomIndex].DistanceToEntrance = 0;
-		int num = 0;
-		bool flag = true;
-		int num2 = 0;
-		while (flag && num2 < 100)
+		int maxDistance = 0;
+		bool changed = true;
+		int passes = 0;
+		while (changed && passes < 100)
 		{
-			flag = false;
-			num = 0;
+			changed = false;
+			maxDistance = 0;
 			for (int i = 0; i < this._RoomGrid.Length; i++)
 			{
 				Room room = this._RoomGrid[i];
@@ -868,52 +864,52 @@ public class Floor : MonoBehaviour
 					{
 						// Door InDirection is stepped back to reach the room on the other side of
 						// that door.
-						int index2 = Floor.ConvertXYToIndex(DirectionMethods.StepBack(this._RoomGrid[index].Doors[j].InDirection, this._RoomGrid[index].RoomIndex));
-						if (this._RoomGrid[index2] != null)
+						int neighbourIndex = Floor.ConvertXYToIndex(DirectionMethods.StepBack(this._RoomGrid[index].Doors[j].InDirection, this._RoomGrid[index].RoomIndex));
+						if (this._RoomGrid[neighbourIndex] != null)
 						{
-							if (this._RoomGrid[index2].DistanceToEntrance + 1 < room.DistanceToEntrance)
+							if (this._RoomGrid[neighbourIndex].DistanceToEntrance + 1 < room.DistanceToEntrance)
 							{
-								room.DistanceToEntrance = this._RoomGrid[index2].DistanceToEntrance + 1;
-								flag = true;
+								room.DistanceToEntrance = this._RoomGrid[neighbourIndex].DistanceToEntrance + 1;
+								changed = true;
 							}
-							if (room.DistanceToEntrance > num)
+							if (room.DistanceToEntrance > maxDistance)
 							{
-								num = room.DistanceToEntrance;
+								maxDistance = room.DistanceToEntrance;
 							}
 						}
 					}
 				}
 			}
-			num2++;
+			passes++;
 		}
-		if (num2 > 99)
+		if (passes > 99)
 		{
 			Debug.LogWarning("Room iteration hit safety");
 		}
-		foreach (Room room2 in this._RoomGrid)
+		foreach (Room room in this._RoomGrid)
 		{
-			if (room2 != null)
+			if (room != null)
 			{
-				room2.SetFloorMaxDistance(num);
+				room.SetFloorMaxDistance(maxDistance);
 			}
 		}
 		for (int k = 4; k >= 0; k--)
 		{
-			string text = string.Empty;
+			string rowText = string.Empty;
 			for (int l = 0; l < 5; l++)
 			{
-				int index3 = Floor.ConvertXYToIndex(new IntVector2(l, k));
-				if (this._RoomGrid[index3] != null)
+				int cellIndex = Floor.ConvertXYToIndex(new IntVector2(l, k));
+				if (this._RoomGrid[cellIndex] != null)
 				{
-					text += this._RoomGrid[index3].DistanceToEntrance;
+					rowText += this._RoomGrid[cellIndex].DistanceToEntrance;
 				}
 				else
 				{
-					text += "-";
+					rowText += "-";
 				}
-				text += ", ";
+				rowText += ", ";
 			}
-			Debug.Log(text);
+			Debug.Log(rowText);
 		}
 		Debug.Log("~~~~~~~~~~~~~~~~~~~~~~~");
 	}
@@ -924,28 +920,28 @@ public class Floor : MonoBehaviour
 	/// </summary>
 	private IntVector2 GetRandomRoomPosToConnectWithDoor(Door door)
 	{
-		IntVector2 intVector = DirectionMethods.StepBack(door.InDirection, this._CurrentRoomPosition);
-		int num = 0;
+		IntVector2 fallbackPos = DirectionMethods.StepBack(door.InDirection, this._CurrentRoomPosition);
+		int attempts = 0;
 		Direction dir = DirectionMethods.Opposite(door.InDirection);
-		while (num < 50)
+		while (attempts < 50)
 		{
-			num++;
-			int num3 = UnityEngine.Random.Range(0, this._RoomGrid.Length);
-			if (this._RoomGrid[num3] != null)
+			attempts++;
+			int gridIndex = UnityEngine.Random.Range(0, this._RoomGrid.Length);
+			if (this._RoomGrid[gridIndex] != null)
 			{
-				foreach (Door door2 in this._RoomGrid[num3].Doors)
+				foreach (Door candidateDoor in this._RoomGrid[gridIndex].Doors)
 				{
-					if (door2.InDirection == dir)
+					if (candidateDoor.InDirection == dir)
 					{
-						if (!this._RoomGrid[num3].RoomIndex.Equals(this.CurrentRoom.RoomIndex))
+						if (!this._RoomGrid[gridIndex].RoomIndex.Equals(this.CurrentRoom.RoomIndex))
 						{
-							return this._RoomGrid[num3].RoomIndex;
+							return this._RoomGrid[gridIndex].RoomIndex;
 						}
 					}
 				}
 			}
 		}
-		return intVector;
+		return fallbackPos;
 	}
 
 	/// <summary>
