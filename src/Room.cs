@@ -1176,11 +1176,11 @@ public class Room
                 // indices come from [start, count) and not from [start, start + count). For the
                 // fixed range start is 0, so every fixed slot can be picked. For the random range
                 // start is the fixed count, so the span only reaches index count - 1.
-                int num1 = rng.Range(start, count);
-                int num2 = rng.Range(start, count);
-                EnemySpawn obj = list[num1];
-                list[num1] = list[num2];
-                list[num2] = obj;
+                int firstIndex = rng.Range(start, count);
+                int secondIndex = rng.Range(start, count);
+                EnemySpawn firstSpawn = list[firstIndex];
+                list[firstIndex] = list[secondIndex];
+                list[secondIndex] = firstSpawn;
             }
         }
     }
