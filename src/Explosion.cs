@@ -52,7 +52,7 @@ public class Explosion : MonoBehaviour
 	{
 		get
 		{
-			if ((bool)m_collider)
+			if (m_collider)
 			{
 				return m_collider.radius;
 			}
@@ -94,9 +94,9 @@ public class Explosion : MonoBehaviour
 		ProcessCollisions();
 		if (_scaleTime > 0f)
 		{
-			DOTween.To(() => m_collider.radius, delegate(float x)
+			DOTween.To(() => m_collider.radius, delegate(float radius)
 			{
-				m_collider.radius = x;
+				m_collider.radius = radius;
 			}, _endScale, _scaleTime).SetEase(Ease.Linear).OnComplete(Destroy);
 		}
 		else
@@ -119,9 +119,9 @@ public class Explosion : MonoBehaviour
 			ProcessCollisions();
 			if (_scaleTime > 0f)
 			{
-				DOTween.To(() => m_collider.radius, delegate(float x)
+				DOTween.To(() => m_collider.radius, delegate(float radius)
 				{
-					m_collider.radius = x;
+					m_collider.radius = radius;
 				}, _endScale, _scaleTime).SetEase(Ease.Linear).OnComplete(Destroy);
 			}
 			else
@@ -180,27 +180,27 @@ public class Explosion : MonoBehaviour
 		{
 			return;
 		}
-		Collider2D[] array = Physics2D.OverlapCircleAll(base.transform.position, _pushRadius);
-		for (int i = 0; i < array.Length; i++)
+		Collider2D[] colliders = Physics2D.OverlapCircleAll(base.transform.position, _pushRadius);
+		for (int i = 0; i < colliders.Length; i++)
 		{
 			// Layer 10 objects get pushed away from the centre along the normalized offset, so
 			// force is independent of distance.
-			if (array[i].gameObject.layer == 10)
+			if (colliders[i].gameObject.layer == 10)
 			{
-				DebrisBounce component = array[i].GetComponent<DebrisBounce>();
-				if ((bool)component)
+				DebrisBounce debris = colliders[i].GetComponent<DebrisBounce>();
+				if (debris)
 				{
-					component.ForcePush((Vector2)(component.transform.position - base.transform.position).normalized * _pushForce);
+					debris.ForcePush((Vector2)(debris.transform.position - base.transform.position).normalized * _pushForce);
 				}
 			}
-			if (_pushAffectsEnemies && array[i].gameObject.layer == 18)
+			if (_pushAffectsEnemies && colliders[i].gameObject.layer == 18)
 			{
 				// Layer 18 colliders are expected to carry EnemyShotCollision; GetComponent
 				// returning null here would throw.
-				Enemy component2 = array[i].GetComponent<EnemyShotCollision>().Enemy;
-				if ((bool)component2)
+				Enemy enemy = colliders[i].GetComponent<EnemyShotCollision>().Enemy;
+				if (enemy)
 				{
-					component2.KnockbackFromPoint(base.transform.position, _pushRadius, _enemyPushDistance, 0f, false, false);
+					enemy.KnockbackFromPoint(base.transform.position, _pushRadius, _enemyPushDistance, 0f, false, false);
 				}
 			}
 		}
