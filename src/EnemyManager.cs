@@ -171,7 +171,7 @@ public class EnemyManager : MonoBehaviour
 	{
 		// A second manager created on scene load destroys itself at once so that Instance stays
 		// the persistent one.
-		if ((bool)Instance && Instance != this)
+		if (Instance && Instance != this)
 		{
 			Object.DestroyImmediate(base.gameObject);
 			return;
@@ -188,12 +188,12 @@ public class EnemyManager : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = false;
+		bool isPlaying = false;
 		if (GameGlobals.Instance != null && GameGlobals.Instance.IsPlaying())
 		{
-			flag = true;
+			isPlaying = true;
 		}
-		if (flag)
+		if (isPlaying)
 		{
 			SpawnTimer += Time.deltaTime;
 			// A key enemy is re-picked whenever the old one is destroyed, and does nothing while
@@ -222,7 +222,7 @@ public class EnemyManager : MonoBehaviour
 				}
 			}
 		}
-		UpdateShout(flag);
+		UpdateShout(isPlaying);
 		if (AWUtils.Cheats)
 		{
 			if (_spawnEnemyNow != EnemyType.NONE)
@@ -280,7 +280,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void SetEnemyNickname(EnemyType EnemyID, string Nickname)
 	{
-		EnemyNickname enemyNickname = SaveManager.Save.Nicknames.m_names.Find((EnemyNickname x) => x.id == EnemyID);
+		EnemyNickname enemyNickname = SaveManager.Save.Nicknames.m_names.Find((EnemyNickname entry) => entry.id == EnemyID);
 		if (enemyNickname != null && enemyNickname.id == EnemyID)
 		{
 			enemyNickname.nickname = Nickname;
@@ -375,19 +375,19 @@ public class EnemyManager : MonoBehaviour
 			// Only a warning; a shorter position array still throws inside the loop below.
 			Debug.LogWarning("SpawnExtraEnemy - enemy list & position list do not match lengths, you're about to get index array asserts " + enemyType.Length + ", " + position.Length);
 		}
-		float num = 0f;
+		float spawnDelay = 0f;
 		for (int i = 0; i < enemyType.Length; i++)
 		{
 			EnemyTypeData enemyTypeData = GetEnemyTypeData(enemyType[i]);
 			Vector2 basePosition = position[i];
 			// Extra enemies pass a null spawn point, so SpawnEnemy counts each as a bonus enemy,
 			// and they use the room's top base difficulty.
-			Enemy enemy = SpawnEnemy(enemyTypeData, basePosition, null, (int)currentRoom.EnemyDifficulty.Base.Max, true, num);
+			Enemy enemy = SpawnEnemy(enemyTypeData, basePosition, null, (int)currentRoom.EnemyDifficulty.Base.Max, true, spawnDelay);
 			if (noSpawnWarn)
 			{
 				enemy.SpawnRightNow();
 			}
-			num += timeOffset;
+			spawnDelay += timeOffset;
 		}
 		if (forceTrapRoom && !currentRoom.IsBossFight)
 		{
@@ -404,8 +404,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void DoSmartBomb(float damage)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		foreach (Enemy enemy in componentsInChildren)
+		foreach (Enemy enemy in GetComponentsInChildren<Enemy>())
 		{
 			enemy.OnSmartBomb(damage);
 		}
@@ -413,8 +412,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void DoPercentageDamage(float Damage, float LowerCap, bool CanInstaKill)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		foreach (Enemy enemy in componentsInChildren)
+		foreach (Enemy enemy in GetComponentsInChildren<Enemy>())
 		{
 			enemy.DoPercentageDamage(Damage, LowerCap, CanInstaKill);
 		}
@@ -422,8 +420,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void KnockbackFromPoint(Vector2 OriginPoint, float Radius, float KnockbackDistance, float Damage, bool DamageIsPercentage, bool InstaKill)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		foreach (Enemy enemy in componentsInChildren)
+		foreach (Enemy enemy in GetComponentsInChildren<Enemy>())
 		{
 			enemy.KnockbackFromPoint(OriginPoint, Radius, KnockbackDistance, Damage, DamageIsPercentage, InstaKill);
 		}
@@ -431,8 +428,7 @@ public class EnemyManager : MonoBehaviour
 
 	public void SlowAllEnemies(float Timer)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		foreach (Enemy enemy in componentsInChildren)
+		foreach (Enemy enemy in GetComponentsInChildren<Enemy>())
 		{
 			enemy.SetSlowed(true, Timer, true);
 		}
@@ -463,32 +459,32 @@ public class EnemyManager : MonoBehaviour
 	public void ForceCurrentTargetCheck()
 	{
 		Debug.Log(" AggroOverride: " + AggroOverride);
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Enemy[] enemies = GetComponentsInChildren<Enemy>();
+		for (int i = 0; i < enemies.Length; i++)
 		{
-			componentsInChildren[i].UpdateCurrentTarget();
+			enemies[i].UpdateCurrentTarget();
 		}
 	}
 
 	public Enemy GetClosestEnemyTo(Vector2 position, bool mustBeInActiveState)
 	{
 		Enemy result = null;
-		float num = 100000000f;
-		float num2 = num;
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		float closestDistance = 100000000f;
+		float distance = closestDistance;
+		Enemy[] enemies = GetComponentsInChildren<Enemy>();
+		for (int i = 0; i < enemies.Length; i++)
 		{
-			if (mustBeInActiveState && componentsInChildren[i].State != Enemy.EnemyState.ES_idle && componentsInChildren[i].State != Enemy.EnemyState.ES_knockback)
+			if (mustBeInActiveState && enemies[i].State != Enemy.EnemyState.ES_idle && enemies[i].State != Enemy.EnemyState.ES_knockback)
 			{
 				continue;
 			}
 			// Uses midPosition for the distance; 1e8 serves as the starting "no enemy yet"
 			// distance.
-			num2 = Vector2.Distance(componentsInChildren[i].midPosition.position, position);
-			if (num2 < num)
+			distance = Vector2.Distance(enemies[i].midPosition.position, position);
+			if (distance < closestDistance)
 			{
-				num = num2;
-				result = componentsInChildren[i];
+				closestDistance = distance;
+				result = enemies[i];
 			}
 		}
 		return result;
@@ -500,21 +496,21 @@ public class EnemyManager : MonoBehaviour
 
 	public void DeleteAllEnemies(bool forceBoss = false)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Enemy[] enemies = GetComponentsInChildren<Enemy>();
+		for (int i = 0; i < enemies.Length; i++)
 		{
 			// Bosses survive room resets unless forceBoss is set.
-			if (!componentsInChildren[i]._isABoss || forceBoss)
+			if (!enemies[i]._isABoss || forceBoss)
 			{
-				componentsInChildren[i].Delete();
+				enemies[i].Delete();
 			}
 		}
-		ExplodeOnDazed[] componentsInChildren2 = GetComponentsInChildren<ExplodeOnDazed>();
-		for (int i = 0; i < componentsInChildren2.Length; i++)
+		ExplodeOnDazed[] dazedExploders = GetComponentsInChildren<ExplodeOnDazed>();
+		for (int i = 0; i < dazedExploders.Length; i++)
 		{
-			Object.Destroy(componentsInChildren2[i].gameObject);
+			Object.Destroy(dazedExploders[i].gameObject);
 		}
-		if ((bool)BlockingSmoke.Instance)
+		if (BlockingSmoke.Instance)
 		{
 			BlockingSmoke.Instance.ClearSmokeys();
 		}
@@ -559,10 +555,10 @@ public class EnemyManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int waveCount = 0;
 		if (_currentRoom.TodaysEnemySpawns != null)
 		{
-			num = _currentRoom.TodaysEnemySpawns.Count;
+			waveCount = _currentRoom.TodaysEnemySpawns.Count;
 		}
 		// The count is read without the null guard above, so a room whose spawn list is null
 		// throws here.
@@ -596,8 +592,7 @@ public class EnemyManager : MonoBehaviour
 			EnemyProjectileManager.Instance.RoomCleared();
 			if (BonusState.Instance.m_Data.SmashEverythingEnabled)
 			{
-				BulletCollision[] componentsInChildren = GameGlobals.Instance.Building.CurrentFloor.transform.GetComponentsInChildren<BulletCollision>();
-				foreach (BulletCollision bulletCollision in componentsInChildren)
+				foreach (BulletCollision bulletCollision in GameGlobals.Instance.Building.CurrentFloor.transform.GetComponentsInChildren<BulletCollision>())
 				{
 					Vector2 dir = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 					bulletCollision.Damage(100, bulletCollision.transform.position, dir);
@@ -612,10 +607,10 @@ public class EnemyManager : MonoBehaviour
 
 	public void ChangeAllRenderLayers(bool On, EnemyAnimationController.LayerChange LayerChange = EnemyAnimationController.LayerChange.LC_Capture)
 	{
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Enemy[] enemies = GetComponentsInChildren<Enemy>();
+		for (int i = 0; i < enemies.Length; i++)
 		{
-			componentsInChildren[i].ChangeRenderLayer(On, LayerChange);
+			enemies[i].ChangeRenderLayer(On, LayerChange);
 		}
 	}
 
@@ -625,53 +620,53 @@ public class EnemyManager : MonoBehaviour
 		// Converts the incoming angle to the math convention with 0 along +x and counter-clockwise
 		// positive; the return value is turned back with the same formula. 0 becomes 90, and 90
 		// becomes 0.
-		float num = 0f - (AngleIn - 90f);
-		float num2 = num;
+		float baseAngle = 0f - (AngleIn - 90f);
+		float angleOut = baseAngle;
 		float CompAngle;
 		Vector2 CompVector;
-		float num3 = 9999f;
-		int num4 = 6;
+		float closestDistance = 9999f;
+		int maxState = 6;
 		if (PlayerControls.Instance.debugAutoAim > 0)
 		{
-			DebugAutoAim(StartPos, num2);
+			DebugAutoAim(StartPos, angleOut);
 		}
-		Vector2 normalized = new Vector2(Mathf.Cos(num2 * Mathf.PI / 180f), Mathf.Sin(num2 * Mathf.PI / 180f)).normalized;
-		Debug.DrawLine(StartPos, StartPos + normalized * 30f, Color.white);
+		Vector2 aimDirection = new Vector2(Mathf.Cos(angleOut * Mathf.PI / 180f), Mathf.Sin(angleOut * Mathf.PI / 180f)).normalized;
+		Debug.DrawLine(StartPos, StartPos + aimDirection * 30f, Color.white);
 		// The enemy already locked on is checked first with the widened locked-on tolerance and
 		// wins outright if still in range, which keeps the aim from jumping between targets.
 		if (CurrentAssistEnemy != null && (CurrentAssistEnemy.State == Enemy.EnemyState.ES_idle || CurrentAssistEnemy.State == Enemy.EnemyState.ES_dazed) && CurrentAssistEnemy.AimAssistable)
 		{
-			if (CheckPointForAimAssist(CurrentAssistEnemy.AimHerePoint.position, StartPos, normalized, true, out CompAngle, out CompVector))
+			if (CheckPointForAimAssist(CurrentAssistEnemy.AimHerePoint.position, StartPos, aimDirection, true, out CompAngle, out CompVector))
 			{
 				AWDebug.DrawDebugCross(CurrentAssistEnemy.AimHerePoint.position, Color.green);
-				num2 = num + CompAngle;
+				angleOut = baseAngle + CompAngle;
 				AssistEnemy = CurrentAssistEnemy;
 				Debug.DrawLine(StartPos, StartPos + CompVector * 50f, Color.yellow);
-				return (0f - num2) * 1f + 90f;
+				return (0f - angleOut) * 1f + 90f;
 			}
 		}
 		else
 		{
 			CurrentAssistEnemy = null;
 		}
-		Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Enemy[] enemies = GetComponentsInChildren<Enemy>();
+		for (int i = 0; i < enemies.Length; i++)
 		{
-			// num4 starts at 6 and is then lowered to the state of the current pick. Since only
+			// maxState starts at 6 and is then lowered to the state of the current pick. Since only
 			// the idle and dazed states get through, later candidates are limited to states no
 			// higher than the one already chosen.
-			if ((componentsInChildren[i].State != Enemy.EnemyState.ES_idle && componentsInChildren[i].State != Enemy.EnemyState.ES_dazed) || !componentsInChildren[i].AimAssistable || (int)componentsInChildren[i].State > num4)
+			if ((enemies[i].State != Enemy.EnemyState.ES_idle && enemies[i].State != Enemy.EnemyState.ES_dazed) || !enemies[i].AimAssistable || (int)enemies[i].State > maxState)
 			{
 				continue;
 			}
-			float num5 = Mathf.Abs(((Vector2)componentsInChildren[i].AimHerePoint.position - StartPos).magnitude);
-			if (num5 < num3 && CheckPointForAimAssist(componentsInChildren[i].AimHerePoint.position, StartPos, normalized, CurrentAssistEnemy == componentsInChildren[i], out CompAngle, out CompVector))
+			float distance = Mathf.Abs(((Vector2)enemies[i].AimHerePoint.position - StartPos).magnitude);
+			if (distance < closestDistance && CheckPointForAimAssist(enemies[i].AimHerePoint.position, StartPos, aimDirection, CurrentAssistEnemy == enemies[i], out CompAngle, out CompVector))
 			{
-				AWDebug.DrawDebugCross(componentsInChildren[i].AimHerePoint.position, Color.green);
-				num3 = num5;
-				num2 = num + CompAngle;
-				AssistEnemy = componentsInChildren[i];
-				num4 = (int)componentsInChildren[i].State;
+				AWDebug.DrawDebugCross(enemies[i].AimHerePoint.position, Color.green);
+				closestDistance = distance;
+				angleOut = baseAngle + CompAngle;
+				AssistEnemy = enemies[i];
+				maxState = (int)enemies[i].State;
 				Debug.DrawLine(StartPos, StartPos + CompVector * 50f, Color.yellow);
 			}
 		}
@@ -679,7 +674,7 @@ public class EnemyManager : MonoBehaviour
 		{
 			AssistEnemy.ShowHealthBar();
 		}
-		return (0f - num2) * 1f + 90f;
+		return (0f - angleOut) * 1f + 90f;
 	}
 
 	public void RegisterEnemyForPreLoading(EnemyType type)
@@ -732,19 +727,19 @@ public class EnemyManager : MonoBehaviour
 
 	public EnemyType GetRandomKilledEnemy()
 	{
-		List<EnemyType> list = new List<EnemyType>();
+		List<EnemyType> killedTypes = new List<EnemyType>();
 		for (int i = 0; i < typeData.Length; i++)
 		{
 			if (StatManager.Instance.GetEnemyKilled(typeData[i].GetTextID()) > 0 && typeData[i].type != EnemyType.Boss)
 			{
-				list.Add(typeData[i].type);
+				killedTypes.Add(typeData[i].type);
 			}
 		}
-		if (list.Count == 0)
+		if (killedTypes.Count == 0)
 		{
 			return EnemyType.NOT_FOUND;
 		}
-		return list[Random.Range(0, list.Count)];
+		return killedTypes[Random.Range(0, killedTypes.Count)];
 	}
 
 	public void PickNextKeyEnemy()
@@ -755,10 +750,10 @@ public class EnemyManager : MonoBehaviour
 		}
 		if (m_keyEnemy == null)
 		{
-			Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-			if (componentsInChildren.Length > 0)
+			Enemy[] enemies = GetComponentsInChildren<Enemy>();
+			if (enemies.Length > 0)
 			{
-				m_keyEnemy = componentsInChildren[Random.Range(0, componentsInChildren.Length)];
+				m_keyEnemy = enemies[Random.Range(0, enemies.Length)];
 				m_keyEnemy.SetKeyEnemy();
 			}
 		}
@@ -826,10 +821,10 @@ public class EnemyManager : MonoBehaviour
 
 	public void SwitchOffAllEnemyLights()
 	{
-		Light[] componentsInChildren = GetComponentsInChildren<Light>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Light[] lights = GetComponentsInChildren<Light>();
+		for (int i = 0; i < lights.Length; i++)
 		{
-			componentsInChildren[i].enabled = false;
+			lights[i].enabled = false;
 		}
 	}
 
@@ -900,9 +895,9 @@ public class EnemyManager : MonoBehaviour
 	{
 		CompAngle = 0f;
 		CompVector = Vector2.zero;
-		float num = Mathf.Abs((Point - StartPos).magnitude);
+		float distance = Mathf.Abs((Point - StartPos).magnitude);
 		// Anything beyond the last (largest) band distance is never assisted.
-		if (num > PlayerControls.Instance._autoAimData[PlayerControls.Instance._autoAimData.Length - 1].Distance)
+		if (distance > PlayerControls.Instance._autoAimData[PlayerControls.Instance._autoAimData.Length - 1].Distance)
 		{
 			return false;
 		}
@@ -910,22 +905,22 @@ public class EnemyManager : MonoBehaviour
 		// The sign of the 2D cross product makes the angle signed: positive when the target is
 		// counter-clockwise of the aim direction.
 		CompAngle = Vector2.Angle(BaseVector, CompVector) * Mathf.Sign(BaseVector.x * CompVector.y - BaseVector.y * CompVector.x);
-		float num2 = 0f;
+		float angleTolerance = 0f;
 		// Walks from the farthest band to the nearest so the last match wins, giving the tightest
 		// band that still contains the distance. This assumes _autoAimData is sorted by ascending
 		// Distance.
-		for (int num3 = PlayerControls.Instance._autoAimData.Length - 1; num3 >= 0; num3--)
+		for (int i = PlayerControls.Instance._autoAimData.Length - 1; i >= 0; i--)
 		{
-			if (num < PlayerControls.Instance._autoAimData[num3].Distance)
+			if (distance < PlayerControls.Instance._autoAimData[i].Distance)
 			{
-				num2 = PlayerControls.Instance._autoAimData[num3].AngleTolerance;
+				angleTolerance = PlayerControls.Instance._autoAimData[i].AngleTolerance;
 			}
 		}
 		if (CurrentEnemy)
 		{
-			num2 *= PlayerControls.Instance._lockedOnTolerancePercentage;
+			angleTolerance *= PlayerControls.Instance._lockedOnTolerancePercentage;
 		}
-		if (Mathf.Abs(CompAngle) < num2)
+		if (Mathf.Abs(CompAngle) < angleTolerance)
 		{
 			return true;
 		}
@@ -934,70 +929,69 @@ public class EnemyManager : MonoBehaviour
 
 	private void DebugAutoAim(Vector2 StartPos, float AngleOut)
 	{
-		AutoAimData[] autoAimData = PlayerControls.Instance._autoAimData;
-		foreach (AutoAimData autoAimData2 in autoAimData)
+		foreach (AutoAimData band in PlayerControls.Instance._autoAimData)
 		{
-			float num = autoAimData2.AngleTolerance;
-			float num2 = num * 2f / (float)PlayerControls.Instance.debugAutoAim;
-			Vector2 vector = new Vector2(Mathf.Cos((AngleOut + num) * Mathf.PI / 180f), Mathf.Sin((AngleOut + num) * Mathf.PI / 180f)).normalized;
-			Debug.DrawLine(StartPos, StartPos + vector * autoAimData2.Distance, Color.white);
+			float angle = band.AngleTolerance;
+			float angleStep = angle * 2f / (float)PlayerControls.Instance.debugAutoAim;
+			Vector2 direction = new Vector2(Mathf.Cos((AngleOut + angle) * Mathf.PI / 180f), Mathf.Sin((AngleOut + angle) * Mathf.PI / 180f)).normalized;
+			Debug.DrawLine(StartPos, StartPos + direction * band.Distance, Color.white);
 			for (int j = 0; j < PlayerControls.Instance.debugAutoAim; j++)
 			{
-				num -= num2;
-				Vector2 vector2 = new Vector2(Mathf.Cos((AngleOut + num) * Mathf.PI / 180f), Mathf.Sin((AngleOut + num) * Mathf.PI / 180f)).normalized;
-				Debug.DrawLine(StartPos + vector * autoAimData2.Distance, StartPos + vector2 * autoAimData2.Distance, Color.white);
-				vector = vector2;
+				angle -= angleStep;
+				Vector2 nextDirection = new Vector2(Mathf.Cos((AngleOut + angle) * Mathf.PI / 180f), Mathf.Sin((AngleOut + angle) * Mathf.PI / 180f)).normalized;
+				Debug.DrawLine(StartPos + direction * band.Distance, StartPos + nextDirection * band.Distance, Color.white);
+				direction = nextDirection;
 			}
-			Debug.DrawLine(StartPos, StartPos + vector * autoAimData2.Distance, Color.white);
+			Debug.DrawLine(StartPos, StartPos + direction * band.Distance, Color.white);
 		}
 	}
 
 	private Enemy SpawnEnemy(EnemyTypeData enemyTypeData, Vector2 basePosition, EnemySpawn spawnPoint, int difficulty, bool giveReward, float spawnDelay)
 	{
 		bool isSwarm = false;
-		Vector2 zero = Vector2.zero;
+		Vector2 offset = Vector2.zero;
 		if (enemyTypeData.swarmSpawnData.isASwarm)
 		{
-			float num = (enemyTypeData.swarmSpawnData.radiusScales ? GameGlobals.Instance.CurrentRoom.SwarmRadiusScale : 1f) * enemyTypeData.swarmSpawnData.swarmRadius;
-			bool flag = true;
+			float swarmRadius = (enemyTypeData.swarmSpawnData.radiusScales ? GameGlobals.Instance.CurrentRoom.SwarmRadiusScale : 1f) * enemyTypeData.swarmSpawnData.swarmRadius;
+			bool useNavMesh = true;
 			// Swarms with a radius below 80 skip the nav-mesh search and scatter randomly within
 			// the radius.
-			if (num < 80f)
+			if (swarmRadius < 80f)
 			{
-				flag = false;
+				useNavMesh = false;
 			}
-			if (flag)
+			if (useNavMesh)
 			{
 				// The search is centred on basePosition; the offset is then taken relative to
 				// basePosition.
-				if (NavMeshUtils2D.ClosestPositionOnNavMesh(basePosition, num, out var ClosestPoint))
+				if (NavMeshUtils2D.ClosestPositionOnNavMesh(basePosition, swarmRadius, out var ClosestPoint))
 				{
-					zero = ClosestPoint - basePosition;
+					offset = ClosestPoint - basePosition;
 				}
 				else
 				{
 					Debug.LogWarning("!!!!Can’t find suitable swarm position, falling back");
-					flag = false;
+					useNavMesh = false;
 				}
 			}
-			if (!flag)
+			if (!useNavMesh)
 			{
-				zero = Random.insideUnitCircle * num;
+				offset = Random.insideUnitCircle * swarmRadius;
 			}
 			isSwarm = true;
 		}
-		GameObject obj = Object.Instantiate(enemyTypeData.Prefab, basePosition + zero, base.transform.rotation);
-		obj.transform.SetParent(base.transform);
-		Enemy component = obj.GetComponent<Enemy>();
+		GameObject enemyObject = Object.Instantiate(enemyTypeData.Prefab, basePosition + offset, base.transform.rotation);
+		enemyObject.transform.SetParent(base.transform);
+		Enemy enemy = enemyObject.GetComponent<Enemy>();
 		// Floor-wide modifier added on top of the given difficulty for every spawn, extra enemies
 		// included.
-		component.Initialise(spawnPoint, enemyTypeData, difficulty + GameGlobals.Instance.Building.CurrentFloor.FBICardDifficultyModifier, isSwarm, giveReward, spawnDelay);
+		enemy.Initialise(spawnPoint, enemyTypeData, difficulty + GameGlobals.Instance.Building.CurrentFloor.FBICardDifficultyModifier, isSwarm, giveReward, spawnDelay);
 		_totalEnemies++;
 		if (spawnPoint == null)
 		{
 			_bonusEnemies++;
 		}
-		return component;
+		return enemy;
 	}
 
 	private bool TrySpawnShout(string text)
@@ -1006,18 +1000,18 @@ public class EnemyManager : MonoBehaviour
 		if (!string.IsNullOrEmpty(text))
 		{
 			Enemy enemy = null;
-			Enemy[] componentsInChildren = GetComponentsInChildren<Enemy>();
-			if (componentsInChildren != null)
+			Enemy[] enemies = GetComponentsInChildren<Enemy>();
+			if (enemies != null)
 			{
-				float num = float.PositiveInfinity;
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				float closestDistance = float.PositiveInfinity;
+				for (int i = 0; i < enemies.Length; i++)
 				{
-					float num2;
+					float distance;
 					// Picks the nearest idle enemy that IsOnScreenAndDist reports as on screen.
-					if (componentsInChildren[i].State == Enemy.EnemyState.ES_idle && componentsInChildren[i].IsOnScreenAndDist(out num2) && num2 < num)
+					if (enemies[i].State == Enemy.EnemyState.ES_idle && enemies[i].IsOnScreenAndDist(out distance) && distance < closestDistance)
 					{
-						enemy = componentsInChildren[i];
-						num = num2;
+						enemy = enemies[i];
+						closestDistance = distance;
 					}
 				}
 			}
@@ -1035,9 +1029,9 @@ public class EnemyManager : MonoBehaviour
 
 	private void UpdateShout(bool inPlayState)
 	{
-		bool flag = inPlayState && LiveStreamManager.IsStreaming();
-		bool value = false;
-		if (flag)
+		bool isStreaming = inPlayState && LiveStreamManager.IsStreaming();
+		bool shoutTextBoxEnabled = false;
+		if (isStreaming)
 		{
 			if (_shoutAvailable)
 			{
@@ -1046,8 +1040,8 @@ public class EnemyManager : MonoBehaviour
 				// skipped are used.
 				if (mostRecentShout.id > _lastShoutId)
 				{
-					string text = mostRecentShout.user + ": " + mostRecentShout.text;
-					if (TrySpawnShout(text))
+					string shoutText = mostRecentShout.user + ": " + mostRecentShout.text;
+					if (TrySpawnShout(shoutText))
 					{
 						LiveStream.mark_msg_as_used(mostRecentShout);
 						_lastShoutId = mostRecentShout.id;
@@ -1058,29 +1052,28 @@ public class EnemyManager : MonoBehaviour
 			float shoutRateValue = LiveStreamManager.GetShoutRateValue(SaveManager.Save.Options.m_shoutRateIndex);
 			if (_shoutTime > shoutRateValue)
 			{
-				bool flag2 = true;
+				bool startShoutWindow = true;
 				if (LiveStreamManager.GetState().service == LiveStreamService.Twitch)
 				{
-					string text2 = "UI_TWITCH_SHOUT_PROMPT";
-					string translation = I2.Loc.LocalizationManager.GetTranslation(text2);
-					if (!string.IsNullOrEmpty(translation))
+					string prompt = I2.Loc.LocalizationManager.GetTranslation("UI_TWITCH_SHOUT_PROMPT");
+					if (!string.IsNullOrEmpty(prompt))
 					{
 						// If the prompt finds no visible idle enemy, the cycle is retried next
 						// frame without resetting the timer.
-						if (!TrySpawnShout(translation))
+						if (!TrySpawnShout(prompt))
 						{
-							flag2 = false;
+							startShoutWindow = false;
 						}
 					}
 				}
-				if (flag2)
+				if (startShoutWindow)
 				{
-					LiveStreamMsg mostRecentShout2 = LiveStreamManager.GetMostRecentShout();
+					LiveStreamMsg mostRecentShout = LiveStreamManager.GetMostRecentShout();
 					// Marks shouts that came in before this window as consumed, so only shouts
 					// sent after the prompt are shown.
-					if (mostRecentShout2.id > _lastShoutId)
+					if (mostRecentShout.id > _lastShoutId)
 					{
-						_lastShoutId = mostRecentShout2.id;
+						_lastShoutId = mostRecentShout.id;
 					}
 					_shoutAvailable = true;
 					_shoutTime = 0f;
@@ -1093,9 +1086,9 @@ public class EnemyManager : MonoBehaviour
 		}
 		if (inPlayState && _shoutAvailable)
 		{
-			value = true;
+			shoutTextBoxEnabled = true;
 		}
-		LiveStreamManager.SetShoutTextBoxEnabled(value);
+		LiveStreamManager.SetShoutTextBoxEnabled(shoutTextBoxEnabled);
 	}
 
 	private bool CheckForHittingBuildingLimit(EnemyType Type)
