@@ -210,15 +210,15 @@ public class Room
         Vector2 pos = AvoidPoint;
         int tryCounter = 0;
 
-        // The retry cap reuses MAX_FLOOR_SCUFFS (30). If no point far enough away is found, the
+        // The retry cap is 30 tries. If no point far enough away is found, the
         // last candidate is returned even though it is too close.
-        while (Vector2.Distance(AvoidPoint, pos) < Distance && tryCounter < MAX_FLOOR_SCUFFS)
+        while (Vector2.Distance(AvoidPoint, pos) < Distance && tryCounter < 30)
         {
             pos = GetSafeRoomPosition();
             tryCounter++;
         }
 
-        if (tryCounter >= MAX_FLOOR_SCUFFS)
+        if (tryCounter >= 30)
         {
             Debug.LogWarning("GetRoomPositionAwayFrom is timing out, is the avoid Distance too big for the room?");
         }
@@ -263,7 +263,7 @@ public class Room
         {
             Vector2 candidate, onNavMesh;
 
-            for (int counter = 0; counter < MAX_FLOOR_SCUFFS; counter++)
+            for (int counter = 0; counter < 30; counter++)
             {
                 // The candidate is snapped to a tile corner on the 60-unit grid. For example,
                 // GridX 10 gives x from -300 to 240 in steps of 60. It is then projected onto the
