@@ -51,17 +51,17 @@ public class Floor : MonoBehaviour
 	/// </summary>
 	public static int ConvertXYToIndex(int indexX, int indexY)
 	{
-		return indexX + indexY * 5;
+		return indexX + indexY * LEVEL_SIZE_X;
 	}
 
 	public static int ConvertXYToIndex(IntVector2 index)
 	{
-		return index.x + index.y * 5;
+		return index.x + index.y * LEVEL_SIZE_X;
 	}
 
 	public static bool IsValidPosition(IntVector2 pos)
 	{
-		return pos.x >= 0 && pos.x < 5 && pos.y >= 0 && pos.y < 5;
+		return pos.x >= 0 && pos.x < LEVEL_SIZE_X && pos.y >= 0 && pos.y < LEVEL_SIZE_Y;
 	}
 
 	/// <summary>
@@ -377,7 +377,7 @@ public class Floor : MonoBehaviour
 		EnemyManager.Instance.ResetEnemiesForFloor();
 		EnvironmentManager.Instance.SetFloor(this.Index);
 		this._CurrentRoomPosition = startingRoom;
-		this._RoomGrid = new Room[25];
+		this._RoomGrid = new Room[LEVEL_SIZE_X * LEVEL_SIZE_Y];
 		IntVector2 roomPos = startingRoom;
 		this.MakeRoom(rng, roomPos, true);
 		if (this.IsTutorial)
@@ -415,10 +415,10 @@ public class Floor : MonoBehaviour
 		// Every adjacent pair of rooms not yet joined by a door is recorded once as a candidate
 		// extra door.
 		roomPos.x = 0;
-		while (roomPos.x < 5)
+		while (roomPos.x < LEVEL_SIZE_X)
 		{
 			roomPos.y = 0;
-			while (roomPos.y < 5)
+			while (roomPos.y < LEVEL_SIZE_Y)
 			{
 				int index = Floor.ConvertXYToIndex(roomPos);
 				if (this._RoomGrid[index] != null)
@@ -893,10 +893,10 @@ public class Floor : MonoBehaviour
 				room.SetFloorMaxDistance(maxDistance);
 			}
 		}
-		for (int k = 4; k >= 0; k--)
+		for (int k = LEVEL_SIZE_Y - 1; k >= 0; k--)
 		{
 			string rowText = string.Empty;
-			for (int l = 0; l < 5; l++)
+			for (int l = 0; l < LEVEL_SIZE_X; l++)
 			{
 				int cellIndex = Floor.ConvertXYToIndex(new IntVector2(l, k));
 				if (this._RoomGrid[cellIndex] != null)
