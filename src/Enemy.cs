@@ -2309,7 +2309,7 @@ public class Enemy : MonoBehaviour
             {
                 // A y of -9999 marks a collision with no recorded hit, so the next collider or the
                 // aim point is used instead.
-                if( _shotCollision[ sc ].LastCollisionPosition.y != ( -9999f ) )
+                if( _shotCollision[ sc ].LastCollisionPosition.y != EnemyShotCollision.INVALID_POSITION_Y )
                 {
                     return _shotCollision[ sc ].LastCollisionPosition;
                 }

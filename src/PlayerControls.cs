@@ -932,7 +932,7 @@ public class PlayerControls : PlayerBase
                 foreach (Enemy target in suckTargets)
                 {
                     if (!target) { continue; }
-                    if (target.Health >= 0.01f)
+                    if (target.Health >= Enemy.HEALTH_CUTOFF_TO_KILL)
                     {
                         Vector2 toPull      = vacuum.StartPoint - (Vector2)target.transform.position;
                         // Ghosts within half the vacuum length pull on the player. Beyond that,

@@ -330,7 +330,7 @@ public class PlayerVacuum : MonoBehaviour
 
             // Only ghosts already weakened to near zero health are pulled in; 0.01 allows for
             // float rounding.
-            if (recognise && recognise.Health <= 0.01f)
+            if (recognise && recognise.Health <= Enemy.HEALTH_CUTOFF_TO_KILL)
             {
                 // Parents the ghost to the nozzle before it dies, so any death effect moves with
                 // the vacuum.
