@@ -353,7 +353,7 @@ public class JobMapZone : MonoBehaviour
             }
 
             bool isVanguard = false;
-            if(SaveManager.Save.SharedState.Day >= 30)
+            if(SaveManager.Save.SharedState.Day >= Manager.SharedState.MAX_DAYS)
             {
                 isVanguard = true;
             }

@@ -47,7 +47,7 @@ public class PlayerInventoryHUD : MonoBehaviour
 
                 // Both slots are checked in one pass. With auto-use on, each health item found is
                 // tried, so two can be used in a single check.
-                for (int I = 0; I < 2; I++)
+                for (int I = 0; I < PlayerInventory.SLOT_COUNT; I++)
                 {
                     if (PlayerControls.Instance.Inventory.GetSlot(I) == null)
                         continue;
@@ -79,7 +79,7 @@ public class PlayerInventoryHUD : MonoBehaviour
 
         if(PlayerControls.Instance.State == PlayerControls.PlayerState.PS_incontrol)
         {
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < PlayerInventory.SLOT_COUNT; i++)
             {
                 // Reports when the HUD still shows an item in a slot the inventory reports as
                 // empty.
@@ -99,13 +99,13 @@ public class PlayerInventoryHUD : MonoBehaviour
     {
         m_fullBackground = transform.Find("FullBackground").GetComponent<CanvasGroup>();
         m_fullBackground.alpha = 0.0f;
-        _hookObjects = new GameObject[2];
-        _hookImages = new Image[2];
-        _slotBackgrounds = new Image[2];
-        _slotButtons = new Image[2];
-        _slotFilled = new PickupID[2];
+        _hookObjects = new GameObject[PlayerInventory.SLOT_COUNT];
+        _hookImages = new Image[PlayerInventory.SLOT_COUNT];
+        _slotBackgrounds = new Image[PlayerInventory.SLOT_COUNT];
+        _slotButtons = new Image[PlayerInventory.SLOT_COUNT];
+        _slotFilled = new PickupID[PlayerInventory.SLOT_COUNT];
 
-        for (int I = 0; I < 2; I++)
+        for (int I = 0; I < PlayerInventory.SLOT_COUNT; I++)
         {
             Transform Background = transform.Find("Background" + I);
             _slotBackgrounds[I] = Background.GetComponent<Image>();

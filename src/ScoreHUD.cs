@@ -187,7 +187,7 @@ public class ScoreHUD : MonoBehaviour
         _invoiceItems.Add(item);
 		// Past 3 items every row moves up; each MoveUp takes the value the last returned, starting
 		// at -999.
-		if (_invoiceItems.Count > 3)
+		if (_invoiceItems.Count > MAX_INVOICE_ITEMS)
 		{
 			int seed = -999;
             for(int i = 0; i < _invoiceItems.Count; i++)

@@ -153,7 +153,7 @@ namespace Menus
 
 			Debug.Log("[JobSelect] It is day " + SaveManager.Save.SharedState.Day);
 			// Day is shown out of a fixed total of 30, e.g. "7 / 30".
-			_dayName.text = string.Format("{0} / {1}", SaveManager.Save.SharedState.Day, 30);
+			_dayName.text = string.Format("{0} / {1}", SaveManager.Save.SharedState.Day, Manager.SharedState.MAX_DAYS);
 			UpdatePlayerEarnings();
 
 			SaveManager.Save.SharedState.Company.OnDayStart(SaveManager.Save.SharedState.Day);
