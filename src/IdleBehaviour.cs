@@ -255,9 +255,7 @@ public class IdleBehaviour : MonoBehaviour
         {
             m_agent = _myEnemy.gameObject.AddComponent<NavMeshAgent2D>();
 			_myEnemy.GrabNavMeshAgent();
-			// Uses the literal 50 rather than SPEED_TO_NAVAGENT_SPEED, so changing that static
-			// does not affect agents created here.
-			m_agent.speed = _myEnemy.Speed * 50;
+			m_agent.speed = _myEnemy.Speed * SPEED_TO_NAVAGENT_SPEED;
             m_agent.angularSpeed = 120;
             m_agent.acceleration = 80;
             m_agent.stoppingDistance = 0;
