@@ -185,9 +185,9 @@ public class PlayerHitbox : MonoBehaviour
                 {
                     // Sick pay per rank: rank 2 gives 40 and 10, capped at 100 and 15 from rank 5
                     // on (rank 3 already reaches the 15 cap).
-                    int AmmoMaxCapacity = Mathf.Min(100, _bonus.m_Data.SickPayMultiplier * 20);  // 20% per rank (up to 100% = 5 ranks)
-                    int FullMaxAmount = Mathf.Min(15, _bonus.m_Data.SickPayMultiplier * 5);
-                    MoneySpawner.Instance.Spawn(transform.position, AmmoMaxCapacity, AmmoMaxCapacity * 5, FullMaxAmount, 15);
+                    int minValuePerNote = Mathf.Min(100, _bonus.m_Data.SickPayMultiplier * 20);  // 20% per rank (up to 100% = 5 ranks)
+                    int minNotes = Mathf.Min(15, _bonus.m_Data.SickPayMultiplier * 5);
+                    MoneySpawner.Instance.Spawn(transform.position, minValuePerNote, minValuePerNote * 5, minNotes, 15);
                 }
 
                 // Revenge needs a known enemy that is not immune to the perk.

@@ -31,7 +31,7 @@ public class Shield : MonoBehaviour
     private Color m_startColour;
     private float m_startScale;
 
-    private bool m_flickerOff;
+    private bool m_flickerVisible;
 
 
     public enum AttachTo
@@ -58,8 +58,8 @@ public class Shield : MonoBehaviour
             // flicker starts at 8 seconds.
             if (m_currentTime >= m_maxTime * .8f)
             {
-                m_flickerOff = !m_flickerOff;
-                m_spriteRenderer.enabled = m_flickerOff;
+                m_flickerVisible = !m_flickerVisible;
+                m_spriteRenderer.enabled = m_flickerVisible;
 
                 if (m_currentTime >= m_maxTime)
                 {
