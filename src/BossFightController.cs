@@ -411,7 +411,7 @@ public class BossFightController : MonoBehaviour
         EnemyTypeData enemyData = EnemyManager.Instance.GetEnemyTypeData(EnemyType.Boss);
         // Spawned at the origin, then parented under EnemyManager and reset to local origin and
         // unit scale, so its placement is relative to that manager.
-        GameObject enemyObj = Instantiate(enemyData.Prefab, Vector3.zero, transform.rotation) as GameObject;
+        GameObject enemyObj = Instantiate(enemyData.Prefab, Vector3.zero, transform.rotation);
         enemyObj.transform.SetParent(EnemyManager.Instance.transform);
         enemyObj.transform.localScale = Vector3.one;
         enemyObj.transform.localPosition = Vector3.zero;

@@ -71,7 +71,7 @@ public class BossSpawnAttack : MonoBehaviour {
 	public void Setup(float delay) {
 		m_state = AttackState.Hidden;
 		//create the target object under this one so it's removed when this goes
-		GameObject FT = (GameObject)Instantiate(EnemyManager.Instance._floorTarget, Vector3.zero, transform.rotation);
+		GameObject FT = Instantiate(EnemyManager.Instance._floorTarget, Vector3.zero, transform.rotation);
 		m_floorTarget = FT.GetComponent<FloorTarget>();
 		m_floorTarget.Enemy = BossFightController.Instance.Boss;
 		m_floorTarget.Setup();

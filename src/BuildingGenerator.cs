@@ -32,7 +32,7 @@ public class BuildingGenerator
 		_step = 0;
 		// The tutorial always uses seed 200, so it generates the same every time; other jobs come
 		// from the job seed.
-		_rng = new MersenneTwister((uint) (_jobParams.Difficulty.Tutorial ? 200 : jobParams.Seed));
+		_rng = new MersenneTwister(_jobParams.Difficulty.Tutorial ? 200 : jobParams.Seed);
 
         m_managerCreated = false;
         m_resourceRequest = null;

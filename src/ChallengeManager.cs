@@ -134,8 +134,8 @@ public class ChallengeManager : MonoBehaviour
                     challenge.progress = Stat.value - challenge.startValue;
                     // Percent is rounded and clamped to 0..100, e.g. progress 30 of target 50
                     // gives 60.
-                    float prevProgressPercent = Mathf.Clamp(Mathf.Round((float)challenge.progress /
-                        (float)challenge.target * 100.0f), 0.0f, 100.0f);
+                    float prevProgressPercent = Mathf.Clamp(Mathf.Round(challenge.progress /
+                        challenge.target * 100.0f), 0.0f, 100.0f);
                     Debug.Log(" Challenge updated: " + challenge.id + " " + challenge.progress + " > " +
                         challenge.target + " (" + prevProgressPercent + "%)");
 

@@ -41,7 +41,7 @@ public class CutsceneOfficeBackground : MonoBehaviour
             }
             if (m_currentPropPrefab != null)
             {
-                GameObject go = Instantiate(m_currentPropPrefab) as GameObject;
+                GameObject go = Instantiate(m_currentPropPrefab);
                 go.transform.SetParent(m_propHolder);
                 go.transform.localPosition = Vector3.zero;                
                 RectTransform goT = go.GetComponent<RectTransform>();
@@ -62,7 +62,7 @@ public class CutsceneOfficeBackground : MonoBehaviour
             }
             if (m_currentObjectPrefab != null)
             {
-                GameObject go = Instantiate(m_currentObjectPrefab) as GameObject;
+                GameObject go = Instantiate(m_currentObjectPrefab);
                 go.transform.SetParent(m_objectHolder);
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localScale = Vector3.one;

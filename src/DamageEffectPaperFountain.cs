@@ -98,7 +98,7 @@ public class DamageEffectPaperFountain : DamageEffect
 		{
 			for(int i = 0; i < amountToSpawn; i++)
 			{
-				GameObject paperInsance = Instantiate(this.PaperPrefab, this.transform.position, this.transform.rotation) as GameObject;
+				GameObject paperInsance = Instantiate(this.PaperPrefab, this.transform.position, this.transform.rotation);
 				paperInsance.transform.SetParent(GameGlobals.Instance.CurrentRoom.RootTransform());
 
 				DebrisBounce debrisBounce = paperInsance.GetComponent<DebrisBounce>();

@@ -30,7 +30,7 @@ public GameObject[] _projectilePrefab;
 	
         // The projectile type's integer value indexes the prefab array, so array order must match
         // the enum order.
-        GameObject Projectile = (GameObject)Instantiate(_projectilePrefab[(int)ProjectileData._projectileType], transform.position, transform.rotation);
+        GameObject Projectile = Instantiate(_projectilePrefab[(int)ProjectileData._projectileType], transform.position, transform.rotation);
         
         // Parenting under the manager is what lets the stop, delete and area methods find the
         // projectile with GetComponentsInChildren.

@@ -38,12 +38,12 @@ public class Idle_SawSpot : IdleBehaviour
         base.Start();
 
         // Create the floor thing
-        GameObject newRotationTarget = GameObject.Instantiate(EnemyManager.Instance._floorTarget, Vector3.zero, transform.rotation) as GameObject;
+        GameObject newRotationTarget = GameObject.Instantiate(EnemyManager.Instance._floorTarget, Vector3.zero, transform.rotation);
         m_floorTarget = newRotationTarget.GetComponent<FloorTarget>();
         m_floorTarget.Enemy = _myEnemy;
         m_floorTarget.Setup();
 
-        GameObject newFloorChevron = GameObject.Instantiate(EnemyManager.Instance._floorChevron, Vector3.zero, transform.rotation) as GameObject;
+        GameObject newFloorChevron = GameObject.Instantiate(EnemyManager.Instance._floorChevron, Vector3.zero, transform.rotation);
         m_floorChevron = newFloorChevron.GetComponent<FloorChevron>();
         m_floorChevron.Enemy = _myEnemy;
         m_floorChevron.Setup();

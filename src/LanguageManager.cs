@@ -75,7 +75,7 @@ public class LanguageManager
         int dir = up ? 1 : -1;
 
         input += dir;
-        Languages selection = (Languages)input;
+        Languages selection = input;
         if (selection == Languages.NONE)
         {
             selection = Languages.BrazilianPortugese;

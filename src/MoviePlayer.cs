@@ -16,7 +16,7 @@ public class MoviePlayer : MonoBehaviour {
 
     void StartMovie() {
         // Needs a RawImage here; the AudioSource is guaranteed by RequireComponent.
-        GetComponent<RawImage>().texture = movie as MovieTexture;
+        GetComponent<RawImage>().texture = movie;
         m_audio = GetComponent<AudioSource>();
         m_audio.clip = movie.audioClip;
         // The loop flag is copied onto both the movie and the audio source.

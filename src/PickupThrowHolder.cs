@@ -27,10 +27,10 @@ public class PickupThrowHolder : MonoBehaviour
             if (!GameGlobals.Instance.IsPlaying())
                 return;
 
-            transform.Translate((Vector2)m_direction * m_speed * Time.deltaTime);
+            transform.Translate(m_direction * m_speed * Time.deltaTime);
             // The holder is clamped after moving, so an overshoot past a wall is pulled back
             // inside the current room.
-            transform.position = (Vector2)GameGlobals.Instance.CurrentRoom.ClampToRoom(transform.position);
+            transform.position = GameGlobals.Instance.CurrentRoom.ClampToRoom(transform.position);
         }
     }
 

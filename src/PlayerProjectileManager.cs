@@ -129,7 +129,7 @@ public class PlayerProjectileManager : MonoBehaviour
     public GameObject Fire(Vector2 Position, Vector2 Destination, int PrefabIndex, Transform FireTransform, int PlayerIndex)
     {
         // Shots are parented here so the stop and delete methods can find them as children.
-        GameObject Projectile = (GameObject)Instantiate(_projectilePrefab[PrefabIndex], Position, transform.rotation);
+        GameObject Projectile = Instantiate(_projectilePrefab[PrefabIndex], Position, transform.rotation);
         Projectile.transform.parent = transform;
 
         PlayerProjectile ShotComponent = Projectile.GetComponent<PlayerProjectile>();

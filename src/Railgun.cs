@@ -65,7 +65,7 @@ public class Railgun : MonoBehaviour
 
         if (m_chargePrefab)
         {
-            GameObject charge = (GameObject)Instantiate(m_chargePrefab, transform.position, transform.rotation);
+            GameObject charge = Instantiate(m_chargePrefab, transform.position, transform.rotation);
             // The charge effect is parented so it follows the gun and goes with it.
             charge.transform.SetParent(transform);
             charge.transform.localPosition = new Vector3(0, 0, 0);

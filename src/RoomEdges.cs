@@ -147,7 +147,7 @@ public class RoomEdges
         if (entrance != EdgeDetail.TypeMode.Blank && entranceType >= 0)
         {
             GameObject entranceObject = GameObject.Instantiate(data.DoorTypePrefabs[entranceType],
-                WallPoint(horizontal, line, middle), root.transform.rotation) as GameObject;
+                WallPoint(horizontal, line, middle), root.transform.rotation);
             entranceObject.transform.SetParent(root.transform);
 
             if (entrance == EdgeDetail.TypeMode.Door)
@@ -254,7 +254,7 @@ public class RoomEdges
             position.y += walls.NorthWallHeight;
         }
 
-        GameObject piece = GameObject.Instantiate(prefab, position, root.transform.rotation) as GameObject;
+        GameObject piece = GameObject.Instantiate(prefab, position, root.transform.rotation);
         piece.transform.SetParent(root.transform);
 
         foreach (Window window in piece.GetComponentsInChildren<Window>())
@@ -297,7 +297,7 @@ public class RoomEdges
         }
 
         Quaternion rotation = horizontal ? root.transform.rotation : Quaternion.Euler(0f, 0f, 90f);
-        GameObject edge = GameObject.Instantiate(prefab, WallPoint(horizontal, line, (from + to) * 0.5f), rotation) as GameObject;
+        GameObject edge = GameObject.Instantiate(prefab, WallPoint(horizontal, line, (from + to) * 0.5f), rotation);
         edge.transform.SetParent(root.transform);
 
         WallCollision wallCollision = edge.GetComponent<WallCollision>();

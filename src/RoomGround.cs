@@ -173,7 +173,7 @@ public class RoomGround
     //---------------------------------------------------------------------------------------------
     private void PlaceProp(GameObject root, PaletteDef palette, GameObject prefab, Vector2 position)
     {
-        GameObject prop = GameObject.Instantiate(prefab, position, root.transform.rotation) as GameObject;
+        GameObject prop = GameObject.Instantiate(prefab, position, root.transform.rotation);
         prop.transform.SetParent(root.transform);
 
         foreach (LightColourer colourer in prop.GetComponentsInChildren<LightColourer>())
