@@ -250,6 +250,7 @@ public class Idle_Boss : IdleBehaviour
     {
         _myEnemy.CanKnockBack = true;
         _myEnemy.ShowShadow(true);
+        m_bossStateTimerTarget = BossFightController.Instance.m_hoverTimeUntilInitialAttack;
         m_waveCounter = 0;
     }
 
@@ -286,8 +287,6 @@ public class Idle_Boss : IdleBehaviour
 
         m_chaseTimer = 0;
         m_shoutTimer = 0;
-
-        m_bossStateTimerTarget = BossFightController.Instance.m_hoverTimeUntilInitialAttack;
     }
 
     void Update_HoverIdle()

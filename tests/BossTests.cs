@@ -92,6 +92,7 @@ public class BossTests
 		fight.m_hoverFireballPositions = fight.m_hoverEnemyPositions = new[] { Spots("Fireballs") };
 		fight.m_blobTentaclePositions = fight.m_blobEnemyPositions = new[] { Spots("Tentacles") };
 		fight.m_hoverWaves = fight.m_blobWaves = new[] { BossFightController.NextWaveType.Special };
+		fight.m_hoverTimeAfterFireballWave = 6f;
 		BossSpawnAttack attack = Part<BossSpawnAttack>("Attack", holder);
 		attack.m_targetDisplayTimePreAttack = attack.m_targetDisplayTimeDuringAttack = 1f;
 		attack.m_attackObject = Part<Transform>("Strike", attack).gameObject;
@@ -209,8 +210,13 @@ public class BossTests
 		EngineLoop.Run(20);
 		Assert.Equal(1f, boss.HealthBar.Canvas.alpha);
 
-		// Floating, it can only be hurt while it rains fireballs; shot down, it turns into the blob.
+		// Floating, it can only be hurt while it rains fireballs, first after its initial delay and
+		// from then on after the pause that follows a fireball wave; shot down, it turns into the blob.
 		RunUntil(() => boss.CanTakeDamage());
+		RunUntil(() => !boss.CanTakeDamage());
+		float waveEnded = Time.time;
+		RunUntil(() => boss.CanTakeDamage());
+		Assert.True(Time.time - waveEnded > 6f);
 		RunUntil(() => EnemyManager.Instance.GetComponentInChildren<BossSpawnAttack>());
 		Assert.Equal((Vector2)PlayerControls.Instance.transform.position, (Vector2)EnemyManager.Instance.GetComponentInChildren<BossSpawnAttack>().transform.position);
 		EnemyTests.Hold("FirePrimary", boss, () => globals.IsEngineCutscene());
