@@ -283,6 +283,7 @@ public class Idle_Killawatt : IdleBehaviour
 
 						_myEnemy.DoNotFire(true);
 						_myEnemyAnimationController.PlayAnim("Charge", true, false);
+						AudioManager.Instance.PlaySFX(transform, "EnemyAttack_Killawatt");
 						break;
 					}
 				case IdleBehaviour.IdleState.IS_Attack_Out:
@@ -358,7 +359,6 @@ public class Idle_Killawatt : IdleBehaviour
 				}
 			case IdleState.IS_Attack:
 				{
-					AudioManager.Instance.PlaySFX(transform, "EnemyAttack_Killawatt");
 					if (_stateTimer > _stateTimerMax)
 					{
 						State = IdleState.IS_Attack_Out;
