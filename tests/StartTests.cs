@@ -43,6 +43,15 @@ public class StartTests
 		Assert.True(SceneManager.GetSceneByName("Cutscenes").isLoaded);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Manager.GameManager>().SharedState);
 		Assert.Empty(s_problems);
+
+		// A set asked for while another is still loading follows it, and the one before goes.
+		Manager.GameManager manager = UnityEngine.Object.FindObjectOfType<Manager.GameManager>();
+		manager.ChangeScene(Manager.Scenes.CharSelect);
+		EngineLoop.Run(2);
+		manager.ChangeScene(Manager.Scenes.WeekBegin);
+		EngineLoop.Run(6);
+		Assert.True(SceneManager.GetSceneByName("WeekBegin").isLoaded);
+		Assert.False(SceneManager.GetSceneByName("CharSelect").isLoaded);
 	}
 
 	[Fact]

@@ -171,13 +171,13 @@ namespace Manager
                 var op = SceneManager.LoadSceneAsync(_pendingSceneNames[i], LoadSceneMode.Additive);
                 _sceneAsync.Add(op);
             }
+            _activeSceneNames = _pendingSceneNames;
+            _pendingSceneNames = null;
             _state = ManagerState.Loading;
         }
 
         private void StartRunning()
         {
-            _activeSceneNames = _pendingSceneNames;
-            _pendingSceneNames = null;
             _state = ManagerState.Running;
         }
 
